@@ -18,7 +18,7 @@ namespace ZALLETIA.Products.Platform
 		public CommandLineArguments(string[] args)
 		{
 			m_ArgumentDictionary = new Dictionary<string, string>();
-			Regex spliter = new Regex(@"^-{1,2}", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+			Regex spliter = new Regex(@"^-{1,2}|^/|=|:", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
 			// Regex to remove enclosing quotes for parameter paths with spaces.
 			Regex quoteRemover = new Regex("^['\"]?(.*?)['\"]?$", RegexOptions.IgnoreCase | RegexOptions.Compiled);

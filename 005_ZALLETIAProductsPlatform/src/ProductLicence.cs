@@ -335,7 +335,7 @@ namespace ZALLETIA.Products.Platform
                 }
                 else
                 {
-                    m_IsLicenced = true;
+                    m_IsLicenced = (m_State == ProductLicenceState.LicenceExpired);
                     // Some licences can be expired and still be valid
                     if (m_State == ProductLicenceState.LicenceExpired)
                     {

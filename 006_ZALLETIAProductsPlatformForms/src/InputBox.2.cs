@@ -222,7 +222,7 @@ namespace ZALLETIA.Products.Platform.Forms
                 string strTrim = System.Text.RegularExpressions.Regex.Replace(InputBoxOutput.Text, " ", "");
                 if (strTrim == "")
                 {
-                    errorProvider1.SetError(InputBoxOutput, Forms.Properties.Resources.InputBox_RequiredField);
+                    errorProvider1.SetError(InputBoxOutput, String.Format(Forms.Properties.Resources.InputBox_RequiredField, Environment.NewLine));
                     return true;
                 }
                 else

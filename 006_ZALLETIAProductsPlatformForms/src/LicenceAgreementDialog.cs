@@ -11,7 +11,7 @@ namespace ZALLETIA.Products.Platform.Forms
     /// </summary>
     public partial class LicenceAgreementDialog : Form
     {
-        private static readonly string LicenceAgreementRejectionMessage = Resources.LicenceAgreementDialog_LicenceAgreementRejectionMessage;
+        private static readonly string LicenceAgreementRejectionMessage = String.Format(Resources.LicenceAgreementDialog_LicenceAgreementRejectionMessage, Environment.NewLine);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="LicenceAgreementDialog"/> class.

@@ -69,11 +69,10 @@ namespace ZALLETIA.Products.Platform.Forms
                     }
                     else
                     {
-                        // This needs an expiry date as well; warnings appear only when fewer than
-                        // 30 whole days remain. An expired licence warns even when the warning has
-                        // been suppressed.
-                        TimeSpan ts = licence.ExpiryDate.Value.Subtract(DateTime.Today);
-                        if (ts.Days < 30)
+                        // Warnings appear only when fewer than 30 whole days remain; a licence with
+                        // no expiry date counts as expired. An expired licence warns even when the
+                        // warning has been suppressed.
+                        if (!licence.ExpiryDate.HasValue || licence.ExpiryDate.Value.Subtract(DateTime.Today).Days < 30)
                         {
                             if (licence.HasExpired)
                             {

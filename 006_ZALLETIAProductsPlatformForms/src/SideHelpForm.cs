@@ -89,7 +89,16 @@ namespace ZALLETIA.Products.Platform.Forms
             this.HelpFilePanelPath = helpFilePanelPath;
             this.HelpFilePanelTopic = helpFilePanelTopic;
             this.Text = headerText;
-            this.webBrowser.Url = new System.Uri(this.HelpFilePanelURL);
+            // An invalid path/topic combination gives a notice rather than a URL; it is shown as the page.
+            Uri panelUri;
+            if (Uri.TryCreate(this.HelpFilePanelURL, UriKind.Absolute, out panelUri))
+            {
+                this.webBrowser.Url = panelUri;
+            }
+            else
+            {
+                this.webBrowser.DocumentText = this.HelpFilePanelURL;
+            }
         }
 
         #region Properties
@@ -155,7 +164,7 @@ namespace ZALLETIA.Products.Platform.Forms
                     return @"mk:@MSITStore:" + HelpFilePanelPath + @"::/" + HelpFilePanelTopic; // simple construction!
                 }
 
-                return Resources.SideHelpForm_InvalidPathTopicCombinationText;
+                return String.Format(Resources.SideHelpForm_InvalidPathTopicCombinationText, HelpFilePanelTopic, HelpFilePanelPath);
             }
         }
 
@@ -297,10 +306,10 @@ namespace ZALLETIA.Products.Platform.Forms
                 System.Diagnostics.Process.Start(HelpExe, arguments);
 
             }
-            catch 
+            catch (Exception ex)
             {
                 // the main help file could not be opened so show a message
-                System.Windows.Forms.MessageBox.Show(ZALLETIA.Products.Platform.Forms.Properties.Resources.SideHelpForm_UnableToShowMainHelpFileMessage, 
+                System.Windows.Forms.MessageBox.Show(String.Format(ZALLETIA.Products.Platform.Forms.Properties.Resources.SideHelpForm_UnableToShowMainHelpFileMessage, Environment.NewLine, ex.Message), 
                                                      ZALLETIA.Products.Platform.Forms.Properties.Resources.SideHelpForm_UnableToShowMainHelpFileTitle, 
                                                      System.Windows.Forms.MessageBoxButtons.OK, 
                                                      MessageBoxIcon.Warning);

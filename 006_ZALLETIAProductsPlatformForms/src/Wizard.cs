@@ -2,6 +2,7 @@ namespace ZALLETIA.Products.Platform.Forms
 {
     using System;
     using System.ComponentModel;
+    using System.ComponentModel.Design;
     using System.Drawing;
     using System.Drawing.Design;
     using System.Drawing.Drawing2D;

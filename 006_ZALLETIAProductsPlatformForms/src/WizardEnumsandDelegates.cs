@@ -7,7 +7,8 @@ namespace ZALLETIA.Products.Platform.Forms
         Complete,
         Tracking,
         Cancelled,
-        Error
+        Error,
+        Undefined
     }
     public enum StatusChangeBehaviour
     {

@@ -394,7 +394,7 @@ namespace ZALLETIA.Products.Platform.Logging
                 // "FULL" - Returns all the methods called in this thread
                 // "THIS" - Returns just the method that made the called.
 
-                if (mLogStacktrace != "")
+                if (!String.IsNullOrEmpty(mLogStacktrace))
                 {
                     tmpMode = mLogStacktrace;
                 }

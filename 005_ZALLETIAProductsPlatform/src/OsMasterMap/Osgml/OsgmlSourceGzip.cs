@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Xml;
 using ZALLETIA.Products.Platform.OsMasterMap.Osgml;
-using ZALLETIA.Products.Platform.OsMasterMap.GmlUtils;
-using ZALLETIA.Products.Platform.OsMasterMap.SurveyModel;
 using System.IO.Compression;
 
 namespace ZALLETIA.Products.Platform.OsMasterMap.Osgml
