@@ -16,7 +16,6 @@ using ESRI.ArcGIS.Geodatabase;
 using ZALLETIA.CrimeAnalyst.Core;
 using ZALLETIA.CrimeAnalyst.Tools;
 using ZALLETIA.CrimeAnalyst.Core.UI;
-using DevExpress.XtraEditors.Filtering;
 using ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.Dataclock;
 namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 {

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using Microsoft.Win32;
-using DevExpress.Data;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraEditors;
 

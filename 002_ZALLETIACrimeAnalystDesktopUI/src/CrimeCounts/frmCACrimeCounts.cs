@@ -16,7 +16,6 @@ using ESRI.ArcGIS.Geometry;
 using DevExpress.Utils;
 using DevExpress.XtraTreeList.Columns;
 using DevExpress.XtraTreeList.Nodes;
-using DevExpress.XtraTreeList.Menu;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraEditors.Repository;
 
