@@ -250,7 +250,7 @@ namespace ZALLETIA.Products.Platform
                     }
                     else
                     {
-                        ArguementErrors.Add(string.Format(InvalidFormatArgError, flag, typeof(double).ToString()));
+                        ArguementErrors.Add(string.Format(InvalidFormatArgError, flag, thisProperty.PropertyType.ToString()));
                     }
                 }
             }

@@ -20,7 +20,7 @@ namespace ZALLETIA.Products.Platform.Forms
 		static private Color m_HeaderLogoTransparencyKey = Color.Magenta;
 
 		#region Fields
-		internal static readonly Font HeaderFont = new Font("Ariel", 14, FontStyle.Bold);
+		internal static readonly Font HeaderFont = new Font("Arial", 14, FontStyle.Bold);
 		static private Image headerImage = null;
 		static private Image headerImageCopy = null;
 		#endregion

@@ -146,7 +146,17 @@ namespace ZALLETIA.Products.Platform.Forms
 
         private void InputBoxOutput_Validating(object sender, System.ComponentModel.CancelEventArgs e)
         {
-
+            if (Validator != null)
+            {
+                InputBoxValidatingArgs args = new InputBoxValidatingArgs();
+                args.Text = InputBoxOutput.Text;
+                Validator(this, args);
+                if (args.Cancel)
+                {
+                    e.Cancel = true;
+                    errorProvider1.SetError(InputBoxOutput, args.Message);
+                }
+            }
         }
 
         public static InputBoxResult Show(string prompt, string title, string defaultResponse, InputBoxValidatingHandler validator, int xpos, int ypos)
@@ -192,9 +202,10 @@ namespace ZALLETIA.Products.Platform.Forms
         {
             try
             {
-                // The close is only blocked when it comes from OK. After a blank OK the flag is
-                // reset, so a later Cancel or window close still goes through.
-                if (okpressed == true)
+                // The close is only blocked when it comes from OK (Mono closes as soon as the OK
+                // button sets DialogResult, before its Click handler runs). After a blank OK the flag
+                // is reset, so a later Cancel or window close still goes through.
+                if (okpressed == true || DialogResult == DialogResult.OK)
                 {
                     if (ValidateNull() == true)
                     {

@@ -18,6 +18,7 @@ namespace ZALLETIA.Products.Platform.Forms
         }
         public void Close()
         {
+            streamReader.Close();
         }
         /// <summary>
         /// Returns null once the end of the file is reached; Open must be called first or

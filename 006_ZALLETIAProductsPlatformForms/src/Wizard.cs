@@ -273,6 +273,13 @@ namespace ZALLETIA.Products.Platform.Forms
                 if (changePage)
                 {
                     this.currentPage = value;
+                    // Under Mono, hiding a page repaints the wizard at once, and OnPaint goes back to
+                    // the first page unless the new page is already flagged current; so flag it first.
+                    if (value != null)
+                    {
+                        value.IsCurrent = true;
+                    }
+
                     // Visibility and the current flag are set together on every page so IsCurrent
                     // and Visible agree. A value that is not in the collection leaves every page
                     // hidden.

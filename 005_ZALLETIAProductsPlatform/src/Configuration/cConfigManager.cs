@@ -54,17 +54,16 @@ namespace ZALLETIA.Products.Platform.Configuration
 		/// Sets the speciifed filename to an appropriate xml name.
 		/// </summary>
 		/// <param name="xmlFileName">The file name to convert.</param>
-		/// <returns>The lower case file name ending in .xml.</returns>
+		/// <returns>The file name ending in .xml.</returns>
 		private string xmlFileRename(string xmlFileName)
 		{
 			string restMeth = "";
 
 			try
 			{
-				xmlFileName = xmlFileName.ToLower();
 				if (xmlFileName.Length > 4)
 				{
-					if (xmlFileName.Substring(xmlFileName.Length - 4, 4) == ".xml")
+					if (xmlFileName.Substring(xmlFileName.Length - 4, 4).ToLower() == ".xml")
 					{
 						restMeth = xmlFileName;
 					}

@@ -176,7 +176,7 @@ namespace ZALLETIA.Products.Platform.Logging
                 case NodeNameLog:
                     {
                         //Store the Configfile path from the received node
-                        ConfigFilePath = childNode.OwnerDocument.BaseURI.Substring(8);
+                        ConfigFilePath = new Uri(childNode.OwnerDocument.BaseURI).LocalPath;
 
                         // The config path is passed so that LogSettings can resolve its output
                         // relative to the configuration file.
