@@ -21,7 +21,8 @@ namespace ZALLETIA.CrimeAnalyst.Core.SMRouting
 		public enum RouteType
 		{
 			time = 0,
-			length = 1
+			length = 1,
+			Node_To_Node_Drive_Time = time, route_time = time, Node_To_Node_Length = length, route_length = length
 		};
 		#endregion
         #region Constructors

@@ -46,6 +46,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
 		string m_defaultRasterLocation;
 		bool m_layerAlphaOrder;
 		bool m_fieldAlphaOrder;
+		bool m_useAliasNames;
 		string m_HSColourRamp = "Spectrum-Full Bright";
 		bool m_HSInverted = true;
 		byte m_HSTransparancy;
@@ -390,6 +391,19 @@ namespace ZALLETIA.CrimeAnalyst.Core
 				if(value != m_fieldAlphaOrder) 
 				{
 					m_fieldAlphaOrder = value;
+					appSettingsChanged = true;
+				}
+			}
+		}
+
+		public bool UseAliasNames
+		{
+			get{ return m_useAliasNames;}
+			set
+			{
+				if(value != m_useAliasNames) 
+				{
+					m_useAliasNames = value;
 					appSettingsChanged = true;
 				}
 			}
@@ -1083,6 +1097,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
 					m_defaultRasterLocation = obj.DefaultRasterLocation;
 					m_layerAlphaOrder = obj.LayerAlphaOrder;
 					m_fieldAlphaOrder = obj.FieldAlphaOrder;
+					m_useAliasNames = obj.UseAliasNames;
 					m_HSColourRamp = obj.HSColourRamp;
 					m_HSInverted = obj.m_HSInverted;
 					m_HSTransparancy = obj.m_HSTransparancy;
@@ -1100,6 +1115,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
 					m_HSStretched = obj.HSStretched;
 					m_HSClasses = obj.HSClasses;
 					m_spatialReference = obj.SpatialReference;
+					m_PRJFilePath = obj.PRJFilePath;
 					this.XYDomain = obj.XYDomain;
 					// Through the property, so this and the XYDomain line may set
 					// appSettingsChanged. The other values go straight into fields and leave the

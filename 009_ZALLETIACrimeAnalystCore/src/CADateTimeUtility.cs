@@ -481,7 +481,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
 					qualified = true;
 				}
 					//OTHERWISE the record's from date is earlier than the to date...
-				else if (dateTimeRecordValues.fromDate.Hour <= dateTimeRecordValues.toDate.Hour)
+				else if (recordValueFromTime.CompareTo(recordValueToTime) <= 0)
 				{
 					//Check if search fromtime is earlier than search totime
 					if (searchValues.searchFromTime.CompareTo(searchValues.searchToTime) <= 0)
@@ -1229,7 +1229,9 @@ namespace ZALLETIA.CrimeAnalyst.Core
 				}
 				else
 				{
-                    tmpIncrementValue = 1 / (numHours + 1);
+                    // The slots run from the start hour to the to-hour inclusive, e.g. 13:30-15:10
+                    // touches 13, 14 and 15, so each gets a third.
+                    tmpIncrementValue = 1 / (Decimal.Floor(Convert.ToDecimal(toDate.Subtract(fromDate.Date.AddHours(fromDate.Hour)).TotalHours)) + 1);
 					tmpHour = toDate.Hour;
 					tmpDay = (int)toDate.DayOfWeek;
 				}

@@ -130,7 +130,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
         /// For a comprehensive list of resource keys consult the .resx files of the respective resource file
         /// in the code directory.</param>
         /// <returns>Requested resource.</returns>
-        public object GetResource(string resourceFile, string key)
+        public dynamic GetResource(string resourceFile, string key)
         {
             try
             {

@@ -27,13 +27,12 @@ using ESRI.ArcGIS.Controls;
 using Microsoft.Win32;
 using System.Linq;
 using ESRI.ArcGIS;
-using ZALLETIA.Products.Maven.Runtime;
 
 
 namespace ZALLETIA.CrimeAnalyst.Core
 {
     [ComVisible(false)]
-    public class CAUtility
+    public partial class CAUtility
     {
         public delegate bool EnumWindowsProc(Int32 hWnd, Int32 lParam);
         public static bool m_configExists = false;
@@ -46,7 +45,12 @@ namespace ZALLETIA.CrimeAnalyst.Core
             CASDEDatabase,
             CAPGDBDataset,
             CASDEDataset,
-            CAGrid
+            CAGrid,
+            None, caUnknown, Workspace, TypeConnectionFile, SDE_Point,
+            Shapefile = CAShapefile, ShapeFile = CAShapefile, SHP_File = CAShapefile, caShapeFile = CAShapefile, Folder = CAShapefile, Filesystem = CAShapefile,
+            Personal = CAPGDB, PersonalGDB = CAPGDB, esriPersonalGDB = CAPGDB, MDB = CAPGDB, FILEGDB = CAPGDB, GeoDatabase = CAPGDB,
+            SDE = CASDEDatabase, SDEGeodatabase = CASDEDatabase, esriRemoteDatabase = CASDEDatabase, caGeodatabase = CASDEDatabase, SDE_MDB = CASDEDatabase,
+            caFeatureDataset = CAPGDBDataset, caFeatureDatasetInGDB = CASDEDataset, Raster = CAGrid
         }
 
         const int HH_DISPLAY_TEXT_POPUP = 0x000E;
@@ -387,7 +391,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
         private static double Round(double num, int significantDigits)
         {
             double result = num * System.Math.Pow(10, significantDigits);
-            result = System.Math.Sign(result) * System.Math.Abs(System.Math.Floor(result + 0.5));
+            result = System.Math.Sign(result) * System.Math.Floor(System.Math.Abs(result) + 0.5);
             return result / System.Math.Pow(10, significantDigits);
         }
 
@@ -1744,7 +1748,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
                     case CAUtility.CADataTypes.CASDEDataset:
 
                         lastIndex = workspacePath.LastIndexOf("\\");
-                        ws = GetSDEWorkSpace(workspacePath.Substring(1, lastIndex + 1));
+                        ws = GetSDEWorkSpace(workspacePath.Substring(0, lastIndex));
                         enumDatasetName = ws.get_DatasetNames(esriDatasetType.esriDTFeatureDataset);
                         datasetName = enumDatasetName.Next();
                         while (datasetName != null)
@@ -3092,10 +3096,10 @@ namespace ZALLETIA.CrimeAnalyst.Core
                         geomWidthHeightRatio = geomWidthHeightRatio + 0.0001;
                     }
 
-                    for (long jCount = 0; jCount < (geomCount / loopCount); jCount++)
+                    for (long jCount = 1; jCount < (geomCount / loopCount); jCount++)
                     {
                         iCount = iCount + 1;
-                        if (iCount <= (geomCol.GeometryCount - 1))
+                        if (iCount > (geomCol.GeometryCount - 1))
                         {
                             break;
                         }

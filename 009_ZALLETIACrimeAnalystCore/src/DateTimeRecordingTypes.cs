@@ -61,7 +61,9 @@ namespace ZALLETIA.CrimeAnalyst.Core
         /// <summary>
         /// Two fields for date and time
         /// </summary>
-        Separate
+        Separate,
+
+        Date = DateStamp, Single = DateStamp, Time = Separate, StartEnd = Separate
     }
 
     /// <summary>
@@ -99,6 +101,11 @@ namespace ZALLETIA.CrimeAnalyst.Core
         /// True: Search by Day is used
         /// </summary>
         public bool checkByWeek;
+
+        /// <summary>
+        /// Kind of search; 6 is the day-of-year search
+        /// </summary>
+        public int searchType;
     }
 
     /// <summary>

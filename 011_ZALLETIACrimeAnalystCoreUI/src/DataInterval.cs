@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using ZALLETIA.CrimeAnalyst.Bridge;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.ComponentModel;

@@ -3,9 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using CoreUtils;
-using ZALLETIA.CrimeAnalyst.Core.Commands;
-using ZALLETIA.CrimeAnalyst.Core.ControlExtenders;
 
 namespace ZALLETIA.CrimeAnalyst.Core.UI
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using ZALLETIA.CrimeAnalyst.Bridge;
 using System.Drawing;
 using System.ComponentModel;
 namespace ZALLETIA.CrimeAnalyst.Core.UI

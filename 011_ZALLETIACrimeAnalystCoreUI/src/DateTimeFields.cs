@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using ZALLETIA.CrimeAnalyst.Bridge;
 using System.Runtime.InteropServices;
 using System.Drawing;
 using System.ComponentModel;

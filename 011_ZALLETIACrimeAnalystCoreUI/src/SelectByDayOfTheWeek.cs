@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using ZALLETIA.CrimeAnalyst.Core.Commands;
-using ZALLETIA.CrimeAnalyst.Core.ControlExtenders;
 
 namespace ZALLETIA.CrimeAnalyst.Core.UI
 {

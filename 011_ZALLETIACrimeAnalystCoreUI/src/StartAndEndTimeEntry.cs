@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using ZALLETIA.CrimeAnalyst.Core.Commands;
-using ZALLETIA.CrimeAnalyst.Core.ControlExtenders;
 
 namespace ZALLETIA.CrimeAnalyst.Core.UI
 {
