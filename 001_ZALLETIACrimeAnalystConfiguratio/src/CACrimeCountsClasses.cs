@@ -239,10 +239,9 @@ namespace ZALLETIA.CrimeAnalyst.Configuration
                     if (!Directory.Exists(location))
                         Directory.CreateDirectory(location);
 
-                    // The file is overwritten, not appended to. The ".Config" name is matched
-                    // case-insensitively against the ".config" used on load, as Windows file names
-                    // are.
-                    outStream = new StreamWriter(location + @"\" + _countsConfigName + ".Config", false);
+                    // The file is overwritten, not appended to. The name matches the ".config" used on
+                    // load, also where file names are case-sensitive.
+                    outStream = new StreamWriter(location + @"\" + _countsConfigName + ".config", false);
 
                     try
                     {

@@ -18,6 +18,7 @@ using ESRI.ArcGIS.Geometry;
 using ZALLETIA.CrimeAnalyst.Configuration;
 using ZALLETIA.CrimeAnalyst.Core;
 using ZALLETIA.CrimeAnalyst.Core.UI;
+using CAProgressDialog = ZALLETIA.CrimeAnalyst.Core.CAProgressDialog;
 using ZALLETIA.CrimeAnalyst.Tools;
 
 namespace ZALLETIA.CrimeAnalyst.Desktop.UI

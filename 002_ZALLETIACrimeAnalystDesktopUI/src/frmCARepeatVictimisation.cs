@@ -1643,18 +1643,18 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 						// Combo text may be an alias or a field name, depending on UseAliasNames.
 						// FindField resolves it against the same layer fields that filled the
 						// combos.
-						pFields.Add(CAUtility.FindField(pFeatFields, cboSingleField.Text));
+						pFields.Add(CAUtility.FindFieldByAlias(pFeatFields, cboSingleField.Text));
 						pNullExclude.Add(chkNullSingle.Checked);
 					}
 					else
 					{
-						pFields.Add(CAUtility.FindField(pFeatFields, cboMultpleField1.Text));
-						pFields.Add(CAUtility.FindField(pFeatFields, cboMultpleField2.Text));
+						pFields.Add(CAUtility.FindFieldByAlias(pFeatFields, cboMultpleField1.Text));
+						pFields.Add(CAUtility.FindFieldByAlias(pFeatFields, cboMultpleField2.Text));
 						// The third field is added only when it is not the "DoNotUse" entry.
 						// pNullExclude always receives three flags, so the flags line up with
 						// pFields by position, and a spare third flag may remain.
 						if(cboMultpleField3.Text != _resourceManager.GetResource(c_resources,"DoNotUse").ToString())
-							pFields.Add(CAUtility.FindField(pFeatFields, cboMultpleField3.Text));
+							pFields.Add(CAUtility.FindFieldByAlias(pFeatFields, cboMultpleField3.Text));
 						
 						pNullExclude.Add(chkNull1.Checked);
 						pNullExclude.Add(chkNull2.Checked);

@@ -375,7 +375,7 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
                     if (workspaceName.Type == esriWorkspaceType.esriRemoteDatabaseWorkspace)
                         return CAUtility.CADataTypes.caGeodatabase;
                     else if (workspaceName.Type == esriWorkspaceType.esriLocalDatabaseWorkspace)
-                        return CAUtility.CADataTypes.caShapeFile;
+                        return CAUtility.CADataTypes.CAPGDB;
 
                     return CAUtility.CADataTypes.caUnknown;
                 }

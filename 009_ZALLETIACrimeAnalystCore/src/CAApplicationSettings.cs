@@ -970,7 +970,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
 		}
 
 		/// <summary>
-		/// Writes this instance to "&lt;profile&gt;\ZALLETIA\&lt;Name&gt;\&lt;Name&gt;.Config". The
+		/// Writes this instance to "&lt;profile&gt;\ZALLETIA\&lt;Name&gt;\&lt;Name&gt;.config". The
 		/// profile is LocalApplicationData or ApplicationData, chosen by m_local. The file is
 		/// overwritten, not appended. Nothing happens if no change was recorded.
 		/// </summary>
@@ -997,7 +997,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
 					{
 						Directory.CreateDirectory(saveLocation);
 					}
-					sw = new StreamWriter(saveLocation + "\\" + _resourceManager.GetResource("CrimeAnalyst", "Name") + ".Config", false);
+					sw = new StreamWriter(saveLocation + "\\" + _resourceManager.GetResource("CrimeAnalyst", "Name") + ".config", false);
 					// A failure while serializing gets its own config-specific message. Path,
 					// folder and file-open failures fall through to the outer handler, which shows
 					// the full exception text.

@@ -46,8 +46,8 @@ namespace ZALLETIA.CrimeAnalyst.Core
             CAPGDBDataset,
             CASDEDataset,
             CAGrid,
-            None, caUnknown, Workspace, TypeConnectionFile, SDE_Point,
             Shapefile = CAShapefile, ShapeFile = CAShapefile, SHP_File = CAShapefile, caShapeFile = CAShapefile, Folder = CAShapefile, Filesystem = CAShapefile,
+            None = CAShapefile, caUnknown = CAShapefile, Workspace = CAShapefile, TypeConnectionFile = CAShapefile, SDE_Point = CASDEDatabase,
             Personal = CAPGDB, PersonalGDB = CAPGDB, esriPersonalGDB = CAPGDB, MDB = CAPGDB, FILEGDB = CAPGDB, GeoDatabase = CAPGDB,
             SDE = CASDEDatabase, SDEGeodatabase = CASDEDatabase, esriRemoteDatabase = CASDEDatabase, caGeodatabase = CASDEDatabase, SDE_MDB = CASDEDatabase,
             caFeatureDataset = CAPGDBDataset, caFeatureDatasetInGDB = CASDEDataset, Raster = CAGrid

@@ -12,7 +12,6 @@ using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.Geometry;
 using ZALLETIA.CrimeAnalyst.Core;
-using ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.Base;
 using ZALLETIA.CrimeAnalyst.Tools.DataClock;
 
 namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.Dataclock
@@ -40,6 +39,105 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.Dataclock
       CAResourceManager _resourceManager;
       DataClockStyle _dataClockStyle;
       IDocumentEvents_CloseDocumentEventHandler closeDocE;
+
+      #region Constructor
+
+      /// <summary>
+      /// Shows a data clock: the clock layers go into the page layout's focus map (the clock
+      /// layer at index 0) and the title, legend, record counts and annotation are laid out on
+      /// the page as for the exported picture.
+      /// </summary>
+      public frmCADataClockShow(IApplication app, DataClockStyle dataClockStyle, IFeatureLayer clockFLayer, IFeatureLayer outerFLayer,
+         IAnnotationLayer annoLayerDays, IAnnotationLayer annoLayerTimes, string title, IFeatureLayer featureLayer, ISelectionSet selectionSet,
+         DateFieldIndexes dateFieldIndexes, DateFieldTypes dateFieldTypes, bool separateDate, CAApplicationSettings appSettings,
+         int processedRecordsCount, int excludedRecordsCount)
+      {
+         InitializeComponent();
+         _resourceManager = CAResourceManager.Instance;
+         m_app = app;
+         ArcMaphWnd = m_app.hWnd;
+         _dataClockStyle = dataClockStyle;
+         m_featureLayer = featureLayer;
+         m_selectionSet = selectionSet;
+         m_dateFieldIndexes = dateFieldIndexes;
+         m_dateFieldTypes = dateFieldTypes;
+         m_separateDate = separateDate;
+         m_appSettings = appSettings;
+
+         SetToolbarButtonsProperties();
+         // Pool command 0 is the pointer (element select) tool that the toolbar buttons go back to.
+         axToolbarControl1.SetBuddyControl(axPageLayoutControl);
+         axToolbarControl1.AddItem("esriControls.ControlsSelectTool", -1, -1, false, 0, esriCommandStyles.esriCommandStyleIconOnly);
+         axPageLayoutControl.CurrentTool = (ITool)axToolbarControl1.CommandPool.get_Command(0);
+
+         double mapElementYMinDelta, mapElementMoveVector, annotationMoveVector;
+         double xminLegend, yminLegend, xmaxLegend, ymaxLegend, xTitle, yTitle, xText, yText;
+         bool centreText, splitText;
+         int controlWidth, controlHeight;
+         CADataClockCreator.GetDefaultSizeInfo(axPageLayoutControl, dataClockStyle, out controlWidth, out controlHeight,
+            out xTitle, out yTitle, out xminLegend, out yminLegend, out xmaxLegend, out ymaxLegend,
+            out mapElementYMinDelta, out mapElementMoveVector, out annotationMoveVector,
+            out xText, out yText, out centreText, out splitText);
+         Width = controlWidth;
+         Height = controlHeight + toolBar.Height + statusBar.Height;
+
+         IActiveView currentView = axPageLayoutControl.ActiveView;
+         if (dataClockStyle != DataClockStyle.Hour24)
+         {
+            currentView.FocusMap.AddLayer(outerFLayer);
+         }
+         currentView.FocusMap.AddLayer(clockFLayer);
+         currentView.FocusMap.MapUnits = ESRI.ArcGIS.esriSystem.esriUnits.esriMeters;
+
+         IGraphicsContainer graphicsContainer = axPageLayoutControl.GraphicsContainer;
+         CADataClockCreator.AddTitle3(graphicsContainer, currentView, title, xTitle, yTitle, centreText);
+         graphicsContainer.Reset();
+         IElement mapFrameElement = graphicsContainer.Next();
+         while (mapFrameElement != null)
+         {
+            if (mapFrameElement is IMapFrame)
+            {
+               IMapFrame mapFrame = (IMapFrame)mapFrameElement;
+               mapFrame.ExtentType = esriExtentTypeEnum.esriExtentBounds;
+               IEnvelope env = ((IGeoDataset)annoLayerTimes).Extent;
+               env.Expand(1.2, 1.2, true);
+               env.PutCoords(env.XMin - 0.1, env.YMin + 0.1 + mapElementYMinDelta, env.XMax - 0.1, env.YMax + 0.1);
+               mapFrame.MapBounds = env;
+               env = axPageLayoutControl.Extent;
+               env.Expand(0.9, 0.9, true);
+               mapFrameElement.Geometry = (IGeometry)env;
+               mapFrame.Border = null;
+               env = mapFrame.MapBounds;
+               env.PutCoords(env.XMin, env.YMin - 0.2, env.XMax, env.YMax - 0.2);
+               mapFrame.MapBounds = env;
+               if (mapElementMoveVector != 0)
+               {
+                  ((ITransform2D)mapFrameElement).Move(0, mapElementMoveVector);
+               }
+               CADataClockCreator.AddLegend(graphicsContainer, currentView, mapFrame, xminLegend, yminLegend, xmaxLegend, ymaxLegend, axPageLayoutControl.PageLayout.Page.Units, dataClockStyle == DataClockStyle.Hour24);
+               break;
+            }
+            mapFrameElement = graphicsContainer.Next();
+         }
+         CADataClockCreator.AddFormatMetrics(graphicsContainer, currentView, excludedRecordsCount, processedRecordsCount, xText, yText, centreText, splitText);
+         CADataClockCreator.AddAnnotationFeaturesAsGraphics((IActiveView)currentView.FocusMap, currentView, graphicsContainer, annoLayerTimes, annotationMoveVector);
+         CADataClockCreator.AddAnnotationFeaturesAsGraphics((IActiveView)currentView.FocusMap, currentView, graphicsContainer, annoLayerDays, annotationMoveVector);
+
+         // The clock follows the selection of the source layer, the element menu follows the
+         // element selection, and the window closes with the document.
+         dFSelection = (IFeatureLayerSelectionEvents_Event)m_featureLayer;
+         dFSelection.FeatureLayerSelectionChanged += dFSelection_FeatureLayerSelectionChanged;
+         dElementSelection = (ISelectionEvents_Event)axPageLayoutControl.ActiveView;
+         dElementSelection.SelectionChanged += dElementSelection_SelectionChanged;
+         closeDocE = new IDocumentEvents_CloseDocumentEventHandler(OnCloseDoc);
+         ((IDocumentEvents_Event)m_app.Document).CloseDocument += closeDocE;
+         dElementSelection_SelectionChanged();
+
+         // The window is owned by the ArcMap main window while it is open.
+         SetWindowLongA(this.Handle.ToInt32(), -8, (int)ArcMaphWnd);
+      }
+
+      #endregion
 
       #region Public Properties
 
@@ -227,7 +325,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.Dataclock
 
             switch (_dataClockStyle)
             {
-               case DataClockStyle.YearClock:
+               case DataClockStyle.Year:
                   dataclockCriteria.checkByDate = true;
                   dataclockCriteria.checkByDateTimes = false;
                   dataclockCriteria.checkByTime = false;
@@ -261,7 +359,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.Dataclock
 
                switch (_dataClockStyle)
                {
-                  case DataClockStyle.YearClock:
+                  case DataClockStyle.Year:
                      // For the year clock the label is read as "day-month". For the default clock
                      // it is read as "hour-weekday number".
                      values.day = Convert.ToInt32(HourRow[0]);
@@ -299,7 +397,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.Dataclock
 
                     switch (_dataClockStyle)
                     {
-                      case DataClockStyle.YearClock:
+                      case DataClockStyle.Year:
                         if (CADateTimeUtility.CheckDayOfYear(recordValues, values))
                         {
                           clockFSel.Add(tmpFeatF);
@@ -354,6 +452,16 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.Dataclock
          Close();
       }
       #endregion
+
+      /// <summary>
+      /// Unhooks the selection and document events when the window closes.
+      /// </summary>
+      private void frmCADataClockShow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+      {
+         if (dFSelection != null) dFSelection.FeatureLayerSelectionChanged -= dFSelection_FeatureLayerSelectionChanged;
+         if (dElementSelection != null) dElementSelection.SelectionChanged -= dElementSelection_SelectionChanged;
+         if (closeDocE != null) ((IDocumentEvents_Event)m_app.Document).CloseDocument -= closeDocE;
+      }
 
       /// <summary>
       /// to unhook this hWnd from the one originally passed as a parent

@@ -20,7 +20,8 @@ namespace ESRI.ArcGIS.ArcMapUI
         esriTableSelectionNew = 0,
         esriTableSelectionAdd = 1,
         esriTableSelectionSubtract = 2,
-        esriTableSelectionAnd = 3
+        esriTableSelectionAnd = 3,
+        esriNoAction = 4
     }
 
     public partial interface IContentsView

@@ -197,7 +197,7 @@ namespace ESRI.ArcGIS.Carto
 
         public override bool Valid { get { return m_fc != null; } }
         public override IEnvelope AreaOfInterest { get { return m_fc == null ? new EnvelopeClass() : ((IGeoDataset)m_fc).Extent; } }
-        public IFeatureClass DisplayFeatureClass { get { return m_fc; } }
+        public IFeatureClass DisplayFeatureClass { get { return m_displayFc ?? m_fc; } }
         public bool DisplayAnnotation { get; set; }
         public string DisplayField { get; set; }
         public bool Selectable { get; set; } = true;
@@ -336,7 +336,7 @@ namespace ESRI.ArcGIS.Carto
         public int FindField(string FieldName) { return m_fields.FindField(FieldName); }
     }
 
-    public partial class RasterLayerClass : LayerBase, IRasterLayer
+    public partial class RasterLayerClass : LayerBase, RasterLayer
     {
         private IRaster m_raster;
         public IRaster Raster { get { return m_raster; } }
@@ -577,9 +577,10 @@ namespace ESRI.ArcGIS.Carto
                 IRasterLayer rl = Layer as IRasterLayer;
                 if (rl != null && rl.Raster is IGeoDataset) m_sr = ((IGeoDataset)rl.Raster).SpatialReference;
             }
+            RaiseItemAdded(Layer);
         }
 
-        public void DeleteLayer(ILayer Layer) { m_layers.Remove(Layer); }
+        public void DeleteLayer(ILayer Layer) { if (m_layers.Remove(Layer)) RaiseItemDeleted(Layer); }
         public void MoveLayer(ILayer Layer, int toIndex) { if (m_layers.Remove(Layer)) m_layers.Insert(Math.Min(toIndex, m_layers.Count), Layer); }
         public void ClearLayers() { m_layers.Clear(); }
         public ISpatialReference SpatialReference { get { return m_sr; } set { m_sr = value; } }
@@ -681,7 +682,7 @@ namespace ESRI.ArcGIS.Carto
         public void Deactivate() { m_active = false; }
         public virtual void Refresh() { }
         public virtual void PartialRefresh(esriViewDrawPhase phase, object data, IEnvelope envelope) { }
-        public virtual void ContentsChanged() { }
+        public virtual void ContentsChanged() { RaiseContentsChanged(); }
     }
 
     // ----- raster renderers -----

@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geometry;
 
-namespace ESRI.ArcGIS.Display
+namespace ESRI.ArcGIS.esriSystem
 {
     [StructLayout(LayoutKind.Sequential)]
     public struct tagRECT
@@ -19,6 +19,10 @@ namespace ESRI.ArcGIS.Display
         public int right;
         public int bottom;
     }
+}
+
+namespace ESRI.ArcGIS.Display
+{
 
     [Flags]
     public enum esriDisplayTransformationEnum

@@ -647,7 +647,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
     // ----- small coclasses -----
 
-    public partial class FieldClass : StandInObject, IFieldEdit, IClone
+    public partial class FieldClass : StandInObject, Field, IClone
     {
         private string m_alias;
         public FieldClass() { IsNullable = true; Editable = true; Length = 0; }
@@ -695,7 +695,7 @@ namespace ESRI.ArcGIS.Geodatabase
     [ComImport, Guid("A1B38C2E-5E0D-4F7A-9C7B-2D1F0E3B4A51"), CoClass(typeof(FieldClass))]
     public partial interface Field : IFieldEdit { }
 
-    public partial class FieldsClass : StandInObject, IFieldsEdit, IClone
+    public partial class FieldsClass : StandInObject, Fields, IClone
     {
         private readonly List<IField> m_fields = new List<IField>();
 
@@ -740,7 +740,7 @@ namespace ESRI.ArcGIS.Geodatabase
     [ComImport, Guid("6E5C4B3F-8A2D-4C1E-B9F0-7D3E2A1C5B68"), CoClass(typeof(FieldsClass))]
     public partial interface Fields : IFieldsEdit { }
 
-    public partial class GeometryDefClass : StandInObject, IGeometryDefEdit, IClone
+    public partial class GeometryDefClass : StandInObject, GeometryDef, IClone
     {
         private readonly List<double> m_grid = new List<double>();
         public esriGeometryType GeometryType { get; set; }
@@ -766,7 +766,7 @@ namespace ESRI.ArcGIS.Geodatabase
     [ComImport, Guid("3D9A7E21-6C4B-4F58-A0E3-9B8C1D2E4F70"), CoClass(typeof(GeometryDefClass))]
     public partial interface GeometryDef : IGeometryDefEdit { }
 
-    public partial class QueryFilterClass : StandInObject, IQueryFilter, IQueryFilterDefinition, IClone
+    public partial class QueryFilterClass : StandInObject, QueryFilter, IQueryFilterDefinition, IClone
     {
         private readonly Dictionary<string, ISpatialReference> m_outSr = new Dictionary<string, ISpatialReference>(StringComparer.OrdinalIgnoreCase);
         private string m_subFields = "*";
@@ -791,7 +791,7 @@ namespace ESRI.ArcGIS.Geodatabase
     [ComImport, Guid("8F4E2C1A-7B3D-4E5F-9A1B-0C2D3E4F5A6B"), CoClass(typeof(QueryFilterClass))]
     public partial interface QueryFilter : IQueryFilter { }
 
-    public partial class SpatialFilterClass : QueryFilterClass, ISpatialFilter
+    public partial class SpatialFilterClass : QueryFilterClass, SpatialFilter
     {
         public IGeometry Geometry { get; set; }
         public string GeometryField { get; set; }

@@ -221,6 +221,19 @@ namespace ESRI.ArcGIS.Geodatabase
             }
         }
 
+        /// <summary>An empty shape of the class's type (written as a null shape).</summary>
+        private static Nts.Geometry EmptyOf(esriGeometryType t)
+        {
+            Nts.GeometryFactory f = GeometryBase.Factory;
+            switch (t)
+            {
+                case esriGeometryType.esriGeometryPoint: return f.CreatePoint();
+                case esriGeometryType.esriGeometryMultipoint: return f.CreateMultiPoint();
+                case esriGeometryType.esriGeometryPolyline: return f.CreateMultiLineString();
+                default: return f.CreateMultiPolygon();
+            }
+        }
+
         /// <summary>Writes the rows of a table to a shapefile (feature class) or dBASE file (table).</summary>
         internal static void Write(TableClass table, string path)
         {
@@ -259,7 +272,7 @@ namespace ESRI.ArcGIS.Geodatabase
                 {
                     for (int k = 0; k < attr.Count; k++) SetValue(w.Fields[k], r[table.m_fields.get_Field(attr[k]).Name]);
                     IGeometry g = r[fc.ShapeFieldName] as IGeometry;
-                    w.Geometry = g == null || g.IsEmpty ? null : GeometryBase.NtsOf(g);
+                    w.Geometry = g == null || g.IsEmpty ? EmptyOf(fc.ShapeType) : GeometryBase.NtsOf(g);
                     w.Write();
                 }
             }

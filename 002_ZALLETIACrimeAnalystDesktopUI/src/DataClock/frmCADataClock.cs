@@ -13,6 +13,7 @@ using ZALLETIA.CrimeAnalyst.Tools.DataClock;
 using ZALLETIA.CrimeAnalyst.Core;
 using ESRI.ArcGIS.Display;
 using ZALLETIA.CrimeAnalyst.Core.UI;
+using CAProgressDialog = ZALLETIA.CrimeAnalyst.Core.UI.CAProgressDialog;
 using ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.Dataclock;
 
 
@@ -1219,11 +1220,11 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.DataClock
 
                 DataClockStyle _dcStyle;
                 if (this.rad24Hour.Checked==true)
-                    _dcStyle = DataClockStyle.Donut;
+                    _dcStyle = DataClockStyle.Hour24;
                 else if(this.radRect.Checked == true)
-                    _dcStyle = DataClockStyle.Rectangular;
+                    _dcStyle = DataClockStyle.HourRect;
                 else
-                    _dcStyle = DataClockStyle.ByYear;
+                    _dcStyle = DataClockStyle.Year;
 
                 // The worker is passed in so the creator can report progress and see cancel
                 // requests while it reads the cursor.
@@ -1297,11 +1298,11 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.DataClock
                 // up.
                 DataClockStyle _dcStyle;
                 if (this.rad24Hour.Checked == true)
-                    _dcStyle = DataClockStyle.Donut;
+                    _dcStyle = DataClockStyle.Hour24;
                 else if (this.radRect.Checked == true)
-                    _dcStyle = DataClockStyle.Rectangular;
+                    _dcStyle = DataClockStyle.HourRect;
                 else
-                    _dcStyle = DataClockStyle.ByYear;
+                    _dcStyle = DataClockStyle.Year;
 
                 // This builds the table from what _dcCreator gathered in DoWork, so it only runs
                 // after a run that was neither cancelled nor failed.

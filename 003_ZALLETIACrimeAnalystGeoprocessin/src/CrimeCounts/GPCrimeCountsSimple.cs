@@ -11,8 +11,6 @@ using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Carto;
 
 using ZALLETIA.CrimeAnalyst.Core;
-using ZALLETIA.CrimeAnalyst.Core.Events;
-using ZALLETIA.CrimeAnalyst.Core.UI.Utilities;
 using ZALLETIA.CrimeAnalyst.Tools;
 using ZALLETIA.CrimeAnalyst.Geoprocessing.GeoprocessingFactory;
 

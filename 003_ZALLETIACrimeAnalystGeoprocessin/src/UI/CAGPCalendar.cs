@@ -13,13 +13,11 @@ using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.ADF;
 using ESRI.ArcGIS.Framework;
 using ESRI.ArcGIS.ArcMapUI;
-using ESRI.ArcGIS.Editor;
 using ESRI.ArcGIS.Controls;
 using ESRI.ArcGIS.DataSourcesFile;
 using ESRI.ArcGIS.GeoprocessingUI;
 using ESRI.ArcGIS.Geoprocessing;
 using ESRI.ArcGIS.DataSourcesRaster;
-using ESRI.ArcGIS.ADF.Local;
 using ESRI.ArcGIS.esriSystem;
 using ZALLETIA.CrimeAnalyst.Core;
 

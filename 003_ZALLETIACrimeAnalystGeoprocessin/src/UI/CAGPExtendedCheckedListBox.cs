@@ -13,7 +13,6 @@ using ESRI.ArcGIS.GeoprocessingUI;
 using ZALLETIA.CrimeAnalyst.Core;
 using ZALLETIA.CrimeAnalyst.Core.UI;
 using ZALLETIA.CrimeAnalyst.Configuration;
-using ZALLETIA.CrimeAnalyst.Tools.Data;
 
 
 namespace ZALLETIA.CrimeAnalyst.Geoprocessing.UI

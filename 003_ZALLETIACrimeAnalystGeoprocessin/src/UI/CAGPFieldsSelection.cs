@@ -140,9 +140,9 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing.UI {
                 IGPString gpstring2 = new GPString();
                 IGPString gpstring3 = new GPString();
 
-                IArray gpArray1 = new ESRI.ArcGIS.esriSystem.Array();
-                IArray gpArray2 = new ESRI.ArcGIS.esriSystem.Array();
-                IArray gpArray3 = new ESRI.ArcGIS.esriSystem.Array();
+                IArray gpArray1 = new ESRI.ArcGIS.esriSystem.ArrayClass();
+                IArray gpArray2 = new ESRI.ArcGIS.esriSystem.ArrayClass();
+                IArray gpArray3 = new ESRI.ArcGIS.esriSystem.ArrayClass();
 
                 if (!_initialising & _valueTable != null)
                 {

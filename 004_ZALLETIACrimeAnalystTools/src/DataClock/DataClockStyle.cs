@@ -7,6 +7,7 @@ namespace ZALLETIA.CrimeAnalyst.Tools.DataClock
 	{
 		Hour24 = 0,
 		HourRect = 1,
-		Year = 2
+		Year = 2,
+		ClassicClock = Hour24, Circle = HourRect
 	}
 }

@@ -1965,6 +1965,55 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Hotspot
             }
         }
 
+        /// <summary>
+        /// Builds a stretched colour ramp renderer; NoData cells are drawn in HSZeroColour, as the
+        /// classified renderer draws them.
+        /// </summary>
+        public static IRasterRenderer CreateStretchedRenderer(IRaster raster, IColorRamp colourRamp, bool inverted,
+                                            string colourRampName, int HSZeroColour)
+        {
+            IRasterStretchColorRampRenderer rasterColourRampRender = new RasterStretchColorRampRendererClass();
+            IRasterRenderer rasterRenderer = null;
+            IRasterStretch stretch = null;
+            try
+            {
+                rasterRenderer = (IRasterRenderer)rasterColourRampRender;
+                rasterRenderer.Raster = raster;
+                rasterRenderer.Update();
+
+                rasterColourRampRender.BandIndex = 0;
+                rasterColourRampRender.ColorRamp = colourRamp;
+                rasterColourRampRender.ColorScheme = colourRampName;
+                rasterColourRampRender.LabelHigh = (string)CAResourceManager.Instance.GetResource(c_resources, "HighLabel");
+                rasterColourRampRender.LabelLow = (string)CAResourceManager.Instance.GetResource(c_resources, "LowLabel");
+
+                stretch = (IRasterStretch)rasterColourRampRender;
+                stretch.Invert = inverted;
+                stretch.Background = true;
+
+                Color HSUnderColour = Color.FromArgb(HSZeroColour);
+                IRgbColor rgbColour = new RgbColorClass();
+                rgbColour.Red = HSUnderColour.R;
+                rgbColour.Blue = HSUnderColour.B;
+                rgbColour.Green = HSUnderColour.G;
+                rgbColour.Transparency = HSUnderColour.A;
+                ((IRasterDisplayProps)rasterColourRampRender).NoDataColor = (IColor)rgbColour;
+
+                rasterRenderer.Update();
+                return rasterRenderer;
+            }
+            catch (Exception rgdEx)
+            {
+                throw new CAToolsException(rgdEx.Message);
+            }
+            finally
+            {
+                rasterColourRampRender = null;
+                rasterRenderer = null;
+                stretch = null;
+            }
+        }
+
         #region Validation Functions
         public static bool ValidateOutRaster(string outputRasterName, out string exceptionMessage)
         {

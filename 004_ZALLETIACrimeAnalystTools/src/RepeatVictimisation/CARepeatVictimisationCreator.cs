@@ -1286,7 +1286,8 @@ namespace ZALLETIA.CrimeAnalyst.Tools.RepeatVictimisation
         {
             FullReport = 0,
             SelectTopNRecords = 1,
-            SelectTopNPercent = 2                
+            SelectTopNPercent = 2,
+            Full = FullReport, Records = SelectTopNRecords, Percent = SelectTopNPercent, OffenderOnly = SelectTopNRecords, NumberOfRecords = SelectTopNPercent, AllRecords = FullReport
         }
 
         protected class myCaseInsensitiveComparer: IEqualityComparer

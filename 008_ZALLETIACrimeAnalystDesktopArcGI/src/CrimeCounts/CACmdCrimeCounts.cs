@@ -52,10 +52,10 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.CrimeCounts
 		}
 		#endregion
 		/// <summary>
-		/// Null on the first click. After that it holds whatever the last dialog returned in
+		/// Empty (all fields unset) on the first click. After that it holds whatever the last dialog returned in
 		/// Defaults.
 		/// </summary>
-		private CrimeCountsDefaults m_defaults = null;
+		private CrimeCountsDefaults m_defaults;
 		public int Bitmap
 		{
 			get

@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using ESRI.ArcGIS.ADF.BaseClasses;
 using ESRI.ArcGIS.ADF.CATIDs;
 using ESRI.ArcGIS.SystemUI;
 using ESRI.ArcGIS.Framework;
