@@ -2472,9 +2472,10 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 
         private double ConvertPixelLocationToCoordinate(ref double realBase, ref double cellsize, double pixelPos)
         {
-            // Converts a grid position to map units. For example, a base of 1000, a cell size of
-            // 50 and a position of 3.5 give 1175. The same cell size is passed for both X and Y.
-            return realBase + (pixelPos * cellsize);
+            // Converts a grid position (a cell centre at a whole position) to map units. For
+            // example, a base of 1000, a cell size of 50 and a position of 3.5 give 1200. The same
+            // cell size is passed for both X and Y.
+            return realBase + ((pixelPos + 0.5) * cellsize);
         }
 
         /// <summary>

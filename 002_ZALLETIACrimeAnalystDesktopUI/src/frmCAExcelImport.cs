@@ -1160,7 +1160,6 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                 {
                     DataGridTableStyle ts = new DataGridTableStyle();
                     ts.MappingName = m_dataTable.TableName;
-                    dataGrid.TableStyles.Add(ts);
                     ts.RowHeadersVisible = false;
                     ts.HeaderBackColor = System.Drawing.Color.LightSteelBlue;
                     ts.AllowSorting = false;
@@ -1168,6 +1167,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                     ts.HeaderForeColor = System.Drawing.Color.White;
                     ts.GridLineColor = System.Drawing.Color.DarkGray;
                     ts.PreferredRowHeight = 22;
+                    dataGrid.TableStyles.Add(ts);
                     dataGrid.BackgroundColor = System.Drawing.Color.White;
                     GridColumnStylesCollection cs = dataGrid.TableStyles[0].GridColumnStyles;
                     cs[0].Width = 30;

@@ -763,6 +763,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
         if ((outputPath.IndexOfAny(new char[] { '&', ' ' }) != -1) || (!CAUtility.ValidatePunctuation(pAppSettings.DefaultRasterLocation, true)))
         {
           MessageBox.Show((string)_resourceManager.GetResource(c_resources, "ValidGridPathTemp"), (string)_resourceManager.GetResource("CrimeAnalyst", "ShortTitle"));
+          return;
         }
 
         hotspot = new CAHotspotCreator(layer, mask);

@@ -44,6 +44,7 @@ namespace ESRI.ArcGIS.ArcMapUI
         public void DrawPoint(Geometry.IGeometry Point) { D.DrawPoint(Point); }
         public void DrawPolyline(Geometry.IGeometry polyline) { D.DrawPolyline(polyline); }
         public void DrawPolygon(Geometry.IGeometry polygon) { D.DrawPolygon(polygon); }
+        public void DrawText(Geometry.IGeometry Geometry, string Text) { D.DrawText(Geometry, Text); }
         public void Invalidate(Geometry.IEnvelope rect, bool erase, short cacheID) { D.Invalidate(rect, erase, cacheID); }
         public void UpdateWindow() { D.UpdateWindow(); }
     }

@@ -2,7 +2,8 @@
 // ESRI.ArcGIS.AxControls): the page layout control's current tool, mouse events (passed on to the
 // current tool, as the real control does), element lookup by name and element selection; the toolbar
 // control (a list of commands created from ProgIDs or UIDs, hooked to its buddy control); and the
-// controls commands the window uses (select elements, group, ungroup). Drawing is plain.
+// controls commands the window uses (select elements, group, ungroup). The page control paints its
+// elements with the exporters' renderer (Output.cs).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -148,6 +149,12 @@ namespace ESRI.ArcGIS.Controls
         {
             base.OnPaint(e);
             e.Graphics.Clear(Color.White);
+            PageLayoutClass layout = PageLayout as PageLayoutClass;
+            if (layout != null && layout.Extent != null && !layout.Extent.IsEmpty)
+            {
+                ViewRenderer r = new ViewRenderer(e.Graphics, new tagRECT { left = 0, top = 0, right = ClientSize.Width, bottom = ClientSize.Height }, layout.Extent, 96);
+                foreach (IElement element in layout.AllElements.ToList()) r.DrawElement(element);
+            }
             ControlPaint.DrawBorder(e.Graphics, ClientRectangle, Color.Gray, ButtonBorderStyle.Solid);
         }
 

@@ -1,7 +1,8 @@
 // Stand-in for the ArcObjects members a custom feature renderer and its property page implement or
-// use (esriCarto, esriCartoUI, esriFramework, esriSystem): the draw phases a renderer draws in, legend
-// groups built class by class, feature ID sets, and the COM property page interfaces ArcMap's layer
-// properties dialog calls. The objects hold what is set on them.
+// use (esriCarto, esriCartoUI, esriDisplay, esriFramework, esriSystem): the draw phases a renderer
+// draws in, legend groups built class by class, feature ID sets, text alignment and balloon callouts,
+// drawing text on a display (plain, like the other display drawing calls), and the COM property page
+// interfaces ArcMap's layer properties dialog calls. The objects hold what is set on them.
 using System.Collections.Generic;
 using ESRI.ArcGIS.esriSystem;
 
@@ -12,6 +13,51 @@ namespace ESRI.ArcGIS.esriSystem
         esriDPGeography = 1,
         esriDPAnnotation = 2,
         esriDPSelection = 4
+    }
+}
+
+namespace ESRI.ArcGIS.Display
+{
+    public enum esriTextHorizontalAlignment { esriTHALeft = 0, esriTHACenter = 1, esriTHARight = 2, esriTHAFull = 3 }
+
+    public enum esriTextVerticalAlignment { esriTVATop = 0, esriTVACenter = 1, esriTVABaseline = 2, esriTVABottom = 3 }
+
+    public enum esriBalloonCalloutStyle { esriBCSRectangle = 0, esriBCSRoundedRectangle = 1, esriBCSOval = 2 }
+
+    public partial interface ITextSymbol
+    {
+        esriTextHorizontalAlignment HorizontalAlignment { get; set; }
+        esriTextVerticalAlignment VerticalAlignment { get; set; }
+    }
+
+    public partial class TextSymbolClass
+    {
+        public esriTextHorizontalAlignment HorizontalAlignment { get; set; } = esriTextHorizontalAlignment.esriTHACenter;
+        public esriTextVerticalAlignment VerticalAlignment { get; set; } = esriTextVerticalAlignment.esriTVABaseline;
+    }
+
+    public partial interface IBalloonCallout
+    {
+        double LeaderTolerance { get; set; }
+        esriBalloonCalloutStyle Style { get; set; }
+        IFillSymbol Symbol { get; set; }
+    }
+
+    public partial class BalloonCalloutClass : StandInObject, IBalloonCallout
+    {
+        public double LeaderTolerance { get; set; }
+        public esriBalloonCalloutStyle Style { get; set; }
+        public IFillSymbol Symbol { get; set; }
+    }
+
+    public partial interface IDisplay
+    {
+        void DrawText(Geometry.IGeometry Geometry, string Text);
+    }
+
+    public partial class ScreenDisplayClass
+    {
+        public void DrawText(Geometry.IGeometry Geometry, string Text) { }
     }
 }
 

@@ -268,7 +268,7 @@ namespace ESRI.ArcGIS.Carto
         public IArray Identify(IGeometry pGeom, ITrackCancel pTrackCancel)
         {
             SpatialFilterClass sf = new SpatialFilterClass { Geometry = pGeom, SpatialRel = esriSpatialRelEnum.esriSpatialRelIntersects };
-            IFeatureCursor cursor = Search(sf, false);
+            IFeatureCursor cursor = (IFeatureCursor)SearchDisplayTable(sf, false);
             ArrayClass result = new ArrayClass();
             for (IFeature f = cursor.NextFeature(); f != null; f = cursor.NextFeature())
             {

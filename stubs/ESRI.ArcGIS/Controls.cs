@@ -18,6 +18,7 @@ namespace ESRI.ArcGIS.Controls
         public AxPageLayoutControl()
         {
             m_pageLayout.FocusMap = new MapClass();
+            MapFrameDisplayTransformation.Attach(m_pageLayout);
         }
 
         public IActiveView ActiveView { get { return m_pageLayout; } }

@@ -58,10 +58,13 @@ namespace ESRI.ArcGIS.DataSourcesRaster
     }
 }
 
-namespace ESRI.ArcGIS.Geodatabase
+namespace ESRI.ArcGIS.DataSourcesRaster
 {
-    public partial class WorkspaceClass : DataSourcesRaster.IRasterWorkspace2
+    /// <summary>A raster folder: the only kind of workspace that is an IRasterWorkspace.</summary>
+    public partial class RasterWorkspaceClass : WorkspaceClass, IRasterWorkspace2
     {
+        internal RasterWorkspaceClass(string path, string progId) : base(WorkspaceKind.Raster, path, progId) { }
+
         public IRasterDataset OpenRasterDataset(string Name)
         {
             IRasterDataset r = OpenDataset(Name, esriDatasetType.esriDTRasterDataset) as IRasterDataset;
@@ -71,7 +74,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public IRasterDataset CreateRasterDataset(string Name, string Format, IPoint Origin, int ColumnCount, int RowCount, double cellsizeX, double cellsizeY, int NumBands, rstPixelType PixelType, ISpatialReference SpatialReference, bool Permanent)
         {
-            DataSourcesRaster.RasterDatasetClass r = new DataSourcesRaster.RasterDatasetClass(this, Name, ColumnCount, RowCount, Origin.X, Origin.Y, cellsizeX, PixelType, SpatialReference);
+            RasterDatasetClass r = new RasterDatasetClass(this, Name, ColumnCount, RowCount, Origin.X, Origin.Y, cellsizeX, PixelType, SpatialReference);
             r.FormatName = Format;
             Register(r);
             PersistDataset(r);

@@ -549,3 +549,13 @@ namespace ESRI.ArcGIS.Carto
     /// <summary>A class-breaks renderer is also a feature renderer (as the forms use it).</summary>
     public partial interface IClassBreaksRenderer : IFeatureRenderer { }
 }
+
+namespace ESRI.ArcGIS.Carto
+{
+    /// <summary>A feature layer answers as a geodataset: the extent and spatial reference of its features.</summary>
+    public partial class FeatureLayerClass : IGeoDataset
+    {
+        ISpatialReference IGeoDataset.SpatialReference { get { return DisplaySpatialReference ?? (FeatureClass is IGeoDataset ? ((IGeoDataset)FeatureClass).SpatialReference : null); } }
+        IEnvelope IGeoDataset.Extent { get { return AreaOfInterest; } }
+    }
+}

@@ -151,6 +151,7 @@ namespace ESRI.ArcGIS.DataSourcesRaster
                     copy.Values[row, col] = sc >= 0 && sr >= 0 && sc < src.Columns && sr < src.Rows ? src.Values[sr, sc] : src.NoData;
                 }
             }
+            r.m_source = r.m_source ?? src;
             r.m_dataset = copy;
         }
     }

@@ -135,6 +135,8 @@ namespace ESRI.ArcGIS.Framework
         public ICommand Command { get { return Component as ICommand; } }
         public bool IsBar { get { return Component is IMenuDef || Component is IToolBarDef || Component == null && m_items.Count > 0; } }
         public IList<CommandItemClass> Items { get { lock (m_bars) return m_items.ToList(); } }
+        /// <summary>True for an ID that names no loaded class (ArcMap lists it as missing).</summary>
+        public bool IsMissing { get { return Component == null && m_caption == null; } }
         public UID ID { get; private set; }
         public bool Group { get; set; }
         public ICommandBar Parent { get { return m_parent; } }

@@ -127,10 +127,10 @@ namespace ESRI.ArcGIS.DataSourcesRaster
         internal RasterClass(RasterDatasetClass dataset) { m_dataset = dataset; }
 
         public RasterDatasetClass Dataset { get { return m_dataset; } }
-        public int Width { get { return m_dataset.Columns; } set { } }
-        public int Height { get { return m_dataset.Rows; } set { } }
+        public int Width { get { return m_dataset.Columns; } set { SetView(null, value, Height); } }
+        public int Height { get { return m_dataset.Rows; } set { SetView(null, Width, value); } }
         public rstPixelType PixelType { get { return m_dataset.PixelType; } set { m_dataset.PixelType = value; } }
-        public IEnvelope Extent { get { return m_dataset.Extent; } set { } }
+        public IEnvelope Extent { get { return m_dataset.Extent; } set { SetView(value, Width, Height); } }
         public ISpatialReference SpatialReference { get { return m_dataset.SpatialReference; } set { m_dataset.SpatialReference = value; } }
         public object NoDataValue { get { return m_dataset.NoData; } set { m_dataset.NoData = Convert.ToDouble(value); } }
 

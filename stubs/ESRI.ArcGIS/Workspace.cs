@@ -251,7 +251,7 @@ namespace ESRI.ArcGIS.Geodatabase
             AppDomain.CurrentDomain.ProcessExit += (s, e) => SaveAll();
         }
 
-        private WorkspaceClass(WorkspaceKind kind, string path, string progId)
+        private protected WorkspaceClass(WorkspaceKind kind, string path, string progId)
         {
             Kind = kind;
             PathName = path;
@@ -285,7 +285,7 @@ namespace ESRI.ArcGIS.Geodatabase
                 WorkspaceClass ws;
                 if (!s_registry.TryGetValue(key, out ws))
                 {
-                    ws = new WorkspaceClass(kind, path, progId);
+                    ws = kind == WorkspaceKind.Raster ? new DataSourcesRaster.RasterWorkspaceClass(path, progId) : new WorkspaceClass(kind, path, progId);
                     s_registry[key] = ws;
                 }
                 return ws;

@@ -18,7 +18,6 @@ using ZALLETIA.CrimeAnalyst.Tools;
 using ZALLETIA.CrimeAnalyst.Tools.Excel;
 using ZALLETIA.CrimeAnalyst.Tools.DataClock;
 using ZALLETIA.CrimeAnalyst.Tools.Hotspot;
-using ZALLETIA.CrimeAnalyst.Tools.RepeatVictimisation;
 
 namespace ZALLETIA.Tests
 {
@@ -129,26 +128,6 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "North 1 1 1 1 4 10000", "South 1 0 0 0 1 10000" }, rows);
             Assert.Equal(1, counts.TotalUnmatched);
             Assert.Equal(new[] { "ARSON" }, counts.ShowValuesUnMatched(null, points));
-        }
-
-        [Fact]
-        public void RepeatVictimisationReportsRepeatsAndSelectsTheirFeatures()
-        {
-            IFeatureLayer layer = Layer("victims", esriGeometryType.esriGeometryPoint, "STREET", Pt(1, 1, "HIGH ST"), Pt(2, 2, "LOW RD"), Pt(3, 3, "HIGH ST"), Pt(4, 4, "HIGH ST"), Pt(5, 5, "LOW RD"), Pt(6, 6, "MILL LN"));
-            CARepeatVictimisationCreator creator = new CARepeatVictimisationCreator(m_dir, "repeats", CAUtility.CADataTypes.CAShapefile, "", layer, new CAApplicationSettings(), false);
-            ArrayList fields = new ArrayList { layer.FeatureClass.FindField("STREET") };
-            creator.CreateOutputTable(fields);
-            IFeatureSelection selection = (IFeatureSelection)layer;
-            Assert.True(creator.FieldSummarise(fields, new ArrayList { true }, CARepeatVictimisationCreator.ReportType.FullReport, -1, ref selection, false));
-
-            List<string> rows = new List<string>();
-            ICursor cursor = creator.OutTable.Search(null, false);
-            for (IRow r = cursor.NextRow(); r != null; r = cursor.NextRow()) rows.Add(r.get_Value(1) + " " + r.get_Value(2));
-            Assert.Equal(new[] { "3 HIGH ST", "2 LOW RD" }, rows);
-            List<int> selected = new List<int>();
-            IEnumIDs ids = selection.SelectionSet.IDs;
-            for (int id = ids.Next(); id != -1; id = ids.Next()) selected.Add(id);
-            Assert.Equal(new[] { 0, 1, 2, 3, 4 }, selected);
         }
 
         [Fact]

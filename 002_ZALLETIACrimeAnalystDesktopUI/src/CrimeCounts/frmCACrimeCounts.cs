@@ -1747,9 +1747,9 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.CrimeCounts
             // the selection or from the whole layer, following the selection checkbox.
             if (!radSimple.Checked && chkShowUnmatched.Checked && totalUnmatched > 0)
             {
-                if (chkSelection.Checked)
+                if (chkSelection.Enabled && chkSelection.Checked)
                 {
-                    names = _processor.ShowValuesUnMatched((IFeatureSelection)_fLayerPoints, null);
+                    names = _processor.ShowValuesUnMatched((IFeatureSelection)_fLayerPoints, _fLayerPoints);
                 }
                 else
                 {
@@ -2221,7 +2221,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.CrimeCounts
         /// <summary>
         /// Fills the value tree for step 2. Templates come from the saved list. Dynamic values are
         /// the unique values of the classification field, drawn from the selected features when
-        /// chkSelection is ticked and otherwise from the layer's display table.
+        /// chkSelection is ticked and enabled, and otherwise from the layer's display table.
         /// </summary>
         private void SetupForAdvanced()
         {
@@ -2252,7 +2252,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.CrimeCounts
                 }
                 else
                 {
-                    if (chkSelection.Checked)
+                    if (chkSelection.Enabled && chkSelection.Checked)
                     {
                         ds = (ISelectionSet)featureSelection;
                     }

@@ -945,7 +945,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.DataClock
                 btnOK.Enabled = true;
                 if (cboToDateFld.Enabled && cboToDateFld.Text == "") btnOK.Enabled = false;
                 if (cboFromTimeFld.Enabled && cboFromTimeFld.Text == "") btnOK.Enabled = false;
-                if (cboToTimeFld.Enabled && cboFromTimeFld.Text == "") btnOK.Enabled = false;
+                if (cboToTimeFld.Enabled && cboToTimeFld.Text == "") btnOK.Enabled = false;
             }
 
             switch (m_curStep)
@@ -1001,7 +1001,9 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.DataClock
                 GetFieldIndexesAndTypes(pFields, out m_dateFieldIndexes, out m_dateFieldTypes);
                 // The worker must start before ShowDialog, because ShowDialog does not return
                 // until the progress dialog closes. While it is open, its message loop delivers
-                // ProgressChanged and RunWorkerCompleted to this thread.
+                // ProgressChanged and RunWorkerCompleted to this thread. The worker sets the progress
+                // range through Invoke, which needs the dialog's handle before ShowDialog makes it.
+                IntPtr progHandle = m_progDlg.Handle;
                 backgroundWorker.RunWorkerAsync();
                 m_progDlg.ShowDialog(this);
              }
@@ -1183,7 +1185,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.DataClock
                 // This is kept in a field so the same selection set can be handed to the result
                 // window after the work completes.
                 m_selSet = pDTable.DisplaySelectionSet;
-                bool useSelected = this.chkSelection.Checked;
+                bool useSelected = this.chkSelection.Enabled && this.chkSelection.Checked;
                 IFields tabFields = pDTable.DisplayTable.Fields;
                 IQueryFilter pQf = null;
                 // The selection cursor is used only when the checkbox is both enabled and checked.

@@ -1248,6 +1248,7 @@ namespace ZALLETIA.CrimeAnalyst.Tools.DataClock
 						toDate = toDate.AddHours(1);
 					}
 					roundedTo = new DateTime(toDate.Year, toDate.Month, toDate.Day, toDate.Hour, 0, 0);
+					if (roundedTo == roundedFrom) roundedTo = roundedTo.AddHours(1);
 
 					timeSpan = roundedTo - roundedFrom;
 

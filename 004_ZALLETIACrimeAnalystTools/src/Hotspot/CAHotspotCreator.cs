@@ -984,8 +984,8 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Hotspot
             IRasterEdit rasterEdit;					// Enables writes to raster from   http://www.esri.com/software/arcgis/extensions/spatialanalyst/sdk/raster_objects/raster_sdk_read.html#Read
 
             // find the number of colums and rows in the KDE array
-            LengthKDEx = KDEArray.GetUpperBound(0);
-            LengthKDEy = KDEArray.GetUpperBound(1);
+            LengthKDEx = KDEArray.GetLength(0);
+            LengthKDEy = KDEArray.GetLength(1);
 
             // create a point object to define the origin of the raster dataset, and set it to the lower left hand corner
             origin = new PointClass();

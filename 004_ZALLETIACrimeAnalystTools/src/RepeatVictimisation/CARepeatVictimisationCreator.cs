@@ -284,7 +284,7 @@ namespace ZALLETIA.CrimeAnalyst.Tools.RepeatVictimisation
                     for (k = numRows - 1; counts[k] == counts[k + 1]; k++)
                     {
                         numRows = numRows + 1;
-                        if (numRows >= table.Count - 1)
+                        if (numRows >= table.Count)
                         {
                             break;
                         }
@@ -601,7 +601,7 @@ namespace ZALLETIA.CrimeAnalyst.Tools.RepeatVictimisation
                     for (k = numRows - 1; counts[k] == counts[k + 1]; k++)
                     {
                         numRows = numRows + 1;
-                        if (numRows >= table.Count - 1)
+                        if (numRows >= table.Count)
                         {
                             break;
                         }
