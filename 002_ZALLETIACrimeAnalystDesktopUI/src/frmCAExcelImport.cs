@@ -16,7 +16,7 @@ using DevExpress.XtraEditors;
 
 using ZALLETIA.CrimeAnalyst.Core;
 using ZALLETIA.CrimeAnalyst.Core.UI;
-using CAProgressDialog = ZALLETIA.CrimeAnalyst.Core.UI.CAProgressDialog;
+using CAProgressDialog = ZALLETIA.CrimeAnalyst.Core.CAProgressDialog;
 using ZALLETIA.CrimeAnalyst.Configuration;
 using ZALLETIA.CrimeAnalyst.Tools.Excel;
 using ZALLETIA.CrimeAnalyst.Desktop.UI;

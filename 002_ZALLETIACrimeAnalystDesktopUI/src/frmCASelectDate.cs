@@ -1487,7 +1487,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                     this.btnOK.Enabled = false;
                     this.btnApply.Enabled = false;
                 }
-                if (cboToTimeFld.Enabled && this.cboFromTimeFld.Text == "")
+                if (cboToTimeFld.Enabled && this.cboToTimeFld.Text == "")
                 {
                     this.btnOK.Enabled = false;
                     this.btnApply.Enabled = false;

@@ -28,9 +28,11 @@ namespace ArcMapHost
         {
             if (args.Length > 0 && args[0] == "--gp") return GPHost.Run(args.Skip(1).ToArray());
             MxApplicationClass app = Setup(args);
-            Start(app);
+            CAExtension extension = Start(app);
             Application.EnableVisualStyles();
             Application.Run(new HostWindow(app));
+            ((MxDocumentClass)app.Document).RaiseCloseDocument();
+            extension.Shutdown();
             return 0;
         }
 

@@ -17,7 +17,9 @@ namespace DevExpress.XtraEditors
 
         public RepositoryItemFontEdit Properties { get; } = new RepositoryItemFontEdit();
 
-        /// <summary>The font name; setting it selects the matching family when there is one.</summary>
+        /// <summary>The font name; setting it selects the matching family, listing a name this machine
+        /// lacks (e.g. "Arial" without Windows fonts) as a family first, so the selection changes as on
+        /// a machine that has it.</summary>
         public object EditValue
         {
             get { return Text; }
@@ -25,6 +27,7 @@ namespace DevExpress.XtraEditors
             {
                 string name = value == null ? "" : value.ToString();
                 int index = FindStringExact(name);
+                if (index < 0 && name != "") index = Items.Add(name);
                 if (index >= 0) SelectedIndex = index;
                 else Text = name;
             }

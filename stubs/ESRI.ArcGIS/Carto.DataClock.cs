@@ -1,8 +1,10 @@
 // Stand-in for the ArcObjects page layout behaviour the data-clock window and picture rely on
 // (esriCarto PageLayout / MapFrame in esriControls PageLayoutControl): the map of the control's map
-// frame has a display transformation tied to the frame, so its map bounds fill the pixels the page
-// display gives the frame's rectangle (map points, page points and control pixels then agree, as in
-// layout view).
+// frame has a display transformation tied to the frame, so its map bounds, widened or heightened
+// about their centre to the frame's shape (one scale across and down, as a map frame draws), fill
+// the pixels the page display gives the frame's rectangle (map points, page points and control
+// pixels then agree, as in layout view).
+using System;
 using System.Linq;
 using ESRI.ArcGIS.Display;
 using ESRI.ArcGIS.esriSystem;
@@ -41,7 +43,19 @@ namespace ESRI.ArcGIS.Carto
             page.FromMapPoint(new PointClass { X = box.XMin, Y = box.YMax }, out l, out t);
             page.FromMapPoint(new PointClass { X = box.XMax, Y = box.YMin }, out r, out b);
             base.DeviceFrame = new tagRECT { left = l, top = t, right = r, bottom = b };
-            base.VisibleBounds = m_frame.MapBounds;
+            base.VisibleBounds = Fitted(m_frame.MapBounds, base.DeviceFrame);
+        }
+
+        /// <summary>The bounds grown about their centre to the shape of the pixel rectangle.</summary>
+        internal static IEnvelope Fitted(IEnvelope bounds, tagRECT px)
+        {
+            double w = Math.Abs(px.right - px.left), h = Math.Abs(px.bottom - px.top);
+            if (bounds == null || bounds.IsEmpty || w < 1 || h < 1 || bounds.Width <= 0 || bounds.Height <= 0) return bounds;
+            double scale = Math.Max(bounds.Width / w, bounds.Height / h), cx = (bounds.XMin + bounds.XMax) / 2, cy = (bounds.YMin + bounds.YMax) / 2;
+            EnvelopeClass e = new EnvelopeClass();
+            e.PutCoords(cx - w * scale / 2, cy - h * scale / 2, cx + w * scale / 2, cy + h * scale / 2);
+            e.SpatialReference = bounds.SpatialReference;
+            return e;
         }
 
         public new tagRECT DeviceFrame { get { Sync(); return base.DeviceFrame; } set { base.DeviceFrame = value; } }

@@ -1,7 +1,7 @@
 // Stand-in for the ArcObjects members a custom feature renderer and its property page implement or
 // use (esriCarto, esriCartoUI, esriDisplay, esriFramework, esriSystem): the draw phases a renderer
 // draws in, legend groups built class by class, feature ID sets, text alignment and balloon callouts,
-// drawing text on a display (plain, like the other display drawing calls), and the COM property page
+// drawing text on a display (recorded, like the other display drawing calls), and the COM property page
 // interfaces ArcMap's layer properties dialog calls. The objects hold what is set on them.
 using System.Collections.Generic;
 using ESRI.ArcGIS.esriSystem;
@@ -57,7 +57,7 @@ namespace ESRI.ArcGIS.Display
 
     public partial class ScreenDisplayClass
     {
-        public void DrawText(Geometry.IGeometry Geometry, string Text) { }
+        public void DrawText(Geometry.IGeometry Geometry, string Text) { Record("Text", Geometry, Text); }
     }
 }
 

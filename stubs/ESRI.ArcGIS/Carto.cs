@@ -240,7 +240,7 @@ namespace ESRI.ArcGIS.Carto
 
         public void Clear() { m_selection = null; }
         public void Add(IFeature Feature) { SelectionSet.Add(Feature.OID); }
-        public void SelectionChanged() { }
+        public void SelectionChanged() { RaiseFeatureLayerSelectionChanged(); }
 
         public void SelectFeatures(IQueryFilter Filter, esriSelectionResultEnum Method, bool justOne)
         {
@@ -755,7 +755,7 @@ namespace ESRI.ArcGIS.Carto
             set { IMapFrame f = m_graphics.Elements.OfType<IMapFrame>().FirstOrDefault(); if (f != null) f.Map = value; else AddMapFrame(value); }
         }
 
-        public IEnvelope Extent { get { return m_extent; } set { m_extent = value; m_display.DisplayTransformation.VisibleBounds = value; } }
+        public IEnvelope Extent { get { return (IEnvelope)((IClone)m_extent).Clone(); } set { m_extent = value; m_display.DisplayTransformation.VisibleBounds = value; } }
         public IEnvelope FullExtent { get { return m_extent; } set { } }
         public IScreenDisplay ScreenDisplay { get { return m_display; } }
         public IGraphicsContainer GraphicsContainer { get { return this; } }

@@ -92,7 +92,9 @@ namespace ESRI.ArcGIS.CatalogUI
                     Selection = null;
                     return false;
                 }
-                Selection = new EnumGxObjectClass(d.FileNames.Select(f => (IGxObject)GxObjectClass.ForPath(f)));
+                List<IGxObject> chosen = d.FileNames.Select(f => Chosen(f, parentWindow)).ToList();
+                Selection = chosen.Contains(null) ? null : new EnumGxObjectClass(chosen);
+                if (Selection == null) return false;
                 FinalLocation = GxObjectClass.ForPath(Path.GetDirectoryName(d.FileName));
                 return true;
             }

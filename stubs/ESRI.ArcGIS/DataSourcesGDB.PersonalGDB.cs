@@ -6,9 +6,11 @@
 //   DATASET <name>                                  a feature dataset; the classes below belong to it
 //   CLASS <name> POLYGON|POLYLINE|ANNOTATION [<field>:String|Double|Integer ...]
 //   <WKT shape>|<value>|...                          a feature: its shape, then the declared fields
-// Every class has OBJECTID and Shape first, then the declared fields. An annotation class also has an
-// Element field holding each feature's text element: its text is TextString, its size FontSize and
-// its geometry the feature's shape (the text's baseline).
+//   TABLE <name> [<field>:String|Double|Integer ...] a standalone table (outside any dataset)
+//   <value>|<value>|...                              a row of the table: the declared fields
+// Every class has OBJECTID and Shape first, then the declared fields (a table: OBJECTID first). An
+// annotation class also has an Element field holding each feature's text element: its text is
+// TextString, its size FontSize and its geometry the feature's shape (the text's baseline).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -45,6 +47,7 @@ namespace ESRI.ArcGIS.DataSourcesGDB
             NetTopologySuite.IO.WKTReader wkt = new NetTopologySuite.IO.WKTReader();
             IFeatureDataset dataset = null;
             IFeatureClass fc = null;
+            ITable table = null;
             esriGeometryType shapeType = esriGeometryType.esriGeometryPolygon;
             bool annotation = false;
             int n = 0;
@@ -57,9 +60,19 @@ namespace ESRI.ArcGIS.DataSourcesGDB
                 if (words[0] == "DATASET")
                 {
                     dataset = ws.CreateFeatureDataset(words[1], sr);
+                    table = null;
+                }
+                else if (words[0] == "TABLE")
+                {
+                    IFieldsEdit fields = new FieldsClass();
+                    fields.AddField(new FieldClass { Name = "OBJECTID", Type = esriFieldType.esriFieldTypeOID });
+                    AddDeclared(fields, words, 2);
+                    table = ws.CreateTable(words[1], (IFields)fields, null, null, "");
+                    fc = null;
                 }
                 else if (words[0] == "CLASS")
                 {
+                    table = null;
                     annotation = words[2] == "ANNOTATION";
                     shapeType = words[2] == "POLYGON" ? esriGeometryType.esriGeometryPolygon : esriGeometryType.esriGeometryPolyline;
                     IGeometryDefEdit def = new GeometryDefClass();
@@ -68,16 +81,22 @@ namespace ESRI.ArcGIS.DataSourcesGDB
                     IFieldsEdit fields = new FieldsClass();
                     fields.AddField(new FieldClass { Name = "OBJECTID", Type = esriFieldType.esriFieldTypeOID });
                     fields.AddField(new FieldClass { Name = "Shape", Type = esriFieldType.esriFieldTypeGeometry, GeometryDef = (IGeometryDef)def });
-                    for (int i = 3; i < words.Length; i++)
-                    {
-                        string[] nt = words[i].Split(':');
-                        esriFieldType t = nt[1] == "Double" ? esriFieldType.esriFieldTypeDouble : nt[1] == "Integer" ? esriFieldType.esriFieldTypeInteger : esriFieldType.esriFieldTypeString;
-                        fields.AddField(new FieldClass { Name = nt[0], Type = t, Length = t == esriFieldType.esriFieldTypeString ? 255 : 0 });
-                    }
+                    AddDeclared(fields, words, 3);
                     if (annotation) fields.AddField(new FieldClass { Name = "Element", Type = esriFieldType.esriFieldTypeBlob });
                     esriFeatureType ft = annotation ? esriFeatureType.esriFTAnnotation : esriFeatureType.esriFTSimple;
                     fc = dataset != null ? dataset.CreateFeatureClass(words[1], (IFields)fields, null, null, ft, "Shape", "")
                         : ws.CreateFeatureClass(words[1], (IFields)fields, null, null, ft, "Shape", "");
+                }
+                else if (table != null)
+                {
+                    IRow row = table.CreateRow();
+                    string[] parts = line.Split('|');
+                    for (int i = 0; i < parts.Length; i++)
+                    {
+                        IField field = table.Fields.get_Field(i + 1);
+                        row.set_Value(i + 1, field.Type == esriFieldType.esriFieldTypeString ? (object)parts[i] : double.Parse(parts[i], CultureInfo.InvariantCulture));
+                    }
+                    row.Store();
                 }
                 else
                 {
@@ -100,6 +119,17 @@ namespace ESRI.ArcGIS.DataSourcesGDB
                     }
                     f.Store();
                 }
+            }
+        }
+
+        /// <summary>Adds the fields declared as name:type from words[first] on.</summary>
+        private static void AddDeclared(IFieldsEdit fields, string[] words, int first)
+        {
+            for (int i = first; i < words.Length; i++)
+            {
+                string[] nt = words[i].Split(':');
+                esriFieldType t = nt[1] == "Double" ? esriFieldType.esriFieldTypeDouble : nt[1] == "Integer" ? esriFieldType.esriFieldTypeInteger : esriFieldType.esriFieldTypeString;
+                fields.AddField(new FieldClass { Name = nt[0], Type = t, Length = t == esriFieldType.esriFieldTypeString ? 255 : 0 });
             }
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for ArcObjects esriDisplay (ESRI.ArcGIS.Display): colours and colour ramps (computed),
 // symbols and line decorations (objects that hold what is set on them), the display transformation
-// between device pixels and map units (computed), the screen display (plain), the cancel tracker and
+// between device pixels and map units (computed), the screen display (records what is drawn), the cancel tracker and
 // the style gallery interfaces (the gallery itself: Framework.cs).
 using System;
 using System.Collections.Generic;
@@ -425,7 +425,9 @@ namespace ESRI.ArcGIS.Display
 
     public abstract partial class MarkerSymbolBase : SymbolBase, IMarkerSymbol
     {
-        public IColor Color { get; set; } = RgbColorClass.FromRgb(0, 0, 0);
+        private IColor m_color = RgbColorClass.FromRgb(0, 0, 0);
+        /// <summary>Set by value, as ArcObjects does: the symbol keeps a copy of the colour it is given.</summary>
+        public IColor Color { get { return m_color; } set { m_color = value is IClone ? (IColor)((IClone)value).Clone() : value; } }
         public double Size { get; set; } = 8;
         public double Angle { get; set; }
         public double XOffset { get; set; }
@@ -614,18 +616,18 @@ namespace ESRI.ArcGIS.Display
         void UpdateWindow();
     }
 
-    /// <summary>The screen display: holds its transformation; drawing calls are plain.</summary>
+    /// <summary>The screen display: holds its transformation; drawing calls are recorded (Display.Recording.cs).</summary>
     public partial class ScreenDisplayClass : StandInObject, IScreenDisplay
     {
         public IDisplayTransformation DisplayTransformation { get; set; } = new DisplayTransformationClass();
         public int hDC { get { return 0; } }
         public int hWnd { get; set; }
-        public void StartDrawing(int hDC, short cacheID) { }
+        public void StartDrawing(int hDC, short cacheID) { Drawn.Clear(); }
         public void FinishDrawing() { }
-        public void SetSymbol(ISymbol sym) { }
-        public void DrawPoint(IGeometry Point) { }
-        public void DrawPolyline(IGeometry polyline) { }
-        public void DrawPolygon(IGeometry polygon) { }
+        public void SetSymbol(ISymbol sym) { m_symbol = sym; }
+        public void DrawPoint(IGeometry Point) { Record("Point", Point, null); }
+        public void DrawPolyline(IGeometry polyline) { Record("Polyline", polyline, null); }
+        public void DrawPolygon(IGeometry polygon) { Record("Polygon", polygon, null); }
         public void Invalidate(IEnvelope rect, bool erase, short cacheID) { }
         public void UpdateWindow() { }
     }

@@ -18,6 +18,7 @@ namespace ESRI.ArcGIS
     public static partial class ComClasses
     {
         private static readonly Dictionary<string, Type> s_found = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+        private static readonly Dictionary<string, int> s_missed = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>The class registered under a CLSID ("{...}") or ProgID; null when none is loaded.</summary>
         public static Type Find(string id)
@@ -26,11 +27,14 @@ namespace ESRI.ArcGIS
             lock (s_found)
             {
                 Type t;
+                int missedAt;
+                Assembly[] loaded = AppDomain.CurrentDomain.GetAssemblies();
                 if (s_found.TryGetValue(id, out t)) return t;
+                if (s_missed.TryGetValue(id, out missedAt) && missedAt == loaded.Length) return null;
                 Guid g;
                 bool byGuid = Guid.TryParse(id, out g);
                 t = byGuid ? null : ComRuntime.FindProgId(id);
-                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                foreach (Assembly a in loaded)
                 {
                     if (t != null) break;
                     if (a.IsDynamic || a.GlobalAssemblyCache) continue;
@@ -51,7 +55,7 @@ namespace ESRI.ArcGIS
                         }
                     }
                 }
-                if (t != null) s_found[id] = t;
+                if (t != null) s_found[id] = t; else s_missed[id] = loaded.Length;
                 return t;
             }
         }

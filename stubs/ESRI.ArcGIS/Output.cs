@@ -316,6 +316,7 @@ namespace ESRI.ArcGIS.Carto
         private static Color ColorOf(IColor c, Color fallback)
         {
             if (c == null || c.NullColor) return fallback;
+            if (c.Transparency == 0) return Color.Transparent;
             int rgb = c.RGB;
             return Color.FromArgb(rgb & 0xFF, (rgb >> 8) & 0xFF, (rgb >> 16) & 0xFF);
         }
@@ -405,7 +406,7 @@ namespace ESRI.ArcGIS.Carto
                 tagRECT inner = new tagRECT { left = (int)a.X, top = (int)a.Y, right = (int)b.X, bottom = (int)b.Y };
                 GraphicsState state = m_g.Save();
                 m_g.SetClip(RectangleF.FromLTRB(a.X, a.Y, b.X, b.Y));
-                new ViewRenderer(m_g, inner, frame.MapBounds, m_dpi).DrawMap(frame.Map);
+                new ViewRenderer(m_g, inner, MapFrameDisplayTransformation.Fitted(frame.MapBounds, inner), m_dpi).DrawMap(frame.Map);
                 m_g.Restore(state);
             }
             else if (e is ITextElement)

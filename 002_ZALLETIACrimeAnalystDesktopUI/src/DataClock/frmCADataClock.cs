@@ -999,12 +999,11 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.DataClock
                 // starts, because they depend on the text and Enabled state of the field combo
                 // boxes.
                 GetFieldIndexesAndTypes(pFields, out m_dateFieldIndexes, out m_dateFieldTypes);
-                // The worker must start before ShowDialog, because ShowDialog does not return
-                // until the progress dialog closes. While it is open, its message loop delivers
-                // ProgressChanged and RunWorkerCompleted to this thread. The worker sets the progress
-                // range through Invoke, which needs the dialog's handle before ShowDialog makes it.
-                IntPtr progHandle = m_progDlg.Handle;
-                backgroundWorker.RunWorkerAsync();
+                // The worker is started once the progress dialog is shown, because ShowDialog does
+                // not return until the dialog closes and the worker sets the progress range through
+                // Invoke, which needs the dialog's window. While it is open, its message loop
+                // delivers ProgressChanged and RunWorkerCompleted to this thread.
+                m_progDlg.Shown += (s, e) => backgroundWorker.RunWorkerAsync();
                 m_progDlg.ShowDialog(this);
              }
             catch (System.Exception ex)

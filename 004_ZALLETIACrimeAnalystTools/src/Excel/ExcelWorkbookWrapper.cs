@@ -379,7 +379,7 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Excel
 
 
 				// Starts at row 2 to skip the header and never reads past row 11.
-				for (long j=2; j<=11 & j <= rowCount-1; j++)
+				for (long j=2; j<=11 & j <= rowCount; j++)
 				{
 					rwFile = tableExcel.NewRow();
 
