@@ -1008,9 +1008,9 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                             {
                                 m_dataTable.Rows[i][3] = 0;
                             }
-                            // As written, Double fields get a precision of 0 and every other type
-                            // takes the template precision.
-                            if (m_dataTable.Rows[i][2].ToString() != c_double)
+                            // Double fields take the template precision (decimal places) and
+                            // every other type gets 0.
+                            if (m_dataTable.Rows[i][2].ToString() == c_double)
                             {
                                 m_dataTable.Rows[i][4] = row.get_Value(precision);
                             }

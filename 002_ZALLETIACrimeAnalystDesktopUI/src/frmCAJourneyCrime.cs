@@ -20,7 +20,7 @@ using ZALLETIA.CrimeAnalyst.Configuration;
 using ZALLETIA.CrimeAnalyst.Core;
 using ZALLETIA.CrimeAnalyst.Core.SMRouting;
 using ZALLETIA.CrimeAnalyst.Core.UI;
-using CAProgressDialog = ZALLETIA.CrimeAnalyst.Core.UI.CAProgressDialog;
+using CAProgressDialog = ZALLETIA.CrimeAnalyst.Core.CAProgressDialog;
 using ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.Dataclock;
 
 namespace ZALLETIA.CrimeAnalyst.Desktop.UI

@@ -2217,11 +2217,10 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 				}
 				else if (radKeepTo.Checked)
 				{
-					// When neither Keep From nor Keep To is chosen, fields from both ends are
-					// copied, including for Keep None. This follows the if/else below.
+					// Keep All copies the fields of both ends; Keep None copies none.
 					GetAllFields(ref featureClassFrom, false, ref fields);
 				}
-				else
+				else if (radKeepAll.Checked)
 				{
 					GetAllFields(ref featureClassFrom, true, ref fields);
 					GetAllFields(ref featureClassFrom, false, ref fields);

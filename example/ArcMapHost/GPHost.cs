@@ -10,7 +10,7 @@ namespace ArcMapHost
 {
     /// <summary>The geoprocessing host's part for one tool: the function from the factory, its
     /// parameters filled with the values given in order, IsLicensed, Validate, Execute, messages.</summary>
-    internal static class GPHost
+    public static class GPHost
     {
         public static int Run(string[] args)
         {
@@ -27,18 +27,13 @@ namespace ArcMapHost
                 Console.Error.WriteLine("No tool named " + args[0]);
                 return 2;
             }
-            IArray parameters = function.ParameterInfo;
-            for (int i = 0; i < parameters.Count && i + 1 < args.Length; i++)
-            {
-                IGPParameter parameter = (IGPParameter)parameters.get_Element(i);
-                ((IGPParameterEdit)parameter).Value = parameter.DataType.CreateValue(args[i + 1]);
-            }
+            IArray parameters = Fill(function, args.Skip(1).ToArray());
             if (!function.IsLicensed())
             {
                 Console.WriteLine(function.DisplayName + ": the tool is not licensed.");
                 return 3;
             }
-            IGPEnvironmentManager environment = new GPEnvironmentManagerClass();
+            IGPEnvironmentManager environment = Environments(factory);
             IGPMessages messages = function.Validate(parameters, true, environment);
             if (!Failed(messages))
             {
@@ -51,6 +46,30 @@ namespace ArcMapHost
                 Console.WriteLine(message.Type + ": " + message.Description);
             }
             return Failed(messages) ? 1 : 0;
+        }
+
+        /// <summary>The function's parameters with the given texts as their values, in order ("#" keeps
+        /// a parameter's own value); a value given counts as altered, as one typed in does.</summary>
+        public static IArray Fill(IGPFunction function, params string[] values)
+        {
+            IArray parameters = function.ParameterInfo;
+            for (int i = 0; i < parameters.Count && i < values.Length; i++)
+            {
+                IGPParameterEdit parameter = (IGPParameterEdit)parameters.get_Element(i);
+                if (values[i] == "#") continue;
+                parameter.Value = parameter.DataType.CreateValue(values[i]);
+                parameter.Altered = true;
+            }
+            return parameters;
+        }
+
+        /// <summary>The environments of a run: the geoprocessor's own, and those the factory adds.</summary>
+        public static GPEnvironmentManagerClass Environments(IGPFunctionFactory factory)
+        {
+            GPEnvironmentManagerClass environment = new GPEnvironmentManagerClass();
+            IEnumGPEnvironment environments = factory.GetFunctionEnvironments();
+            for (IGPEnvironment e = environments.Next(); e != null; e = environments.Next()) environment.AddEnvironment(e);
+            return environment;
         }
 
         private static bool Failed(IGPMessages messages)

@@ -75,6 +75,7 @@ namespace ArcMapHost
         {
             m_layers.Items.Clear();
             for (int i = 0; i < Map.LayerCount; i++) m_layers.Items.Add(Map.get_Layer(i).Name);
+            for (int i = 0; i < ((IStandaloneTableCollection)Map).StandaloneTableCount; i++) m_layers.Items.Add(((IStandaloneTableCollection)Map).get_StandaloneTable(i).Name);
             m_view.Invalidate();
         }
 

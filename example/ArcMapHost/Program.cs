@@ -15,8 +15,9 @@ namespace ArcMapHost
 {
     /// <summary>
     /// Does ArcMap's part for the extension: the stand-in application with a map of the shapefiles
-    /// named on the command line, the extension started and enabled, the document events raised, its
-    /// toolbar, menu and dockable windows shown. "--gp tool values..." runs one geoprocessing tool.
+    /// named on the command line (its workbooks opened in Excel, see Workbooks), the extension started
+    /// and enabled, the document events raised, its toolbar, menu and dockable windows shown.
+    /// "--gp tool values..." runs one geoprocessing tool.
     /// </summary>
     public static class Host
     {
@@ -27,7 +28,7 @@ namespace ArcMapHost
         public static int Main(string[] args)
         {
             if (args.Length > 0 && args[0] == "--gp") return GPHost.Run(args.Skip(1).ToArray());
-            MxApplicationClass app = Setup(args);
+            MxApplicationClass app = Setup(Workbooks.Open(args));
             CAExtension extension = Start(app);
             Application.EnableVisualStyles();
             Application.Run(new HostWindow(app));
@@ -37,7 +38,8 @@ namespace ArcMapHost
         }
 
         /// <summary>Sets InstallDir (and ArcGIS's own install key, as the ArcGIS setup writes it) to
-        /// this program's folder and creates the application, its map holding one layer per shapefile.</summary>
+        /// this program's folder and creates the application, its map holding one layer per shapefile (a
+        /// network layer per street network .rs file).</summary>
         public static MxApplicationClass Setup(params string[] shapefiles)
         {
             string folder = Path.GetDirectoryName(typeof(Host).Assembly.Location);
@@ -57,6 +59,12 @@ namespace ArcMapHost
             foreach (string file in shapefiles)
             {
                 string path = Path.GetFullPath(file);
+                if (path.EndsWith(".rs", StringComparison.OrdinalIgnoreCase))
+                {
+                    // A street network (SDC): a network layer, as ArcMap adds one for an .rs file.
+                    map.AddLayer(new NetworkLayerClass { NetworkDataset = SDCNetworkDatasetClass.Open(path), Name = Path.GetFileNameWithoutExtension(path) });
+                    continue;
+                }
                 IFeatureWorkspace workspace = (IFeatureWorkspace)factory.OpenFromFile(Path.GetDirectoryName(path), 0);
                 IFeatureLayer layer = new FeatureLayerClass();
                 layer.FeatureClass = workspace.OpenFeatureClass(Path.GetFileNameWithoutExtension(path));

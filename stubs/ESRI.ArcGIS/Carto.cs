@@ -639,7 +639,7 @@ namespace ESRI.ArcGIS.Carto
         // ----- IStandaloneTableCollection -----
         public int StandaloneTableCount { get { return m_tables.Count; } }
         public IStandaloneTable get_StandaloneTable(int Index) { return m_tables[Index]; }
-        public void AddStandaloneTable(IStandaloneTable table) { m_tables.Add(table); }
+        public void AddStandaloneTable(IStandaloneTable table) { m_tables.Add(table); RaiseItemAdded(table); }
         public void RemoveStandaloneTable(IStandaloneTable table) { m_tables.Remove(table); }
         public void RemoveAllStandaloneTables() { m_tables.Clear(); }
 

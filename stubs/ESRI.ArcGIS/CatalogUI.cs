@@ -111,11 +111,14 @@ namespace ESRI.ArcGIS.CatalogUI
                 d.InitialDirectory = StartDir();
                 d.OverwritePrompt = false;
                 if (d.ShowDialog(Owner(parentWindow)) != DialogResult.OK) return false;
-                string dir = Path.GetDirectoryName(d.FileName);
-                Name = Path.GetFileNameWithoutExtension(d.FileName);
+                // The location comes back in the form ArcMap gives (backslashes); the name keeps an
+                // extension other than the filter's own (a raster saved as "hot.tif").
+                string dir = Path.GetDirectoryName(d.FileName).Replace('/', '\\');
+                IGxObjectFilter f = ObjectFilter;
+                bool own = f is GxFilterBase && ((GxFilterBase)f).Extensions.Contains(Path.GetExtension(d.FileName), StringComparer.OrdinalIgnoreCase);
+                Name = own ? Path.GetFileNameWithoutExtension(d.FileName) : Path.GetFileName(d.FileName);
                 FinalLocation = GxObjectClass.ForPath(dir);
                 bool exists = false;
-                IGxObjectFilter f = ObjectFilter;
                 if (f != null) f.CanSaveObject(FinalLocation, Name, ref exists);
                 else exists = File.Exists(d.FileName);
                 ReplacingObject = exists;

@@ -147,7 +147,7 @@ namespace ESRI.ArcGIS.DataSourcesFile
         internal readonly List<ISMDirItem> Items = new List<ISMDirItem>();
         public int Count { get { return Items.Count; } }
         public ISMDirItem this[int index] { get { return Items[index]; } }
-        /// <summary>The travel time as an OLE date (1899-12-30 plus the duration).</summary>
+        /// <summary>The travel time as an OLE date (1899-12-30 plus the duration, to the second).</summary>
         public DateTime TotalTime { get; internal set; }
         public double TotalLength { get; internal set; }
     }
@@ -238,7 +238,7 @@ namespace ESRI.ArcGIS.DataSourcesFile
                 metres += len;
             }
             dirs.TotalLength = metres;
-            dirs.TotalTime = DateTime.FromOADate(seconds / 86400.0);
+            dirs.TotalTime = DateTime.FromOADate(Math.Round(seconds) / 86400.0);
             return dirs;
         }
     }

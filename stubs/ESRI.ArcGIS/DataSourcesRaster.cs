@@ -48,7 +48,7 @@ namespace ESRI.ArcGIS.DataSourcesRaster
     [ComImport, Guid("7E1D4C9B-2A6F-4E83-B5D0-1C9E8F3A2B47"), CoClass(typeof(RasterWorkspaceFactoryClass))]
     public partial interface RasterWorkspaceFactory : IWorkspaceFactory2 { }
 
-    /// <summary>Opens a folder as a raster workspace (its *.asc grids are the raster datasets).</summary>
+    /// <summary>Opens a folder as a raster workspace (its text grids are the raster datasets, see Raster.cs).</summary>
     [ProgId("esriDataSourcesRaster.RasterWorkspaceFactory.1")]
     public partial class RasterWorkspaceFactoryClass : WorkspaceFactoryBase, RasterWorkspaceFactory
     {

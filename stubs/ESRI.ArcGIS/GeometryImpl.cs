@@ -468,7 +468,8 @@ namespace ESRI.ArcGIS.Geometry
         public override esriGeometryDimension Dimension { get { return esriGeometryDimension.esriGeometry1Dimension; } }
         public double Length { get { return m_points.Count < 2 ? 0 : Factory.CreateLineString(Coordinates()).Length; } }
         public IPoint FromPoint { get { return m_points.Count == 0 ? new PointClass() : get_Point(0); } set { object m = Type.Missing; if (m_points.Count == 0) AddPoint(value, ref m, ref m); else UpdatePoint(0, value); } }
-        public IPoint ToPoint { get { return m_points.Count == 0 ? new PointClass() : get_Point(m_points.Count - 1); } set { object m = Type.Missing; if (m_points.Count == 0) AddPoint(value, ref m, ref m); else UpdatePoint(m_points.Count - 1, value); } }
+        /// <summary>On a path of one vertex (only its from point set) the to point is a second vertex.</summary>
+        public IPoint ToPoint { get { return m_points.Count == 0 ? new PointClass() : get_Point(m_points.Count - 1); } set { object m = Type.Missing; if (m_points.Count < 2) AddPoint(value, ref m, ref m); else UpdatePoint(m_points.Count - 1, value); } }
         public bool IsClosed { get { return m_points.Count > 2 && m_points[0].X == m_points[m_points.Count - 1].X && m_points[0].Y == m_points[m_points.Count - 1].Y; } }
         public void ReverseOrientation() { m_points.Reverse(); }
 

@@ -1,7 +1,8 @@
 // Stand-in for ArcObjects raster datasets and rasters (esriDataSourcesRaster RasterDataset/Raster):
 // pixel values are an array in memory with origin, cell size, pixel type, NoData and spatial
 // reference; band statistics are computed from the values. Saving writes the values as a plain text
-// grid (ESRI ASCII grid layout) to <workspace folder>/<name>.asc.
+// grid (ESRI ASCII grid layout) to the dataset's own path, <workspace folder>/<name> (a GRID "KD_000001",
+// a TIFF "hot.tif"); <name>.asc grids are read too.
 using System;
 using System.Globalization;
 using System.IO;
@@ -72,7 +73,9 @@ namespace ESRI.ArcGIS.DataSourcesRaster
                 for (int c = 0; c < Columns; c++)
                 {
                     if (c > 0) sb.Append(' ');
-                    sb.Append(Values[r, c].ToString("R", CultureInfo.InvariantCulture));
+                    string t = Values[r, c].ToString("R", CultureInfo.InvariantCulture);
+                    // A float raster's whole values keep a decimal point, so the pixel type reads back.
+                    sb.Append(PixelType == rstPixelType.PT_FLOAT && t.IndexOfAny(new[] { '.', 'E', 'N', 'I' }) < 0 ? t + ".0" : t);
                 }
                 sb.AppendLine();
             }
@@ -109,9 +112,9 @@ namespace ESRI.ArcGIS.DataSourcesRaster
             {
                 for (int c = 0; c < cols; c++)
                 {
-                    double v = double.Parse(tokens[i++], CultureInfo.InvariantCulture);
+                    double v = double.Parse(tokens[i], CultureInfo.InvariantCulture);
                     d.Values[r, c] = v;
-                    if (v != Math.Floor(v)) allInt = false;
+                    if (tokens[i++].IndexOfAny(new[] { '.', 'E', 'e' }) >= 0) allInt = false;
                 }
             }
             d.PixelType = allInt ? rstPixelType.PT_LONG : rstPixelType.PT_FLOAT;

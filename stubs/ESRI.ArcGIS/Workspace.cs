@@ -346,9 +346,10 @@ namespace ESRI.ArcGIS.Geodatabase
                     }
                     else
                     {
-                        foreach (string f in Directory.GetFiles(dir, "*.asc").OrderBy(x => x, StringComparer.OrdinalIgnoreCase))
+                        // A raster is the text grid at its own path ("KD_000001", "hot.tif"), or <name>.asc.
+                        foreach (string f in Directory.GetFiles(dir).Where(x => new[] { "", ".asc", ".tif", ".img", ".jpg", ".bmp" }.Contains(Path.GetExtension(x).ToLowerInvariant())).OrderBy(x => x, StringComparer.OrdinalIgnoreCase))
                         {
-                            list.Add(new KeyValuePair<string, esriDatasetType>(Path.GetFileNameWithoutExtension(f), esriDatasetType.esriDTRasterDataset));
+                            list.Add(new KeyValuePair<string, esriDatasetType>(Path.GetExtension(f).ToLowerInvariant() == ".asc" ? Path.GetFileNameWithoutExtension(f) : Path.GetFileName(f), esriDatasetType.esriDTRasterDataset));
                         }
                     }
                 }
@@ -443,7 +444,7 @@ namespace ESRI.ArcGIS.Geodatabase
             }
             else if (Kind == WorkspaceKind.Raster)
             {
-                string asc = FilePath(name, ".asc");
+                string asc = File.Exists(FilePath(name, "")) ? FilePath(name, "") : FilePath(name, ".asc");
                 if (File.Exists(asc)) d = DataSourcesRaster.RasterDatasetClass.Read(this, name, asc);
             }
             if (d == null)
@@ -457,7 +458,7 @@ namespace ESRI.ArcGIS.Geodatabase
         internal string FileOf(DatasetBase d)
         {
             if (Kind == WorkspaceKind.Shapefile) return d is FeatureClassClass ? FilePath(d.Name, ".shp") : FilePath(d.Name, ".dbf");
-            if (Kind == WorkspaceKind.Raster) return FilePath(d.Name, ".asc");
+            if (Kind == WorkspaceKind.Raster) return FilePath(d.Name, "");
             return null;
         }
 
@@ -498,7 +499,7 @@ namespace ESRI.ArcGIS.Geodatabase
                     foreach (string f in Directory.GetFiles(dir))
                     {
                         string fn = Path.GetFileName(f);
-                        if (fn.StartsWith(d.Name + ".", StringComparison.OrdinalIgnoreCase) && (Kind == WorkspaceKind.Raster || ShapefileStore.IsPartOfShapefile(fn, d.Name)))
+                        if ((fn.StartsWith(d.Name + ".", StringComparison.OrdinalIgnoreCase) || (Kind == WorkspaceKind.Raster && string.Equals(fn, d.Name, StringComparison.OrdinalIgnoreCase))) && (Kind == WorkspaceKind.Raster || ShapefileStore.IsPartOfShapefile(fn, d.Name)))
                         {
                             File.Delete(f);
                         }
@@ -515,7 +516,7 @@ namespace ESRI.ArcGIS.Geodatabase
                 foreach (string f in Directory.GetFiles(dir))
                 {
                     string fn = Path.GetFileName(f);
-                    if (fn.StartsWith(d.Name + ".", StringComparison.OrdinalIgnoreCase))
+                    if (fn.StartsWith(d.Name + ".", StringComparison.OrdinalIgnoreCase) || string.Equals(fn, d.Name, StringComparison.OrdinalIgnoreCase))
                     {
                         File.Move(f, Path.Combine(dir, newName + fn.Substring(d.Name.Length)));
                     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 
 namespace ZALLETIA.Tests
@@ -19,6 +20,9 @@ namespace ZALLETIA.Tests
             m_Timer.Start();
         }
 
+        /// <summary>Answers for forms with a given caption, each used once, before the default answer.</summary>
+        public Dictionary<string, Action<Form>> Answers { get; } = new Dictionary<string, Action<Form>>();
+
         /// <summary>The number of dialogs answered so far.</summary>
         public int Answered { get; private set; }
 
@@ -34,6 +38,15 @@ namespace ZALLETIA.Tests
             }
             if (top == null)
             {
+                return;
+            }
+
+            Action<Form> answer;
+            if (Answers.TryGetValue(top.Text, out answer))
+            {
+                Answers.Remove(top.Text);
+                answer(top);
+                Answered++;
                 return;
             }
 

@@ -106,7 +106,7 @@ namespace ZALLETIA.Tests
             Assert.Equal(peak, Math.Max(grid.Values[21, 20], grid.Values[21, 21]));
             Assert.True(grid.Values[1, 40] < peak * 0.75 && grid.Values[1, 40] > 0);
             Assert.Equal(0, grid.Values[10, 10]);
-            Assert.True(File.Exists(Path.Combine(m_dir, grid.Name + ".asc")));
+            Assert.True(File.Exists(Path.Combine(m_dir, grid.Name)));
         }
 
         [Fact]

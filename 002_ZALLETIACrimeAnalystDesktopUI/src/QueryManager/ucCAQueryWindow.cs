@@ -101,7 +101,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.QueryManager
                 // SynchronizingObject, so their handlers may rebuild the tree directly.
                 if  (m_appSettings.StandardQueryDirectory != "")
                 {
-                    fileSystemWatcher1.Path = m_appSettings.StandardQueryDirectory;
+                    fileSystemWatcher1.Path = m_appSettings.StandardQueryDirectory.Replace('\\', Path.DirectorySeparatorChar);
                     fileSystemWatcher1.IncludeSubdirectories = true;
                     fileSystemWatcher1.Created += new FileSystemEventHandler(watcher_Created);
                     fileSystemWatcher1.EnableRaisingEvents = true;                    
@@ -109,7 +109,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.QueryManager
 
                 if (m_appSettings.UserQueryDirectory != "")
                 {
-                    fileSystemWatcher2.Path = m_appSettings.UserQueryDirectory;
+                    fileSystemWatcher2.Path = m_appSettings.UserQueryDirectory.Replace('\\', Path.DirectorySeparatorChar);
                     fileSystemWatcher2.IncludeSubdirectories = true;
                     fileSystemWatcher2.Created += new FileSystemEventHandler(watcher_Created);
                     fileSystemWatcher2.EnableRaisingEvents = true;

@@ -1387,8 +1387,15 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Hotspot
                     UpdateActiveEdges(intCurrentPoint, ref activeEdges, ref globalEdges, ref intActives);
                     //move active edges along raster by their slopes
                 }
-                // Rows past the last edge row lie outside every polygon part, so they are set to
-                // NoData.
+                // Rows before the first edge row and past the last one lie outside every polygon
+                // part, so they are set to NoData.
+                for (yCell = 0; yCell < intYmax; yCell++)
+                {
+                    for (xPos1 = 0; xPos1 < x1 & yCell < y1; xPos1++)
+                    {
+                        arry.SetValue(outRasterPropsNoData, xPos1, yCell);
+                    }
+                }
                 for (yCell = intYmin; yCell < y1; yCell++)        //any cells left over have no KD value
                 {
                     for (xPos1 = 0; xPos1 < x1; xPos1++)
