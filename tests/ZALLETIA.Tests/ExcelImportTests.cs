@@ -1,0 +1,122 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ClosedXML.Excel;
+using ESRI.ArcGIS.ArcMapUI;
+using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.Geodatabase;
+using Xunit;
+using ZALLETIA.CrimeAnalyst.Core;
+using ZALLETIA.CrimeAnalyst.Desktop.UI;
+using ZALLETIA.CrimeAnalyst.Tools.Excel;
+
+namespace ZALLETIA.Tests
+{
+    /// <summary>Import from Excel: the running workbook's selection through frmCAExcelImport into a table on the map.</summary>
+    public class ExcelImportTests : IDisposable
+    {
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "xl" + Guid.NewGuid().ToString("N"));
+        private readonly Dictionary<string, string> m_env = new Dictionary<string, string>();
+        private readonly Timer m_answer = new Timer { Interval = 100 };
+        private string[] m_report;
+
+        public ExcelImportTests()
+        {
+            TestSetup.Init();
+            Directory.CreateDirectory(m_dir);
+            foreach (string v in new[] { "XDG_DATA_HOME", "XDG_CONFIG_HOME" })
+            {
+                m_env[v] = Environment.GetEnvironmentVariable(v);
+                Environment.SetEnvironmentVariable(v, Path.Combine(m_dir, v));
+            }
+            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
+            new CAApplicationSettings { DefaultDirectory = m_dir }.SaveAppSettings();
+            // "Show the errors?" is answered Yes; the report is read and closed.
+            m_answer.Tick += (s, e) =>
+            {
+                foreach (Form modal in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    if (modal is frmCAShowReport) m_report = modal.Controls.OfType<TextBox>().Single().Lines;
+                    modal.DialogResult = modal is frmCAShowReport ? DialogResult.OK : DialogResult.Yes;
+                }
+            };
+            m_answer.Start();
+        }
+
+        public void Dispose()
+        {
+            m_answer.Dispose();
+            if (Excel.ExcelApplication.Running != null) Excel.ExcelApplication.Running.Quit();
+            foreach (KeyValuePair<string, string> v in m_env) Environment.SetEnvironmentVariable(v.Key, v.Value);
+            try { Directory.Delete(m_dir, true); } catch (IOException) { }
+        }
+
+        /// <summary>Text, integer ("0") and two-decimal ("0.00") columns; row 3's count is not a number.</summary>
+        private void OpenWorkbook()
+        {
+            string path = Path.Combine(m_dir, "crimes.xlsx");
+            using (XLWorkbook book = new XLWorkbook())
+            {
+                IXLWorksheet sheet = book.AddWorksheet("Crimes");
+                object[,] cells = { { "Offence", "Count", "Value" }, { "BURGLARY", 3, 12.5 }, { "THEFT", "n/a", 3.25 }, { "ROBBERY", 7, 0.75 } };
+                for (int r = 0; r < 4; r++)
+                    for (int c = 0; c < 3; c++)
+                        sheet.Cell(r + 1, c + 1).Value = XLCellValue.FromObject(cells[r, c]);
+                sheet.Range("B2:B4").Style.NumberFormat.Format = "0";
+                sheet.Range("C2:C4").Style.NumberFormat.Format = "0.00";
+                book.SaveAs(path);
+            }
+            Excel.ExcelApplication.Open(path, "Crimes", "A1:C4");
+        }
+
+        private static object Field(object o, string name) { return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
+
+        /// <summary>Preview of every data row; the shipped template renames Offence and Value (2 decimals); the bad row is reported and left out.</summary>
+        [Fact]
+        public void FormImportsTheSelectionIntoATableOnTheMapAndReportsTheBadRow()
+        {
+            OpenWorkbook();
+            MxApplicationClass app = new MxApplicationClass();
+            using (frmCAExcelImport form = new frmCAExcelImport(app))
+            {
+                Assert.True(form.ShowOK);
+                Assert.Equal(3, ((DataTable)Field(form, "m_sampleTable")).Rows.Count);
+                ComboBox templates = (ComboBox)Field(form, "cboTemplate");
+                templates.SelectedItem = "CrimeRecords";
+                form.GetType().GetMethod("btnImport_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            }
+            IStandaloneTableCollection tables = (IStandaloneTableCollection)((IMxDocument)app.Document).FocusMap;
+            Assert.Equal(1, tables.StandaloneTableCount);
+            ITable table = tables.get_StandaloneTable(0).Table;
+            IFields fields = table.Fields;
+            Assert.Equal(new[] { "OFFENCE String 0", "Count Integer 0", "VALUE Double 2" }, Enumerable.Range(1, fields.FieldCount - 1).Select(i => fields.get_Field(i).Name + " " + fields.get_Field(i).Type.ToString().Substring(13) + " " + fields.get_Field(i).Scale));
+            List<string> rows = new List<string>();
+            ICursor cursor = table.Search(null, false);
+            for (IRow r = cursor.NextRow(); r != null; r = cursor.NextRow()) rows.Add(r.get_Value(1) + " " + r.get_Value(2) + " " + r.get_Value(3));
+            Assert.Equal(new[] { "BURGLARY 3 12.5", "ROBBERY 7 0.75" }, rows);
+            Assert.Single(m_report);
+            Assert.Contains(" 3:", m_report[0]);
+        }
+
+        /// <summary>The wrapper's own preview holds every data row of the selection (the last one was left out).</summary>
+        [Fact]
+        public void WrapperPreviewHoldsTheLastDataRow()
+        {
+            OpenWorkbook();
+            CAApplicationSettings settings = new CAApplicationSettings { DefaultXCoordFields = new ArrayList(), DefaultYCoordFields = new ArrayList() };
+            using (ExcelWorkbookWrapper wrapper = ExcelWorkbookFactory.OpenExcelWorkbook(ref settings))
+            {
+                DataTable names = new DataTable();
+                names.Columns.Add();
+                names.Columns.Add();
+                foreach (ExcelField f in wrapper.GetFields()) names.Rows.Add(f.skip, f.name);
+                Assert.Equal("ROBBERY", wrapper.LoadSampleData((int)wrapper.RowCount, 3, ref names).Rows[2][0]);
+            }
+        }
+    }
+}
