@@ -890,12 +890,11 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
         // Set Max, Min X and Y
         int maxX = 0;
         int maxY = 0;
-        DataClockStyle dcStyle_test = DataClockStyle.ClassicClock;
 
         // Create Table
-        dcCreator = new CADataClockCreator((ICursor)inputCursor, settings, df, dcStyle_test, dfIndices, dfTypes, trackcancel);
+        dcCreator = new CADataClockCreator((ICursor)inputCursor, settings, df, dataClockStyle, dfIndices, dfTypes, trackcancel);
         // maxX and maxY come back from Create and are later passed to the picture output.
-        dcCreator.Create(out maxX, out maxY, true);
+        dcCreator.Create(out maxX, out maxY, false);
 
         m_clockTable = dcCreator.CreateClockTable(); 
 

@@ -14,7 +14,7 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
 {
     [Guid("764CF352-5383-4743-8AAD-C91B67E0A7EE")]
     [ClassInterface(ClassInterfaceType.None)]
-    [ProgId("CrimeAnalyst.GPHotspot")]  
+    [ProgId("CrimeAnalyst.GPRepeatVictimisationAtt")]  
     class GPRepeatVictimisationAtt : IGPFunction
     {
         private const string c_resources = "Geoprocessing";

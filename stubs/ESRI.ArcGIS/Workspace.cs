@@ -561,6 +561,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public ITable CreateTable(string Name, IFields Fields, UID CLSID, UID EXTCLSID, string ConfigKeyword)
         {
+            Name = DatasetName(Name);
             CheckNewName(Name);
             IFields fields = Kind == WorkspaceKind.Shapefile ? ShapefileStore.ShapefileFields(Fields, false) : Fields;
             TableClass t = new TableClass(this, Name, fields, FirstOid);
@@ -571,6 +572,7 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public IFeatureClass CreateFeatureClass(string Name, IFields Fields, UID CLSID, UID EXTCLSID, esriFeatureType FeatureType, string ShapeFieldName, string ConfigKeyword)
         {
+            Name = DatasetName(Name);
             CheckNewName(Name);
             IFields fields = Kind == WorkspaceKind.Shapefile ? ShapefileStore.ShapefileFields(Fields, true) : Fields;
             FeatureClassClass fc = new FeatureClassClass(this, Name, fields, ShapeFieldName, FeatureType, FirstOid);

@@ -139,7 +139,7 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing.CrimeCounts
                     // with that field name.
                     if (_normaliseByField == _shapeArea)
                     {
-                        if (_processor.DBTypeFC == CAUtility.CADataTypes.SDE_Point || _processor.DBTypeFC == CAUtility.CADataTypes.SDE_Point)
+                        if (_processor.DBTypeFC == CAUtility.CADataTypes.SDE_Point || _processor.DBTypeFC == CAUtility.CADataTypes.CASDEDataset)
                         {
                             // SDE data names its area field with a dot, while file and personal
                             // geodatabases use an underscore.
