@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ESRI.ArcGIS.ArcMapUI;
+using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.DataSourcesFile;
+using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.Geometry;
+using Xunit;
+using ZALLETIA.CrimeAnalyst.Core;
+using ZALLETIA.CrimeAnalyst.Desktop.UI;
+
+namespace ZALLETIA.Tests
+{
+    /// <summary>Journey to crime and crime sequence through their forms, on layers made in a temp folder
+    /// (British National Grid, metres) and a street network (.rs) for the stand-in router.</summary>
+    public class JourneySequenceTests : IDisposable
+    {
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "jts" + Guid.NewGuid().ToString("N"));
+        private readonly Dictionary<string, string> m_env = new Dictionary<string, string>();
+        private readonly MxApplicationClass m_app = new MxApplicationClass();
+        private ISpatialReference m_sr = new SpatialReferenceEnvironmentClass().CreateSpatialReference(27700);
+
+        public JourneySequenceTests()
+        {
+            TestSetup.Init();
+            foreach (string v in new[] { "XDG_DATA_HOME", "XDG_CONFIG_HOME" })
+            {
+                m_env[v] = Environment.GetEnvironmentVariable(v);
+                Environment.SetEnvironmentVariable(v, Path.Combine(m_dir, v));
+            }
+            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
+            new CAApplicationSettings { DefaultDirectory = Directory.CreateDirectory(Path.Combine(m_dir, "out.gdb")).FullName }.SaveAppSettings();
+        }
+
+        public void Dispose()
+        {
+            foreach (KeyValuePair<string, string> v in m_env) Environment.SetEnvironmentVariable(v.Key, v.Value);
+            try { Directory.Delete(m_dir, true); } catch (IOException) { }
+        }
+
+        private IMap Map { get { return ((IMxDocument)m_app.Document).FocusMap; } }
+
+        private static T Get<T>(object form, string name) { return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form); }
+        private static void Call(object form, string handler) { form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty }); }
+        private static void Pick(object form, string combo, string item) { ComboBox c = Get<ComboBox>(form, combo); c.SelectedIndex = c.Items.IndexOf(item); }
+
+        /// <summary>A point shapefile layer in the map: each row is x, y and the values of the named fields (typed by the first row).</summary>
+        private void Points(string name, string[] names, params object[][] rows)
+        {
+            IGeometryDefEdit def = new GeometryDefClass();
+            def.GeometryType_2 = esriGeometryType.esriGeometryPoint;
+            def.SpatialReference_2 = m_sr;
+            IFieldsEdit fields = new FieldsClass();
+            fields.AddField(new FieldClass { Name = "FID", Type = esriFieldType.esriFieldTypeOID });
+            fields.AddField(new FieldClass { Name = "Shape", Type = esriFieldType.esriFieldTypeGeometry, GeometryDef = (IGeometryDef)def });
+            for (int i = 0; i < names.Length; i++)
+            {
+                object v = rows[0][i + 2];
+                fields.AddField(new FieldClass { Name = names[i], Length = 20, Type = v is double ? esriFieldType.esriFieldTypeDouble : v is DateTime ? esriFieldType.esriFieldTypeDate : esriFieldType.esriFieldTypeString });
+            }
+            IFeatureClass fc = ((IFeatureWorkspace)new ShapefileWorkspaceFactoryClass().OpenFromFile(m_dir, 0)).CreateFeatureClass(name, fields, null, null, esriFeatureType.esriFTSimple, "Shape", "");
+            foreach (object[] row in rows)
+            {
+                IFeature f = fc.CreateFeature();
+                f.Shape = new PointClass { X = (double)row[0], Y = (double)row[1], SpatialReference = m_sr };
+                for (int i = 0; i < names.Length; i++) f.set_Value(fc.FindField(names[i]), row[i + 2]);
+                f.Store();
+            }
+            Map.AddLayer(new FeatureLayerClass { FeatureClass = fc, Name = name });
+        }
+
+        /// <summary>The SDC network layer: an .rs file with the network's .prj beside it.</summary>
+        private void Network()
+        {
+            File.WriteAllText(Path.Combine(m_dir, "streets.rs"), "");
+            File.WriteAllText(Path.Combine(m_dir, "streets.prj"), ((SpatialReferenceBase)m_sr).ToWkt());
+            Map.AddLayer(new NetworkLayerClass { NetworkDataset = SDCNetworkDatasetClass.Open(Path.Combine(m_dir, "streets.rs")), Name = "streets" });
+        }
+
+        /// <summary>The rows of the layer's feature class, as the named fields' values joined by spaces (numbers rounded to 2 places, a line by its length).</summary>
+        private static string[] Rows(ILayer layer, params string[] names)
+        {
+            IFeatureClass fc = ((IFeatureLayer)layer).FeatureClass;
+            List<string> rows = new List<string>();
+            IFeatureCursor cursor = fc.Search(null, false);
+            for (IFeature f = cursor.NextFeature(); f != null; f = cursor.NextFeature())
+                rows.Add(string.Join(" ", names.Select(n => { object v = f.get_Value(fc.FindField(n)); if (v is IPolyline) v = ((IPolyline)v).Length; return v is double ? Math.Round((double)v, 2).ToString() : Convert.ToString(v); })));
+            return rows.ToArray();
+        }
+
+        /// <summary>Runs the journey form: its input page, Next, its output page, Finish.</summary>
+        private void Journeys(Action<frmCAJourneyCrime> input, Action<frmCAJourneyCrime> output = null)
+        {
+            using (new DialogCloser())
+            using (frmCAJourneyCrime form = new frmCAJourneyCrime(m_app, new JourneyDefaults()))
+            {
+                input(form);
+                Call(form, "btnOK_Click");
+                output?.Invoke(form);
+                Call(form, "btnOK_Click");
+            }
+        }
+
+        /// <summary>One layer: the offence is the point, home the X/Y fields. Straight line, Manhattan and the
+        /// route (50 km/h on the stand-in network) go into the spider layer, whose lines are the routes.</summary>
+        [Fact]
+        public void SingleLayerJourneysHaveStraightManhattanAndRouteFigures()
+        {
+            Network();
+            Points("offences", new[] { "HOME_X", "HOME_Y" }, new object[] { 0.0, 0.0, 300.0, 400.0 }, new object[] { 1000.0, 1000.0, 1000.0, 2000.0 });
+            Journeys(form =>
+            {
+                Pick(form, "cboLayer", "offences");
+                Pick(form, "cboXField", "HOME_X");
+                Pick(form, "cboYField", "HOME_Y");
+            }, form => Get<CheckBox>(form, "chkRoute").Checked = true);
+            Assert.Equal(new[] { "500 700 500 00:00:36 500", "1000 1000 1000 00:01:12 1000" }, Rows(Map.get_Layer(0), "Distance", "Manhattan", "Route_Dis", "Route_Time", "Shape"));
+        }
+
+        /// <summary>Two layers joined by REF: each crime gets a line from the home with its key; a key with no home gets none.</summary>
+        [Fact]
+        public void TwoLayerJourneysJoinHomesToTheirCrimesByKey()
+        {
+            Points("homes", new[] { "REF" }, new object[] { 0.0, 0.0, "A" }, new object[] { 500.0, 500.0, "B" });
+            Points("crimes", new[] { "REF", "TYPE" }, new object[] { 30.0, 40.0, "A", "BURGLARY" }, new object[] { 500.0, 0.0, "B", "THEFT" }, new object[] { 9.0, 9.0, "C", "ARSON" }, new object[] { 0.0, 100.0, "A", "ROBBERY" });
+            Journeys(form =>
+            {
+                Get<RadioButton>(form, "radTwoFC").Checked = true;
+                Pick(form, "cboFromLayer", "homes");
+                Pick(form, "cboToLayer", "crimes");
+            });
+            Assert.Equal(new[] { "A BURGLARY 50 70", "A ROBBERY 100 100", "B THEFT 500 500" }, Rows(Map.get_Layer(0), "REF", "TYPE", "Distance", "Manhattan"));
+        }
+
+        /// <summary>Geographic data (WGS 1984): geodesic metres through the projection engine, one degree east and one north of (0, 0).</summary>
+        [Fact]
+        public void GeographicJourneysAreMeasuredOnTheEllipsoid()
+        {
+            m_sr = new SpatialReferenceEnvironmentClass().CreateSpatialReference(4326);
+            Points("offences", new[] { "HOME_X", "HOME_Y" }, new object[] { 0.0, 0.0, 1.0, 1.0 });
+            Journeys(form => Pick(form, "cboLayer", "offences"));
+            Assert.Equal(new[] { "156899.57 221893.88" }, Rows(Map.get_Layer(0), "Distance", "Manhattan"));
+        }
+
+        /// <summary>Five dated incidents of two gangs (ids 0-4), then the sequence form run on them to a line feature class.</summary>
+        private void Sequence(string group, string keep, string lines, bool numberIncidents)
+        {
+            Points("incidents", new[] { "GANG", "DATE" }, new object[] { 0.0, 0.0, "A", new DateTime(2024, 1, 3) }, new object[] { 100.0, 0.0, "B", new DateTime(2023, 12, 31) },
+                new object[] { 0.0, 100.0, "A", new DateTime(2024, 1, 1) }, new object[] { 100.0, 300.0, "B", new DateTime(2024, 1, 5) }, new object[] { 0.0, 300.0, "A", new DateTime(2024, 1, 2) });
+            ESRI.ArcGIS.Framework.IApplication app = m_app;
+            using (new DialogCloser())
+            using (frmCASequence form = new frmCASequence(ref app, new SequenceDefaults()))
+            {
+                Pick(form, "cboLayer", "incidents");
+                Get<RadioButton>(form, "radDateStamp").Checked = true;
+                Pick(form, "cboDateFld", "DATE");
+                Pick(form, "cboGroupFld", group);
+                Call(form, "btnOK_Click");
+                Get<CheckBox>(form, "chkOutFC").Checked = true;
+                Get<CheckBox>(form, "chkAddToLayer").Checked = numberIncidents;
+                Get<RadioButton>(form, keep).Checked = true;
+                Get<RadioButton>(form, lines).Checked = true;
+                Call(form, "btnOK_Click");
+            }
+        }
+
+        /// <summary>Grouped by gang, straight lines: the group layer holds the lines (numbered in date order
+        /// within each gang, with the fields of both ends) and the incidents labelled with the same numbers.</summary>
+        [Fact]
+        public void SequenceJoinsEachGroupsIncidentsInDateOrder()
+        {
+            Sequence("GANG", "radKeepAll", "radStraightLines", true);
+            ICompositeLayer group = (ICompositeLayer)Map.get_Layer(0);
+            Assert.Equal(new[] { "A 1 2 4 200", "A 2 4 0 300", "B 1 1 3 300" }, Rows(group.get_Layer(0), "Grouped", "CrimeOrder", "F_C_OID", "T_C_OID", "Distance"));
+            IGeoFeatureLayer numbered = (IGeoFeatureLayer)group.get_Layer(1);
+            Assert.True(numbered.DisplayAnnotation);
+            Assert.Equal(new[] { "3", "1", "1", "2", "2" }, Rows(numbered, "CrimeOrder"));
+        }
+
+        /// <summary>Ungrouped, by route length on the network, keeping no fields: one run of lines in date order.</summary>
+        [Fact]
+        public void SequenceByRouteKeepsNoFieldsWhenAskedForNone()
+        {
+            Network();
+            Sequence("(None)", "radKeepNone", "radRouteLength", false);
+            ILayer lines = Map.get_Layer(0);
+            Assert.Equal(new[] { "1 141.42", "2 200", "3 300", "4 316.23" }, Rows(lines, "CrimeOrder", "Route_Dis"));
+            Assert.Equal(5, ((IFeatureLayer)lines).FeatureClass.Fields.FieldCount);
+        }
+    }
+}
