@@ -1,13 +1,19 @@
 // Stand-in for ArcObjects esriDataSourcesFile (ESRI.ArcGIS.DataSourcesFile): the shapefile workspace
-// factory (files through Shapefile.cs) and the StreetMap router (SMRouter*): a plain router whose
-// route is the polyline through the given stops, with its length and a time from a fixed speed.
+// factory (files through Shapefile.cs) and the StreetMap router (SMRouter*). The router reads a plain-text
+// network (.rs), one street a line: its road type as esriSMRoadType names it without the prefix (Highway,
+// MajorRoad, MinorRoad, LocalRoad), its speed in km/h and its polyline as WKT, e.g.
+// "LocalRoad 30 LINESTRING (0 0, 300 0)"; streets that share a vertex are joined. Stops snap to the nearest
+// point of a street and each leg is the least-cost path along the streets (Dijkstra).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
+using Nts = NetTopologySuite.Geometries;
 
 namespace ESRI.ArcGIS.DataSourcesFile
 {
@@ -61,6 +67,8 @@ namespace ESRI.ArcGIS.DataSourcesFile
     {
         public double X { get; set; }
         public double Y { get; set; }
+        /// <summary>The index of the street segment the flag lies on.</summary>
+        internal int Segment;
     }
 
     public partial interface ISMFlagCreator
@@ -172,18 +180,31 @@ namespace ESRI.ArcGIS.DataSourcesFile
         object Solve(SMStopsCollection stops, object progress);
     }
 
-    /// <summary>The plain router: legs are straight lines between the stops at a fixed speed.</summary>
+    /// <summary>The plain router: legs follow the street segments, cheapest by time or length.</summary>
     public partial class SMRouterClass : StandInObject, ISMRouter, ISMFlagCreator
     {
-        /// <summary>The fixed travel speed, metres per second (50 km/h).</summary>
-        public static double SpeedMetresPerSecond = 50000.0 / 3600.0;
         private readonly SMRoadPreferencesClass m_prefs = new SMRoadPreferencesClass();
         private readonly ISpatialReference m_sr;
+        /// <summary>Each street's segments, with the street's road type and speed (metres per second).</summary>
+        private readonly List<Nts.LineSegment> m_segments = new List<Nts.LineSegment>();
+        private readonly List<esriSMRoadType> m_types = new List<esriSMRoadType>();
+        private readonly List<double> m_speeds = new List<double>();
 
-        internal SMRouterClass(string projection)
+        internal SMRouterClass(string projection, string[] streets)
         {
             ProjectionString = projection;
             m_sr = SpatialReferenceEnvironmentClass.FromWkt(projection);
+            foreach (string street in streets)
+            {
+                string[] f = street.Split(new[] { ' ', '\t' }, 3, StringSplitOptions.RemoveEmptyEntries);
+                Nts.Coordinate[] c = new NetTopologySuite.IO.WKTReader().Read(f[2]).Coordinates;
+                for (int i = 0; i + 1 < c.Length; i++)
+                {
+                    m_segments.Add(new Nts.LineSegment(c[i], c[i + 1]));
+                    m_types.Add((esriSMRoadType)Enum.Parse(typeof(esriSMRoadType), "esriSMRoad" + f[0], true));
+                    m_speeds.Add(double.Parse(f[1], CultureInfo.InvariantCulture) / 3.6);
+                }
+            }
         }
 
         public object Preferences { get { return m_prefs; } }
@@ -193,11 +214,14 @@ namespace ESRI.ArcGIS.DataSourcesFile
 
         public SMFlag CreateFlag(SMRouterPoint point)
         {
-            if (double.IsNaN(point.X) || double.IsNaN(point.Y))
+            if (double.IsNaN(point.X) || double.IsNaN(point.Y) || m_segments.Count == 0)
             {
                 throw new COMException("The point cannot be located on the network.", unchecked((int)0x80040E01));
             }
-            return new SMFlagClass { X = point.X, Y = point.Y };
+            Nts.Coordinate p = new Nts.Coordinate(point.X, point.Y);
+            int nearest = Enumerable.Range(0, m_segments.Count).OrderBy(i => m_segments[i].Distance(p)).First();
+            Nts.Coordinate at = m_segments[nearest].ClosestPoint(p);
+            return new SMFlagClass { X = at.X, Y = at.Y, Segment = nearest };
         }
 
         /// <summary>Length of a leg in metres: great-circle for geographic networks, planar otherwise.</summary>
@@ -217,22 +241,81 @@ namespace ESRI.ArcGIS.DataSourcesFile
             return Math.Sqrt((x2 - x1) * (x2 - x1) + (y2 - y1) * (y2 - y1)) * perUnit;
         }
 
+        /// <summary>The cost of a piece of segment s by NetAttributeName; a road type's preference below 100
+        /// makes it costlier (up to twice its cost at 0).</summary>
+        private double Cost(Nts.Coordinate u, Nts.Coordinate v, int s)
+        {
+            double len = Metres(u.X, u.Y, v.X, v.Y);
+            return (NetAttributeName == "Length" ? len : len / m_speeds[s]) * (2 - m_prefs[m_types[s]] / 100.0);
+        }
+
+        /// <summary>The cheapest path from one node to another (Dijkstra): each node with the segment that led to it.</summary>
+        private List<KeyValuePair<Nts.Coordinate, int>> Path(Dictionary<Nts.Coordinate, List<KeyValuePair<Nts.Coordinate, int>>> graph, Nts.Coordinate from, Nts.Coordinate to)
+        {
+            Dictionary<Nts.Coordinate, double> costs = new Dictionary<Nts.Coordinate, double> { [from] = 0 };
+            Dictionary<Nts.Coordinate, KeyValuePair<Nts.Coordinate, int>> prev = new Dictionary<Nts.Coordinate, KeyValuePair<Nts.Coordinate, int>>();
+            HashSet<Nts.Coordinate> done = new HashSet<Nts.Coordinate>();
+            for (Nts.Coordinate u = from; !u.Equals2D(to); u = costs.Keys.Where(k => !done.Contains(k)).OrderBy(k => costs[k]).FirstOrDefault()
+                ?? throw new COMException("No path along the network joins the stops.", unchecked((int)0x80040E03)))
+            {
+                done.Add(u);
+                foreach (KeyValuePair<Nts.Coordinate, int> e in graph[u])
+                {
+                    double c = costs[u] + Cost(u, e.Key, e.Value);
+                    if (!costs.ContainsKey(e.Key) || c < costs[e.Key])
+                    {
+                        costs[e.Key] = c;
+                        prev[e.Key] = new KeyValuePair<Nts.Coordinate, int>(u, e.Value);
+                    }
+                }
+            }
+            List<KeyValuePair<Nts.Coordinate, int>> path = new List<KeyValuePair<Nts.Coordinate, int>> { new KeyValuePair<Nts.Coordinate, int>(to, -1) };
+            while (!path[0].Key.Equals2D(from))
+            {
+                path.Insert(0, prev[path[0].Key]);
+            }
+            return path;
+        }
+
         public object Solve(SMStopsCollection stops, object progress)
         {
             if (stops.Count < 2)
             {
                 throw new COMException("At least two stops are needed.", unchecked((int)0x80040E02));
             }
+            // The graph: every segment's vertices, split at the flags on it, joined both ways.
+            Dictionary<Nts.Coordinate, List<KeyValuePair<Nts.Coordinate, int>>> graph = new Dictionary<Nts.Coordinate, List<KeyValuePair<Nts.Coordinate, int>>>();
+            for (int s = 0; s < m_segments.Count; s++)
+            {
+                List<Nts.Coordinate> nodes = Enumerable.Range(0, stops.Count).Select(i => (SMFlagClass)stops.get_Item(i).Flag).Where(f => f.Segment == s)
+                    .Select(f => new Nts.Coordinate(f.X, f.Y)).Concat(new[] { m_segments[s].P0, m_segments[s].P1 }).OrderBy(m_segments[s].P0.Distance).ToList();
+                for (int n = 0; n + 1 < nodes.Count; n++)
+                {
+                    foreach (Nts.Coordinate[] uv in new[] { new[] { nodes[n], nodes[n + 1] }, new[] { nodes[n + 1], nodes[n] } })
+                    {
+                        if (!graph.ContainsKey(uv[0])) graph[uv[0]] = new List<KeyValuePair<Nts.Coordinate, int>>();
+                        graph[uv[0]].Add(new KeyValuePair<Nts.Coordinate, int>(uv[1], s));
+                    }
+                }
+            }
             SMDirectionsClass dirs = new SMDirectionsClass();
             double seconds = 0, metres = 0;
             for (int i = 0; i + 1 < stops.Count; i++)
             {
                 SMFlag a = stops.get_Item(i).Flag, b = stops.get_Item(i + 1).Flag;
+                List<KeyValuePair<Nts.Coordinate, int>> path = Path(graph, new Nts.Coordinate(a.X, a.Y), new Nts.Coordinate(b.X, b.Y));
                 SMPointsCollectionClass shape = new SMPointsCollectionClass();
-                shape.Points.Add(new SMRouterPointClass { X = a.X, Y = a.Y });
-                shape.Points.Add(new SMRouterPointClass { X = b.X, Y = b.Y });
-                double len = Metres(a.X, a.Y, b.X, b.Y);
-                double t = len / SpeedMetresPerSecond + stops.get_Item(i + 1).Duration * 60;
+                double len = 0, t = stops.get_Item(i + 1).Duration * 60;
+                for (int n = 0; n < path.Count; n++)
+                {
+                    shape.Points.Add(new SMRouterPointClass { X = path[n].Key.X, Y = path[n].Key.Y });
+                    if (n + 1 < path.Count)
+                    {
+                        double d = Metres(path[n].Key.X, path[n].Key.Y, path[n + 1].Key.X, path[n + 1].Key.Y);
+                        len += d;
+                        t += d / m_speeds[path[n].Value];
+                    }
+                }
                 dirs.Items.Add(new SMDirItemClass { Shape = shape, Length = len, Duration = t / 60, Text = stops.get_Item(i).Description + " - " + stops.get_Item(i + 1).Description });
                 seconds += t;
                 metres += len;
@@ -248,7 +331,7 @@ namespace ESRI.ArcGIS.DataSourcesFile
         ISMRouter CreateRouter(string routerPath);
     }
 
-    /// <summary>Opens a network file (.rs); its coordinate system is the .prj beside it, else WGS 1984.</summary>
+    /// <summary>Opens a plain-text network file (.rs, one street a line); its coordinate system is the .prj beside it, else WGS 1984.</summary>
     public partial class SMRouterFactoryClass : StandInObject, ISMRouterFactory
     {
         public ISMRouter CreateRouter(string routerPath)
@@ -260,7 +343,7 @@ namespace ESRI.ArcGIS.DataSourcesFile
             }
             string prj = Path.ChangeExtension(path, ".prj");
             string wkt = File.Exists(prj) ? File.ReadAllText(prj) : ((SpatialReferenceBase)new SpatialReferenceEnvironmentClass().CreateSpatialReference(4326)).ToWkt();
-            return new SMRouterClass(wkt);
+            return new SMRouterClass(wkt, File.ReadAllLines(path));
         }
     }
 }

@@ -209,7 +209,7 @@ namespace ZALLETIA.Tests
         public void RouteRunsThroughTheStops()
         {
             string network = Path.Combine(m_dir, "streets.rs");
-            File.WriteAllText(network, "");
+            File.WriteAllLines(network, new[] { "LocalRoad 30 LINESTRING (-1.50 52.40, -1.48 52.40, -1.46 52.40)", "MajorRoad 50 LINESTRING (-1.48 52.40, -1.48 52.41)" });
             SMRouter router = new SMRouter(network, 75, SMRouter.RouteType.route_length);
             ISpatialReference wgs = new SpatialReferenceEnvironmentClass().CreateSpatialReference(4326);
             IPoint[] stops = { Pt(-1.50, 52.40), Pt(-1.48, 52.41), Pt(-1.46, 52.40) };

@@ -73,10 +73,12 @@ namespace ZALLETIA.Tests
             Map.AddLayer(new FeatureLayerClass { FeatureClass = fc, Name = name });
         }
 
-        /// <summary>The SDC network layer: an .rs file with the network's .prj beside it.</summary>
+        /// <summary>The SDC network layer: an .rs file with the network's .prj beside it. Local streets at 30 km/h
+        /// from (0, 0) east to (300, 0) and north to (300, 400); a highway at 100 km/h round the block, from (0, 0)
+        /// north to (0, 500), east to (300, 500) and south to (300, 400); and a local street (1000, 1000)-(1000, 2000).</summary>
         private void Network()
         {
-            File.WriteAllText(Path.Combine(m_dir, "streets.rs"), "");
+            File.WriteAllLines(Path.Combine(m_dir, "streets.rs"), new[] { "LocalRoad 30 LINESTRING (0 0, 300 0, 300 400)", "Highway 100 LINESTRING (0 0, 0 500, 300 500, 300 400)", "LocalRoad 30 LINESTRING (1000 1000, 1000 2000)" });
             File.WriteAllText(Path.Combine(m_dir, "streets.prj"), ((SpatialReferenceBase)m_sr).ToWkt());
             Map.AddLayer(new NetworkLayerClass { NetworkDataset = SDCNetworkDatasetClass.Open(Path.Combine(m_dir, "streets.rs")), Name = "streets" });
         }
@@ -106,19 +108,23 @@ namespace ZALLETIA.Tests
         }
 
         /// <summary>One layer: the offence is the point, home the X/Y fields. Straight line, Manhattan and the
-        /// route (50 km/h on the stand-in network) go into the spider layer, whose lines are the routes.</summary>
+        /// route go into the spider layer, whose lines are the routes along the streets: the shortest takes the
+        /// local streets round the block (700 m at 30 km/h, 84 s), the quickest the longer highway (900 m at 100 km/h, 32 s).</summary>
         [Fact]
         public void SingleLayerJourneysHaveStraightManhattanAndRouteFigures()
         {
             Network();
             Points("offences", new[] { "HOME_X", "HOME_Y" }, new object[] { 0.0, 0.0, 300.0, 400.0 }, new object[] { 1000.0, 1000.0, 1000.0, 2000.0 });
-            Journeys(form =>
+            Action<frmCAJourneyCrime> input = form =>
             {
                 Pick(form, "cboLayer", "offences");
                 Pick(form, "cboXField", "HOME_X");
                 Pick(form, "cboYField", "HOME_Y");
-            }, form => Get<CheckBox>(form, "chkRoute").Checked = true);
-            Assert.Equal(new[] { "500 700 500 00:00:36 500", "1000 1000 1000 00:01:12 1000" }, Rows(Map.get_Layer(0), "Distance", "Manhattan", "Route_Dis", "Route_Time", "Shape"));
+            };
+            Journeys(input, form => Get<CheckBox>(form, "chkRoute").Checked = true);
+            Journeys(input, form => { Get<CheckBox>(form, "chkRoute").Checked = true; Get<RadioButton>(form, "radRouteTime").Checked = true; });
+            Assert.Equal(new[] { "500 700 700 00:01:24 700", "1000 1000 1000 00:02:00 1000" }, Rows(Map.get_Layer(1), "Distance", "Manhattan", "Route_Dis", "Route_Time", "Shape"));
+            Assert.Equal(new[] { "500 700 900 00:00:32 900", "1000 1000 1000 00:02:00 1000" }, Rows(Map.get_Layer(0), "Distance", "Manhattan", "Route_Dis", "Route_Time", "Shape"));
         }
 
         /// <summary>Two layers joined by REF: each crime gets a line from the home with its key; a key with no home gets none.</summary>
@@ -181,14 +187,15 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "3", "1", "1", "2", "2" }, Rows(numbered, "CrimeOrder"));
         }
 
-        /// <summary>Ungrouped, by route length on the network, keeping no fields: one run of lines in date order.</summary>
+        /// <summary>Ungrouped, by route length on the network, keeping no fields: one run of lines in date order, each
+        /// along the streets from where its incidents snap to them ((100, 300) snaps to the highway at (0, 300)).</summary>
         [Fact]
         public void SequenceByRouteKeepsNoFieldsWhenAskedForNone()
         {
             Network();
             Sequence("(None)", "radKeepNone", "radRouteLength", false);
             ILayer lines = Map.get_Layer(0);
-            Assert.Equal(new[] { "1 141.42", "2 200", "3 300", "4 316.23" }, Rows(lines, "CrimeOrder", "Route_Dis"));
+            Assert.Equal(new[] { "1 200", "2 200", "3 300", "4 300" }, Rows(lines, "CrimeOrder", "Route_Dis"));
             Assert.Equal(5, ((IFeatureLayer)lines).FeatureClass.Fields.FieldCount);
         }
     }
