@@ -33,8 +33,19 @@ namespace ArcMapHost
                 Console.WriteLine(function.DisplayName + ": the tool is not licensed.");
                 return 3;
             }
-            IGPEnvironmentManager environment = Environments(factory);
+            return Run(function, parameters, Environments(factory));
+        }
+
+        /// <summary>Validate (a null message list fails it), Execute when it validates, the messages
+        /// printed; the exit code.</summary>
+        public static int Run(IGPFunction function, IArray parameters, IGPEnvironmentManager environment)
+        {
             IGPMessages messages = function.Validate(parameters, true, environment);
+            if (messages == null)
+            {
+                Console.WriteLine(function.DisplayName + ": the tool did not validate.");
+                return 1;
+            }
             if (!Failed(messages))
             {
                 messages = new GPMessagesClass();

@@ -96,17 +96,19 @@ namespace ZALLETIA.Tests
         /// <summary>A path in the temp folder written as on Windows (the raster name check refuses '/').</summary>
         private string Out(string name) { return Path.Combine(m_dir, name).Replace('/', '\\'); }
 
-        /// <summary>The tool from the factory, filled as the host fills it, validated (no error) and executed (no error message).</summary>
-        private static IGPFunction Run(string tool, params string[] values)
+        private IArray m_parameters;
+
+        /// <summary>The tool from the factory, filled as the host fills it (kept in m_parameters), validated (no error, no message box) and executed (no error message).</summary>
+        private IGPFunction Run(string tool, params string[] values)
         {
             IGPFunctionFactory factory = new CAGPFunctionFactory();
             IGPFunction function = factory.GetFunction(tool);
-            IArray parameters = GPHost.Fill(function, values);
+            IArray parameters = m_parameters = GPHost.Fill(function, values);
             GPEnvironmentManagerClass environment = GPHost.Environments(factory);
-            using (new DialogCloser())
+            using (DialogCloser closer = new DialogCloser())
             {
                 IGPMessages validation = function.Validate(parameters, true, environment);
-                Assert.False(((IGPMessage)validation).IsError(), validation.ToString());
+                Assert.False(((IGPMessage)validation).IsError() || closer.Answered > 0, validation.ToString());
                 IGPMessages messages = new GPMessagesClass();
                 function.Execute(parameters, new CancelTrackerClass(), environment, messages);
                 Assert.False(((IGPMessage)messages).IsError(), messages.ToString());
@@ -196,6 +198,10 @@ namespace ZALLETIA.Tests
             // One cell per hour and day: two on Monday 13:00, six in all.
             Dictionary<string, double> cells = Rows("clock", "Time_ID", "Incidents").Select(r => r.Split(' ')).ToDictionary(r => r[0], r => double.Parse(r[1]));
             Assert.Equal(new[] { 168, 2, 6.0 }, new[] { cells.Count, cells["13-1"], cells.Values.Sum() });
+            // The output's schema, set at validation, and its rows carry the template's Hours (one per hour cell).
+            IFields schema = ((IDETable)((IGPParameter)m_parameters.get_Element(10)).Value).Fields;
+            Assert.True(schema.FindField("Hours") >= 0 && schema.FindField("Time_ID") >= 0);
+            Assert.All(Rows("clock", "Hours"), h => Assert.Equal("1", h));
             Assert.True(new FileInfo(Out("clock.png")).Length > 0);
         }
 
@@ -226,6 +232,15 @@ namespace ZALLETIA.Tests
         {
             Run("CrimeCountsSimple", m_incidents, m_areas, "NAME", "false", Out("counts.shp"));
             Assert.Equal(new[] { "North 4", "South 1" }, Rows("counts", "NAME", "Total"));
+        }
+
+        [Fact]
+        public void HostEndsAToolThatDoesNotValidateWithExitCode1()
+        {
+            IGPFunctionFactory factory = new CAGPFunctionFactory();
+            IGPFunction function = factory.GetFunction("CrimeCountsSimple");
+            using (new DialogCloser())   // the tool's box for the transfer field the areas lack; its Validate then returns null
+                Assert.Equal(1, GPHost.Run(function, GPHost.Fill(function, m_incidents, m_areas, "NOPE", "false", Out("counts.shp")), GPHost.Environments(factory)));
         }
 
         [Fact]
