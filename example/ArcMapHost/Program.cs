@@ -1,8 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using ESRI.ArcGIS.ADF.CATIDs;
 using ESRI.ArcGIS.ArcMapUI;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.DataSourcesFile;
@@ -16,7 +19,8 @@ namespace ArcMapHost
     /// <summary>
     /// Does ArcMap's part for the extension: the stand-in application with a map of the shapefiles
     /// named on the command line (its workbooks opened in Excel, see Workbooks), the extension started
-    /// and enabled, the document events raised, its toolbar, menu and dockable windows shown.
+    /// and enabled, the document events raised, its toolbar, menu and dockable windows shown, and the
+    /// Customize menu offering the extension's commands that no bar holds.
     /// "--gp tool values..." runs one geoprocessing tool.
     /// </summary>
     public static class Host
@@ -38,8 +42,9 @@ namespace ArcMapHost
         }
 
         /// <summary>Sets InstallDir (and ArcGIS's own install key, as the ArcGIS setup writes it) to
-        /// this program's folder and creates the application, its map holding one layer per shapefile (a
-        /// network layer per street network .rs file).</summary>
+        /// this program's folder, registers the extension's classes as installing them does (each
+        /// [ComRegisterFunction] called) and creates the application, its map holding one layer per
+        /// shapefile (a network layer per street network .rs file).</summary>
         public static MxApplicationClass Setup(params string[] shapefiles)
         {
             string folder = Path.GetDirectoryName(typeof(Host).Assembly.Location);
@@ -52,6 +57,11 @@ namespace ArcMapHost
             {
                 key.SetValue("RealVersion", version);
                 key.SetValue("InstallDir", folder);
+            }
+            foreach (Type t in typeof(CAExtension).Assembly.GetTypes())
+            {
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(m => m.IsDefined(typeof(ComRegisterFunctionAttribute), false)))
+                    m.Invoke(null, new object[] { RegKey(t) });
             }
             MxApplicationClass app = new MxApplicationClass();
             IMap map = ((IMxDocument)app.Document).FocusMap;
@@ -75,7 +85,9 @@ namespace ArcMapHost
         }
 
         /// <summary>ArcMap's start: the extension is created and started, its saved state (enabled) is
-        /// set, the dockable windows and the toolbar are created, and the new document is announced.</summary>
+        /// set, the dockable windows and the toolbar are created, and the new document is announced;
+        /// the Customize menu then offers each command registered in the extension's category that
+        /// no bar holds, as ArcMap's Customize dialog lists it.</summary>
         public static CAExtension Start(MxApplicationClass app)
         {
             CAExtension extension = new CAExtension();
@@ -87,9 +99,23 @@ namespace ArcMapHost
             {
                 app.GetDockableWindow(new UIDClass { Value = id });
             }
-            ((CommandBarsClass)app.Document.CommandBars).AddBar(ToolbarID);
+            CommandBarsClass bars = (CommandBarsClass)app.Document.CommandBars;
+            bars.AddBar(ToolbarID);
             ((MxDocumentClass)app.Document).RaiseNewDocument();
+            ICommandBar customize = (ICommandBar)bars.Find("esriArcMapUI.MxCustomizeMenu", false, true);
+            object end = null;
+            foreach (Type t in typeof(CAExtension).Assembly.GetTypes().Where(t => CategoryRegistrations.IsRegistered("ESRI Mx Commands", RegKey(t))))
+            {
+                UID id = new UIDClass { Value = t.GUID.ToString("B") };
+                if (bars.Find(id, false, true) == null && bars.Find(id, false, false).Category == "Crime Analyst") customize.Add(id, ref end);
+            }
             return extension;
+        }
+
+        /// <summary>The key RegAsm names a class by when it calls the class's registration functions.</summary>
+        private static string RegKey(Type t)
+        {
+            return @"HKEY_CLASSES_ROOT\CLSID\" + t.GUID.ToString("B").ToUpperInvariant();
         }
     }
 }

@@ -4,6 +4,8 @@
 // literals, UPPER/LOWER, which RowFilter's case-insensitive compare makes unnecessary). Rows, cursors
 // (search, update, insert), spatial filters (NetTopologySuite) and selection sets (OID sets with set
 // operations) work on it. Changes to tables of a shapefile workspace are written back to the files.
+// Feature classes of file and personal geodatabases keep Shape_Length (lines, polygons) and Shape_Area
+// (polygons) from each feature's geometry when it is stored; shapefiles have no such fields.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -217,6 +219,10 @@ namespace ESRI.ArcGIS.Geodatabase
                 }
                 dr[f.Name] = ConvertValue(f, v);
             }
+            FeatureClassClass fc = this as FeatureClassClass;
+            IGeometry shape = fc == null ? null : dr[fc.ShapeFieldName] as IGeometry;
+            if (fc != null && fc.LengthField != null) dr[fc.LengthField.Name] = shape == null ? DBNull.Value : (object)((ICurve)shape).Length;
+            if (fc != null && fc.AreaField != null) dr[fc.AreaField.Name] = shape == null ? DBNull.Value : (object)((IArea)shape).Area;
         }
 
         // ----- queries -----
@@ -369,14 +375,24 @@ namespace ESRI.ArcGIS.Geodatabase
                 throw new COMException("The shape field is missing.", unchecked((int)0x80040354));
             }
             ShapeFieldName = m_fields.get_Field(i).Name;
+            // A geodatabase keeps each feature's length (lines and polygons) and area (polygons) in fields of its own.
+            bool gdb = workspace.Kind == WorkspaceKind.FileGDB || workspace.Kind == WorkspaceKind.AccessGDB;
+            if (gdb && (ShapeType == esriGeometryType.esriGeometryPolyline || ShapeType == esriGeometryType.esriGeometryPolygon)) LengthField = KeptField(ShapeFieldName + "_Length");
+            if (gdb && ShapeType == esriGeometryType.esriGeometryPolygon) AreaField = KeptField(ShapeFieldName + "_Area");
+        }
+
+        private IField KeptField(string name)
+        {
+            if (FindField(name) < 0) AddFieldInternal(new FieldClass { Name = name, Type = esriFieldType.esriFieldTypeDouble, Editable = false });
+            return m_fields.get_Field(FindField(name));
         }
 
         public override esriDatasetType Type { get { return esriDatasetType.esriDTFeatureClass; } }
         public string ShapeFieldName { get; private set; }
         public esriFeatureType FeatureType { get; private set; }
         public int FeatureClassID { get { return ObjectClassID; } }
-        public IField AreaField { get { return null; } }
-        public IField LengthField { get { return null; } }
+        public IField AreaField { get; private set; }
+        public IField LengthField { get; private set; }
         public IFeatureDataset FeatureDataset { get { return m_featureDataset; } }
 
         internal IGeometryDef GeometryDef { get { return m_fields.get_Field(FindField(ShapeFieldName)).GeometryDef; } }

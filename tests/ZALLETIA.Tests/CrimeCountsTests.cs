@@ -32,7 +32,7 @@ namespace ZALLETIA.Tests
         private readonly Timer m_closer = new Timer { Interval = 50 };
         private string[] m_unmatched;
 
-        /// <summary>Profile folders in the temp folder; a map with three areas and a dozen points
+        /// <summary>Profile folders in the temp folder; a map with three areas (North four times the others) and a dozen points
         /// (three outside every area, one blank and one empty class, ARSON and FRAUD in no class).
         /// Every modal dialog is answered OK; the values a MessageBoxLog lists are kept.</summary>
         public CrimeCountsTests()
@@ -55,7 +55,7 @@ namespace ZALLETIA.Tests
             Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
             new CAApplicationSettings { DefaultDirectory = Directory.CreateDirectory(Path.Combine(m_dir, "out.gdb")).FullName }.SaveAppSettings();
             m_map = ((IMxDocument)m_app.Document).FocusMap;
-            AddLayer("areas", "NAME", new[] { "North", "South", "East" }.Select((n, i) => Tuple.Create((Geometry)new Polygon(new LinearRing(new[] { new Coordinate(i * 100, 0), new Coordinate(i * 100, 100), new Coordinate(i * 100 + 100, 100), new Coordinate(i * 100 + 100, 0), new Coordinate(i * 100, 0) })), n)));
+            AddLayer("areas", "NAME", new[] { "North", "South", "East" }.Select((n, i) => Tuple.Create((Geometry)new Polygon(new LinearRing(new[] { new Coordinate(i * 100, 0), new Coordinate(i * 100, i == 0 ? 400 : 100), new Coordinate(i * 100 + 100, i == 0 ? 400 : 100), new Coordinate(i * 100 + 100, 0), new Coordinate(i * 100, 0) })), n)));
             AddLayer("crimes", "OFFENCE", new[] { "BURGLARY,10,10", "THEFT,20,20", "BURGLARY,30,30", " ,40,40", "ARSON,50,50", "THEFT,150,50", ",160,50", "ROBBERY,170,50", "BURGLARY,250,50", "FRAUD,500,500", "THEFT,-50,-50", "ARSON,150,150" }
                 .Select(s => s.Split(',')).Select(p => Tuple.Create((Geometry)new Point(double.Parse(p[1]), double.Parse(p[2])), p[0] == "" ? null : p[0])));
         }
@@ -100,10 +100,11 @@ namespace ZALLETIA.Tests
         }
 
         /// <summary>Finishes the form with a feature class output and the unmatched values shown;
-        /// gives the output layer's rows (field alias=value) and the values MessageBoxLog listed.</summary>
-        private Tuple<string[], string[]> Finish(frmCACrimeCounts form)
+        /// gives the output layer's rows (field alias=value, leaving out the fields the geodatabase keeps) and the values MessageBoxLog listed.</summary>
+        private Tuple<string[], string[]> Finish(frmCACrimeCounts form, string normalise = "<None>")
         {
             Call(form, "btnOK_Click");
+            Get<ComboBox>(form, "cboNormalise").Text = normalise;
             Get<RadioButton>(form, "radFC").Checked = true;
             Get<CheckBox>(form, "chkShowUnmatched").Checked = true;
             Call(form, "btnOK_Click");
@@ -114,7 +115,7 @@ namespace ZALLETIA.Tests
             List<string> rows = new List<string>();
             IFeatureCursor cursor = output.FeatureClass.Search(null, false);
             for (IFeature f = cursor.NextFeature(); f != null; f = cursor.NextFeature())
-                rows.Add(string.Join(" ", Enumerable.Range(0, fields.FieldCount).Where(i => fields.get_Field(i).Type != esriFieldType.esriFieldTypeGeometry && fields.get_Field(i).Type != esriFieldType.esriFieldTypeOID)
+                rows.Add(string.Join(" ", Enumerable.Range(0, fields.FieldCount).Where(i => fields.get_Field(i).Type != esriFieldType.esriFieldTypeGeometry && fields.get_Field(i).Editable)
                     .Select(i => fields.get_Field(i).AliasName + "=" + f.get_Value(i))));
             return Tuple.Create(rows.ToArray(), m_unmatched);
         }
@@ -141,6 +142,15 @@ namespace ZALLETIA.Tests
                 "NAME=South Burglary=0 Theft=2 No_Class=1 Unmatched=0 Total=3",
                 "NAME=East Burglary=1 Theft=0 No_Class=0 Unmatched=0 Total=1" }, result.Item1);
             Assert.Equal(new[] { "ARSON", "FRAUD" }, result.Item2);
+        }
+
+        /// <summary>Normalised by Shape_Area into the file geodatabase: the top break is South's 3 crimes ÷ 10000, not North's 5.</summary>
+        [Fact]
+        public void NormalisingByShapeAreaBreaksOnCountsPerArea()
+        {
+            Finish(CountsForm("radDynamic"), "<Shape_Area>");
+            IClassBreaksRenderer renderer = (IClassBreaksRenderer)((IGeoFeatureLayer)m_map.get_Layer(0)).Renderer;
+            Assert.Equal(3.0 / 10000, renderer.get_Break(renderer.BreakCount - 1), 10);
         }
 
         [Fact]

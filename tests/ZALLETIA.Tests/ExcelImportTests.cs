@@ -9,9 +9,11 @@ using System.Windows.Forms;
 using ClosedXML.Excel;
 using ESRI.ArcGIS.ArcMapUI;
 using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.Framework;
 using ESRI.ArcGIS.Geodatabase;
 using Xunit;
 using ZALLETIA.CrimeAnalyst.Core;
+using ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration;
 using ZALLETIA.CrimeAnalyst.Desktop.UI;
 using ZALLETIA.CrimeAnalyst.Tools.Excel;
 
@@ -24,6 +26,7 @@ namespace ZALLETIA.Tests
         private readonly Dictionary<string, string> m_env = new Dictionary<string, string>();
         private readonly Timer m_answer = new Timer { Interval = 100 };
         private string[] m_report;
+        private bool m_formShown;
 
         public ExcelImportTests()
         {
@@ -42,6 +45,7 @@ namespace ZALLETIA.Tests
                 foreach (Form modal in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
                 {
                     if (modal is frmCAShowReport) m_report = modal.Controls.OfType<TextBox>().Single().Lines;
+                    m_formShown |= modal is frmCAExcelImport;
                     modal.DialogResult = modal is frmCAShowReport ? DialogResult.OK : DialogResult.Yes;
                 }
             };
@@ -101,6 +105,18 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "BURGLARY 3 12.5", "ROBBERY 7 0.75" }, rows);
             Assert.Single(m_report);
             Assert.Contains(" 3:", m_report[0]);
+        }
+
+        /// <summary>The started example's Customize menu offers Import from Excel (on no bar); running it opens its form.</summary>
+        [Fact]
+        public void CustomizeMenuOfTheExampleRunsImportFromExcel()
+        {
+            OpenWorkbook();
+            MxApplicationClass app = ArcMapHost.Host.Setup();
+            ArcMapHost.Host.Start(app);
+            CommandItemClass customize = (CommandItemClass)app.Document.CommandBars.Find("esriArcMapUI.MxCustomizeMenu", false, true);
+            customize.Items.Single(i => i.Command is CACmdImportFromExcel).Command.OnClick();   // as a click does once a licence enables it
+            Assert.True(m_formShown);
         }
 
         /// <summary>The wrapper's own preview holds every data row of the selection (the last one was left out).</summary>

@@ -189,7 +189,7 @@ namespace ZALLETIA.Tests
             Sequence("(None)", "radKeepNone", "radRouteLength", false);
             ILayer lines = Map.get_Layer(0);
             Assert.Equal(new[] { "1 141.42", "2 200", "3 300", "4 316.23" }, Rows(lines, "CrimeOrder", "Route_Dis"));
-            Assert.Equal(5, ((IFeatureLayer)lines).FeatureClass.Fields.FieldCount);
+            Assert.Equal(6, ((IFeatureLayer)lines).FeatureClass.Fields.FieldCount);   // with the Shape_Length the geodatabase keeps
         }
     }
 }
