@@ -362,9 +362,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
             analysisSpatialExtent = calculateSpatialExtent(out analysisExtent);
             IPoint cellCentre = new PointClass();
             
-            // The origin passed to CreateRasterDataset is the centre of the lower-left cell, half
-            // a cell in from the corner. For example, XMin 1000 with 10-unit cells gives 1005.
-            cellCentre.PutCoords(analysisSpatialExtent.XMin + (outCellSize/2) , analysisSpatialExtent.YMin + (outCellSize/2));
+            // The origin passed to CreateRasterDataset is the lower-left corner of the shared extent.
+            cellCentre.PutCoords(analysisSpatialExtent.XMin, analysisSpatialExtent.YMin);
             // Truncation drops any part cell at the right or top edge. For example, a width of
             // 1005 with 10-unit cells gives 100 columns.
             int nOutColumns = (int)(analysisExtent.Width / outCellSize);

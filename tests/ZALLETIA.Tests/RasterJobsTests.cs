@@ -109,19 +109,20 @@ namespace ZALLETIA.Tests
             return new FeatureLayerClass { FeatureClass = fc, Name = name };
         }
 
-        private static IPolygon Triangle(double size)
+        /// <summary>A closed ring through the given x, y pairs.</summary>
+        private static IPolygon Ring(params double[] xy)
         {
             IPointCollection p = new PolygonClass();
             object m = Type.Missing;
-            foreach (double[] xy in new[] { new double[] { 0, 0 }, new[] { size, 0 }, new[] { 0, size }, new double[] { 0, 0 } }) p.AddPoint(new PointClass { X = xy[0], Y = xy[1] }, ref m, ref m);
+            for (int i = 0; i <= xy.Length; i += 2) p.AddPoint(new PointClass { X = xy[i % xy.Length], Y = xy[(i + 1) % xy.Length] }, ref m, ref m);
             return (IPolygon)p;
         }
 
-        /// <summary>Opens frmCAHotspot on three weighted incidents and a mask triangle, and presses OK (bandwidth 250, cells of 100).</summary>
-        private MxApplicationClass Hotspot()
+        /// <summary>Opens frmCAHotspot on three weighted incidents and the mask, and presses OK (bandwidth 250, cells of 100).</summary>
+        private MxApplicationClass Hotspot(IPolygon mask)
         {
             IFeatureLayer incidents = Layer("CrimeData", esriGeometryType.esriGeometryPoint, new PointClass { X = 1050, Y = 1050 }, new PointClass { X = 950, Y = 950 }, new PointClass { X = 1250, Y = 850 });
-            MxApplicationClass app = App(incidents, Layer("Area", esriGeometryType.esriGeometryPolygon, Triangle(2600)));
+            MxApplicationClass app = App(incidents, Layer("Area", esriGeometryType.esriGeometryPolygon, mask));
             using (new DialogCloser())
             using (frmCAHotspot form = new frmCAHotspot(app, new HotspotDefaults()))
             {
@@ -143,7 +144,7 @@ namespace ZALLETIA.Tests
         [Fact]
         public void HotspotFormStampsTheWholeWeightedKernelInsideTheMask()
         {
-            MxApplicationClass app = Hotspot();
+            MxApplicationClass app = Hotspot(Ring(0, 0, 2600, 0, 0, 2600));
             IRasterLayer layer = (IRasterLayer)Map(app).get_Layer(0);
             RasterDatasetClass grid = ((RasterClass)layer.Raster).Dataset;
             Assert.IsAssignableFrom<IRasterStretchColorRampRenderer>(layer.Renderer);
@@ -165,12 +166,27 @@ namespace ZALLETIA.Tests
             Assert.NotEqual(grid.NoData, grid.Values[20, 5]);
         }
 
+        /// <summary>
+        /// frmCAHotspot's OK with an L-shaped mask, the square 1000..2000 without its top-right quarter, on the 11 x 11
+        /// grid from (1000, 1000): exactly the cells whose centres lie inside the L keep a value, the row just below the
+        /// inner corner included; all others are NoData.
+        /// </summary>
+        [Fact]
+        public void HotspotFormKeepsTheCellsCentredInsideAnLShapedMask()
+        {
+            RasterDatasetClass grid = ((RasterClass)((IRasterLayer)Map(Hotspot(Ring(1000, 1000, 2000, 1000, 2000, 1500, 1500, 1500, 1500, 2000, 1000, 2000))).get_Layer(0)).Raster).Dataset;
+            Assert.Equal(new[] { 11, 11 }, new[] { grid.Rows, grid.Columns });
+            for (int r = 0; r < 11; r++)
+                for (int c = 0; c < 11; c++)
+                    Assert.True((r > 0 && c < 10 && (r > 5 || c < 5)) == (grid.Values[r, c] != grid.NoData), r + "," + c);
+        }
+
         /// <summary>A raster folder whose path holds a space: OK warns and stops, and no raster is made or added.</summary>
         [Fact]
         public void HotspotFormStopsOnAnInvalidRasterFolder()
         {
             Settings(Path.Combine(m_dir, "my rasters"));
-            MxApplicationClass app = Hotspot();
+            MxApplicationClass app = Hotspot(Ring(0, 0, 2600, 0, 0, 2600));
             Assert.Equal(2, Map(app).LayerCount);
             Assert.Empty(Directory.GetFiles(Path.Combine(m_dir, "my rasters")));
         }
@@ -214,7 +230,7 @@ namespace ZALLETIA.Tests
 
         /// <summary>
         /// frmCARasterCalculator dividing a 4 x 4 raster of 10 m cells (2 x 2 blocks of one value) by a 3 x 3 raster of
-        /// 20 m cells reaching further up and right: the result covers the shared extent at 20 m, each cell the
+        /// 20 m cells reaching further up and right: the result covers exactly the shared extent at 20 m, each cell the
         /// quotient of the two cells there, and is added to the map.
         /// </summary>
         [Fact]
@@ -235,6 +251,7 @@ namespace ZALLETIA.Tests
             RasterDatasetClass result = ((RasterClass)((IRasterLayer)Map(app).get_Layer(0)).Raster).Dataset;
             Assert.Equal(new double[,] { { 4, 6 }, { 1, 1 } }, result.Values);
             Assert.Equal(20, result.CellSize);
+            Assert.Equal(new double[] { 1000, 1000 }, new[] { result.XMin, result.YMin });
             Assert.Equal(4, ((IRasterProps)a.Raster).Width);
         }
     }

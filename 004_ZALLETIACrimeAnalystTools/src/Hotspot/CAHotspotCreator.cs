@@ -1384,7 +1384,7 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Hotspot
                         }
                     }
 
-                    UpdateActiveEdges(intCurrentPoint, ref activeEdges, ref globalEdges, ref intActives);
+                    UpdateActiveEdges(intCurrentPoint + 1, ref activeEdges, ref globalEdges, ref intActives);
                     //move active edges along raster by their slopes
                 }
                 // Rows before the first edge row and past the last one lie outside every polygon
@@ -1488,8 +1488,9 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Hotspot
         }
 
         /// <summary>
-        /// Per scanline: retires edges that end on this row, advances the others by their slope,
-        /// adds newly reached edges, and re-sorts the list by x.
+        /// Readies the list for scanline n_Scanline: an edge covers rows Ymin to Ymax - 1, so it retires
+        /// edges whose Ymax is this row, advances the others by their slope, adds the edges starting on
+        /// this row, and re-sorts the list by x.
         /// </summary>
         private void UpdateActiveEdges(int n_Scanline, ref Edge[] GlobalEdges,
                       ref Edge[] ActiveEdges, ref int n_ActiveEdges)
