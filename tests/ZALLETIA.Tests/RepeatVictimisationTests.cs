@@ -18,12 +18,13 @@ namespace ZALLETIA.Tests
     public class RepeatVictimisationTests : IDisposable
     {
         private readonly string m_dir = Path.Combine(Path.GetTempPath(), "rv" + Guid.NewGuid().ToString("N"));
-        private readonly CAApplicationSettings m_settings = new CAApplicationSettings { DefaultXCoordFields = new ArrayList { "X" }, DefaultYCoordFields = new ArrayList { "Y" } };
+        private readonly CAApplicationSettings m_settings;
         private IFeatureLayer m_layer;
 
         public RepeatVictimisationTests()
         {
             TestSetup.Init();
+            m_settings = new CAApplicationSettings { DefaultXCoordFields = new ArrayList { "X" }, DefaultYCoordFields = new ArrayList { "Y" } };
             Directory.CreateDirectory(m_dir);
             m_layer = Layer("victims", new object[,] { { "1 HIGH ST", 100.0, 100.0 }, { "2 LOW RD", 200.2, 199.9 }, { "1 HIGH ST", 100.0, 100.0 }, { "3 MILL LN", 500.0, 500.0 }, { "1 HIGH ST", 100.0, 100.0 }, { "2 LOW RD", 199.8, 200.3 } });
         }
