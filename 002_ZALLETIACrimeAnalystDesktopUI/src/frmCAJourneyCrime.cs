@@ -2099,12 +2099,10 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 										FieldMapping FM = (FieldMapping)m_FieldMappings[i];
 
 										fromFeatureIndex = feature.Fields.FindField(FM.fromField);
-										// Mapped names longer than ten characters are looked up in
-										// a personal geodatabase by the ten characters starting at
-										// index 1, so "Crime_Address" is searched for as
-										// "rime_Addre".
-										if ((FM.toField.Length > 10) & (m_DBType == CAUtility.CADataTypes.esriPersonalGDB))
-											toFeatureIndex = featureBfr.Fields.FindField(FM.toField.Substring(1,10));
+										// A shapefile keeps the first ten characters of a field
+										// name, so a longer mapped name is looked up by those.
+										if ((FM.toField.Length > 10) & (m_DBType == CAUtility.CADataTypes.ShapeFile))
+											toFeatureIndex = featureBfr.Fields.FindField(FM.toField.Substring(0,10));
 										else
 											toFeatureIndex = featureBfr.Fields.FindField(FM.toField);
 
@@ -2564,12 +2562,9 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 									if(FM.firstFC)
 									{
 										fromFeatureIndex = featureFrom.Fields.FindField(FM.fromField);
-										// Same ten character lookup as in the single layer case: a
-										// mapped name longer than ten characters is searched for
-										// by the ten characters from index 1 when writing to a
-										// personal geodatabase.
-										if ((FM.toField.Length > 10) & (m_DBType == CAUtility.CADataTypes.esriPersonalGDB))
-											toFeatureIndex = featureBfr.Fields.FindField(FM.toField.Substring(1,10));
+										// Same ten character lookup as in the single layer case.
+										if ((FM.toField.Length > 10) & (m_DBType == CAUtility.CADataTypes.ShapeFile))
+											toFeatureIndex = featureBfr.Fields.FindField(FM.toField.Substring(0,10));
 										else
 											toFeatureIndex = featureBfr.Fields.FindField(FM.toField);
 
@@ -2581,8 +2576,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 										fromFeatureIndex = featureTo.Fields.FindField(FM.fromField);
 										// Fields mapped from the to layer use the same shortened
 										// lookup as fields from the from layer.
-										if ((FM.toField.Length > 10) & (m_DBType == CAUtility.CADataTypes.esriPersonalGDB))
-											toFeatureIndex = featureBfr.Fields.FindField(FM.toField.Substring(1,10));
+										if ((FM.toField.Length > 10) & (m_DBType == CAUtility.CADataTypes.ShapeFile))
+											toFeatureIndex = featureBfr.Fields.FindField(FM.toField.Substring(0,10));
 										else
 											toFeatureIndex = featureBfr.Fields.FindField(FM.toField);
 

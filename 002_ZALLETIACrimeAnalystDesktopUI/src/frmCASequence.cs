@@ -1706,8 +1706,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 						if (template.firstFC)
 						{
 							sourceInd = featureFrom.Fields.FindField(template.fromField);
-							if (template.toField.Length > 10 & m_DBType == CAUtility.CADataTypes.PersonalGDB)
-								bufferInd = featureBuff.Fields.FindField(template.toField.Substring(1,10));
+							if (template.toField.Length > 10 & m_DBType == CAUtility.CADataTypes.Shapefile)
+								bufferInd = featureBuff.Fields.FindField(template.toField.Substring(0,10));
 							else
 								bufferInd = featureBuff.Fields.FindField(template.toField);
 							// Nulls are skipped, so the buffer value is left as it is.
@@ -1717,8 +1717,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 						else
 						{
 							sourceInd = featureTo.Fields.FindField(template.fromField);
-							if (template.toField.Length > 10 & m_DBType == CAUtility.CADataTypes.PersonalGDB)
-								bufferInd = featureBuff.Fields.FindField(template.toField.Substring(1,10));
+							if (template.toField.Length > 10 & m_DBType == CAUtility.CADataTypes.Shapefile)
+								bufferInd = featureBuff.Fields.FindField(template.toField.Substring(0,10));
 							else
 								bufferInd = featureBuff.Fields.FindField(template.toField);
 							if (featureTo.get_Value(sourceInd) != DBNull.Value)

@@ -136,6 +136,21 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "A BURGLARY 50 70", "A ROBBERY 100 100", "B THEFT 500 500" }, Rows(Map.get_Layer(0), "REF", "TYPE", "Distance", "Manhattan"));
         }
 
+        /// <summary>Both layers' ten-letter key is kept, the second as PERSON_REF_1 (eleven letters), each with its value.</summary>
+        [Fact]
+        public void TwoLayerJourneysKeepFieldsOfLongNames()
+        {
+            Points("homes", new[] { "PERSON_REF" }, new object[] { 0.0, 0.0, "A" });
+            Points("crimes", new[] { "PERSON_REF" }, new object[] { 30.0, 40.0, "A" });
+            Journeys(form =>
+            {
+                Get<RadioButton>(form, "radTwoFC").Checked = true;
+                Pick(form, "cboFromLayer", "homes");
+                Pick(form, "cboToLayer", "crimes");
+            });
+            Assert.Equal(new[] { "A A 50" }, Rows(Map.get_Layer(0), "PERSON_REF", "PERSON_REF_1", "Distance"));
+        }
+
         /// <summary>Geographic data (WGS 1984): geodesic metres through the projection engine, one degree east and one north of (0, 0).</summary>
         [Fact]
         public void GeographicJourneysAreMeasuredOnTheEllipsoid()
@@ -146,10 +161,10 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "156899.57 221893.88" }, Rows(Map.get_Layer(0), "Distance", "Manhattan"));
         }
 
-        /// <summary>Five dated incidents of two gangs (ids 0-4), then the sequence form run on them to a line feature class.</summary>
-        private void Sequence(string group, string keep, string lines, bool numberIncidents)
+        /// <summary>Five dated incidents of two gangs (ids 0-4, the gang in the field named), then the sequence form run on them to a line feature class.</summary>
+        private void Sequence(string group, string keep, string lines, bool numberIncidents, string gang = "GANG")
         {
-            Points("incidents", new[] { "GANG", "DATE" }, new object[] { 0.0, 0.0, "A", new DateTime(2024, 1, 3) }, new object[] { 100.0, 0.0, "B", new DateTime(2023, 12, 31) },
+            Points("incidents", new[] { gang, "DATE" }, new object[] { 0.0, 0.0, "A", new DateTime(2024, 1, 3) }, new object[] { 100.0, 0.0, "B", new DateTime(2023, 12, 31) },
                 new object[] { 0.0, 100.0, "A", new DateTime(2024, 1, 1) }, new object[] { 100.0, 300.0, "B", new DateTime(2024, 1, 5) }, new object[] { 0.0, 300.0, "A", new DateTime(2024, 1, 2) });
             ESRI.ArcGIS.Framework.IApplication app = m_app;
             using (new DialogCloser())
@@ -190,6 +205,14 @@ namespace ZALLETIA.Tests
             ILayer lines = Map.get_Layer(0);
             Assert.Equal(new[] { "1 141.42", "2 200", "3 300", "4 316.23" }, Rows(lines, "CrimeOrder", "Route_Dis"));
             Assert.Equal(5, ((IFeatureLayer)lines).FeatureClass.Fields.FieldCount);
+        }
+
+        /// <summary>Keeping all fields of a nine-letter gang field: each line holds it from both ends as F_GANG_NAME and T_GANG_NAME.</summary>
+        [Fact]
+        public void SequenceKeepsFieldsOfLongNames()
+        {
+            Sequence("(None)", "radKeepAll", "radStraightLines", false, "GANG_NAME");
+            Assert.Equal(new[] { "1 B A", "2 A A", "3 A A", "4 A B" }, Rows(Map.get_Layer(0), "CrimeOrder", "F_GANG_NAME", "T_GANG_NAME"));
         }
     }
 }
