@@ -51,14 +51,12 @@ namespace ArcMapHost
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ZALLETIA\Tools\AnalystSuite"))
             {
                 key.SetValue("InstallDir", folder);
-                key.Flush();   // Mono writes a changed key on a timer, truncating the file that another open may be reading
             }
             string version = ESRI.ArcGIS.RuntimeManager.ActiveRuntime.Version;
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ESRI\Desktop" + version))
             {
                 key.SetValue("RealVersion", version);
                 key.SetValue("InstallDir", folder);
-                key.Flush();
             }
             foreach (Type t in typeof(CAExtension).Assembly.GetTypes())
             {

@@ -15,7 +15,6 @@ namespace ZALLETIA.Tests
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\ZALLETIA\Tools\AnalystSuite"))
             {
                 key.SetValue("InstallDir", Path.GetDirectoryName(typeof(TestSetup).Assembly.Location));
-                key.Flush();   // written now, not by Mono's timer while another open reads the file
             }
             // The user's local profile exists, so no first-run question stops a test on a new machine.
             Directory.CreateDirectory(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)ZALLETIA.CrimeAnalyst.Core.CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
