@@ -22,6 +22,7 @@ namespace ZALLETIA.Tests
             Directory.CreateDirectory(dir);
             string shp = Path.Combine(dir, "crimes.shp");
             Shapefile.WriteAllFeatures(new[] { new Feature(new Point(530000, 180000), new AttributesTable { { "ID", 1 } }) }, shp);
+            TestSetup.Init();
             using (new DialogCloser())
             {
                 MxApplicationClass app = ArcMapHost.Host.Setup(shp);

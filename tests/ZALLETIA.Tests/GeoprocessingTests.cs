@@ -35,6 +35,7 @@ namespace ZALLETIA.Tests
 
         public GeoprocessingTests()
         {
+            TestSetup.Init();
             Host.Setup();   // InstallDir and ArcGIS's own key, as the host sets them before --gp
             Directory.CreateDirectory(m_dir);
             foreach (string v in new[] { "XDG_DATA_HOME", "XDG_CONFIG_HOME" })

@@ -1,5 +1,8 @@
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using Microsoft.Win32;
+using ZALLETIA.CrimeAnalyst.Core;
 
 namespace ZALLETIA.Tests
 {
@@ -16,8 +19,12 @@ namespace ZALLETIA.Tests
             {
                 key.SetValue("InstallDir", Path.GetDirectoryName(typeof(TestSetup).Assembly.Location));
             }
+            // Mono's registry is not safe across threads, so the resource loader's thread reads the
+            // install folder (and loads every set) before any lookup here reads it too.
+            FieldInfo loaded = typeof(CAResourceManager).GetField("_loadedResources", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (int i = 0; i < 100 && loaded.GetValue(CAResourceManager.Instance) == null; i++) Thread.Sleep(50);
             // The user's local profile exists, so no first-run question stops a test on a new machine.
-            Directory.CreateDirectory(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)ZALLETIA.CrimeAnalyst.Core.CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
+            Directory.CreateDirectory(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
         }
 
         public static void Init() { }
