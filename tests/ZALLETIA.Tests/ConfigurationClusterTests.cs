@@ -50,12 +50,7 @@ namespace ZALLETIA.Tests
         [Fact]
         public void ConfigurationSavedThroughTheFormLoadsBackAndListenersPickItUp()
         {
-            foreach (string v in new[] { "XDG_DATA_HOME", "XDG_CONFIG_HOME" })
-            {
-                m_env[v] = Environment.GetEnvironmentVariable(v);
-                Environment.SetEnvironmentVariable(v, Path.Combine(m_dir, v));
-            }
-            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
+            TestSetup.UseTempProfile(m_dir, m_env);
             string std = Directory.CreateDirectory(Path.Combine(m_dir, "std")).FullName, user = Directory.CreateDirectory(Path.Combine(m_dir, "user")).FullName;
             File.WriteAllText(Path.Combine(user, "Burglary.exp"), "\"TYPE\" = 'BURGLARY'");
             IApplication app = new MxApplicationClass();

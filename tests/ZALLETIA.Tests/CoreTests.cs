@@ -37,17 +37,6 @@ namespace ZALLETIA.Tests
             try { Directory.Delete(m_dir, true); } catch (IOException) { }
         }
 
-        /// <summary>Points the user profile folders into the temp folder, with the local profile present.</summary>
-        private void UseTempProfile()
-        {
-            foreach (string v in new[] { "XDG_DATA_HOME", "XDG_CONFIG_HOME" })
-            {
-                m_env[v] = Environment.GetEnvironmentVariable(v);
-                Environment.SetEnvironmentVariable(v, Path.Combine(m_dir, v));
-            }
-            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
-        }
-
         private static IField NewField(string name, esriFieldType type, IGeometryDef def = null)
         {
             IFieldEdit f = new FieldClass();
@@ -87,7 +76,7 @@ namespace ZALLETIA.Tests
         [Fact]
         public void SettingsAreSavedAndLoadedBackUnchanged()
         {
-            UseTempProfile();
+            TestSetup.UseTempProfile(m_dir, m_env);
             CAApplicationSettings saved = new CAApplicationSettings();
             saved.LoadAppSettings();
             saved.DefaultDirectory = m_dir;
@@ -187,7 +176,7 @@ namespace ZALLETIA.Tests
         [Fact]
         public void ClassificationSchemeSavedLoadedAndOlderVersionDropped()
         {
-            UseTempProfile();
+            TestSetup.UseTempProfile(m_dir, m_env);
             CACrimeCountsClasses classes = new CACrimeCountsClasses();
             classes.LoadAppSettings();
             ClassificationElement burglary = new ClassificationElement { alias = "Burglary", possibleValues = new ArrayList { "28", "29" } };

@@ -47,12 +47,7 @@ namespace ZALLETIA.Tests
                 }
             };
             m_closer.Start();
-            foreach (string v in new[] { "XDG_DATA_HOME", "XDG_CONFIG_HOME" })
-            {
-                m_env[v] = Environment.GetEnvironmentVariable(v);
-                Environment.SetEnvironmentVariable(v, Path.Combine(m_dir, v));
-            }
-            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
+            TestSetup.UseTempProfile(m_dir, m_env);
             new CAApplicationSettings { DefaultDirectory = Directory.CreateDirectory(Path.Combine(m_dir, "out.gdb")).FullName }.SaveAppSettings();
             m_map = ((IMxDocument)m_app.Document).FocusMap;
             AddLayer("areas", "NAME", new[] { "North", "South", "East" }.Select((n, i) => Tuple.Create((Geometry)new Polygon(new LinearRing(new[] { new Coordinate(i * 100, 0), new Coordinate(i * 100, i == 0 ? 400 : 100), new Coordinate(i * 100 + 100, i == 0 ? 400 : 100), new Coordinate(i * 100 + 100, 0), new Coordinate(i * 100, 0) })), n)));

@@ -32,12 +32,7 @@ namespace ZALLETIA.Tests
         {
             TestSetup.Init();
             Directory.CreateDirectory(m_dir);
-            foreach (string v in new[] { "XDG_DATA_HOME", "XDG_CONFIG_HOME" })
-            {
-                m_env[v] = Environment.GetEnvironmentVariable(v);
-                Environment.SetEnvironmentVariable(v, Path.Combine(m_dir, v));
-            }
-            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
+            TestSetup.UseTempProfile(m_dir, m_env);
             new CAApplicationSettings { DefaultDirectory = m_dir }.SaveAppSettings();
             // "Show the errors?" is answered Yes; the report is read and closed.
             m_answer.Tick += (s, e) =>

@@ -38,12 +38,7 @@ namespace ZALLETIA.Tests
             TestSetup.Init();
             Host.Setup();   // InstallDir and ArcGIS's own key, as the host sets them before --gp
             Directory.CreateDirectory(m_dir);
-            foreach (string v in new[] { "XDG_DATA_HOME", "XDG_CONFIG_HOME" })
-            {
-                m_env[v] = Environment.GetEnvironmentVariable(v);
-                Environment.SetEnvironmentVariable(v, Path.Combine(m_dir, v));
-            }
-            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
+            TestSetup.UseTempProfile(m_dir, m_env);
             CAApplicationSettings settings = new CAApplicationSettings();
             settings.LoadAppSettings();
             settings.DefaultRasterLocation = Out("");

@@ -27,12 +27,7 @@ namespace ZALLETIA.Tests
         public JourneySequenceTests()
         {
             TestSetup.Init();
-            foreach (string v in new[] { "XDG_DATA_HOME", "XDG_CONFIG_HOME" })
-            {
-                m_env[v] = Environment.GetEnvironmentVariable(v);
-                Environment.SetEnvironmentVariable(v, Path.Combine(m_dir, v));
-            }
-            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
+            TestSetup.UseTempProfile(m_dir, m_env);
             new CAApplicationSettings { DefaultDirectory = Directory.CreateDirectory(Path.Combine(m_dir, "out.gdb")).FullName }.SaveAppSettings();
         }
 

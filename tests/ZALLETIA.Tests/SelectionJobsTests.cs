@@ -40,12 +40,7 @@ namespace ZALLETIA.Tests
         public SelectionJobsTests()
         {
             TestSetup.Init();
-            foreach (string v in new[] { "XDG_DATA_HOME", "XDG_CONFIG_HOME" })
-            {
-                m_env[v] = Environment.GetEnvironmentVariable(v);
-                Environment.SetEnvironmentVariable(v, Path.Combine(m_dir, v));
-            }
-            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
+            TestSetup.UseTempProfile(m_dir, m_env);
             string shp = Path.Combine(m_dir, "incidents.shp");
             object[,] rows = { { "BURGLARY", 4, "10:00" }, { "THEFT", 4, "22:30" }, { "BURGLARY", 5, "11:00" }, { "THEFT", 11, "09:15" }, { "BURGLARY", 20, "10:30" }, { "ASSAULT", 11, "14:00" } };
             Shapefile.WriteAllFeatures(Enumerable.Range(0, 6).Select(i => new Feature(new Point(i, i), new AttributesTable { { "OFFENCE", rows[i, 0] }, { "FROM_DATE", new DateTime(2024, 3, (int)rows[i, 1]) }, { "FROM_TIME", rows[i, 2] } })), shp);

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -24,9 +26,26 @@ namespace ZALLETIA.Tests
             FieldInfo loaded = typeof(CAResourceManager).GetField("_loadedResources", BindingFlags.NonPublic | BindingFlags.Instance);
             for (int i = 0; i < 100 && loaded.GetValue(CAResourceManager.Instance) == null; i++) Thread.Sleep(50);
             // The user's local profile exists, so no first-run question stops a test on a new machine.
-            Directory.CreateDirectory(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
+            CreateLocalProfile();
         }
 
         public static void Init() { }
+
+        /// <summary>Points the user profile folders into dir (their old values kept in saved, for the
+        /// test to put back), with the local profile present.</summary>
+        public static void UseTempProfile(string dir, Dictionary<string, string> saved)
+        {
+            foreach (string v in new[] { "XDG_DATA_HOME", "XDG_CONFIG_HOME" })
+            {
+                saved[v] = Environment.GetEnvironmentVariable(v);
+                Environment.SetEnvironmentVariable(v, Path.Combine(dir, v));
+            }
+            CreateLocalProfile();
+        }
+
+        private static void CreateLocalProfile()
+        {
+            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZALLETIA", (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")));
+        }
     }
 }
