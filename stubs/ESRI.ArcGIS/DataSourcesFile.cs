@@ -198,11 +198,13 @@ namespace ESRI.ArcGIS.DataSourcesFile
             {
                 string[] f = street.Split(new[] { ' ', '\t' }, 3, StringSplitOptions.RemoveEmptyEntries);
                 Nts.Coordinate[] c = new NetTopologySuite.IO.WKTReader().Read(f[2]).Coordinates;
+                esriSMRoadType type = (esriSMRoadType)Enum.Parse(typeof(esriSMRoadType), "esriSMRoad" + f[0], true);
+                double speed = double.Parse(f[1], CultureInfo.InvariantCulture) / 3.6;
                 for (int i = 0; i + 1 < c.Length; i++)
                 {
                     m_segments.Add(new Nts.LineSegment(c[i], c[i + 1]));
-                    m_types.Add((esriSMRoadType)Enum.Parse(typeof(esriSMRoadType), "esriSMRoad" + f[0], true));
-                    m_speeds.Add(double.Parse(f[1], CultureInfo.InvariantCulture) / 3.6);
+                    m_types.Add(type);
+                    m_speeds.Add(speed);
                 }
             }
         }
