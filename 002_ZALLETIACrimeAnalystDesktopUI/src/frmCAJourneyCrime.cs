@@ -2106,8 +2106,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 										else
 											toFeatureIndex = featureBfr.Fields.FindField(FM.toField);
 
-										if(feature.get_Value(fromFeatureIndex) != System.DBNull.Value)
-											featureBfr.set_Value(toFeatureIndex, feature.get_Value(fromFeatureIndex));
+										featureBfr.set_Value(toFeatureIndex, feature.get_Value(fromFeatureIndex));
 									}
 
 									// Distance fields are set after the copied attributes, so a
@@ -2568,8 +2567,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 										else
 											toFeatureIndex = featureBfr.Fields.FindField(FM.toField);
 
-										if(featureFrom.get_Value(fromFeatureIndex) != System.DBNull.Value)
-											featureBfr.set_Value(toFeatureIndex, featureFrom.get_Value(fromFeatureIndex));
+										featureBfr.set_Value(toFeatureIndex, featureFrom.get_Value(fromFeatureIndex));
 									}
 									else
 									{
@@ -2581,8 +2579,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 										else
 											toFeatureIndex = featureBfr.Fields.FindField(FM.toField);
 
-										if(featureTo.get_Value(fromFeatureIndex) != System.DBNull.Value)
-											featureBfr.set_Value(toFeatureIndex, featureTo.get_Value(fromFeatureIndex));
+										featureBfr.set_Value(toFeatureIndex, featureTo.get_Value(fromFeatureIndex));
 									}
 								}
 

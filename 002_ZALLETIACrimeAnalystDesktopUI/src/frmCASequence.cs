@@ -1686,7 +1686,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 
 				// Check feature is within domain limits
 				relOperator = (IRelationalOperator)domainEnv;
-				if (!relOperator.Contains(polyline))
+				if (!polyline.IsEmpty && !relOperator.Contains(polyline))
 				{
 					MessageBox.Show((string)_resManager.GetResource(c_resources, "OutOfBounds1") + "\n" + (string)_resManager.GetResource(c_resources, "OutOfBounds2"), (string)_resManager.GetResource("CrimeAnalyst", "ShortTitle"));
 					// ApplicationException is rethrown by InsertJourneyIntoFC, not turned into a
@@ -1710,9 +1710,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 								bufferInd = featureBuff.Fields.FindField(template.toField.Substring(0,10));
 							else
 								bufferInd = featureBuff.Fields.FindField(template.toField);
-							// Nulls are skipped, so the buffer value is left as it is.
-							if (featureFrom.get_Value(sourceInd) != DBNull.Value)
-								featureBuff.set_Value(bufferInd, featureFrom.get_Value(sourceInd));
+							featureBuff.set_Value(bufferInd, featureFrom.get_Value(sourceInd));
 						}
 						else
 						{
@@ -1721,8 +1719,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 								bufferInd = featureBuff.Fields.FindField(template.toField.Substring(0,10));
 							else
 								bufferInd = featureBuff.Fields.FindField(template.toField);
-							if (featureTo.get_Value(sourceInd) != DBNull.Value)
-								featureBuff.set_Value(bufferInd, featureTo.get_Value(sourceInd));
+							featureBuff.set_Value(bufferInd, featureTo.get_Value(sourceInd));
 						}
 					}
 				}

@@ -122,19 +122,20 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "500 700 900 00:00:32 900", "1000 1000 1000 00:02:00 1000" }, Rows(Map.get_Layer(0), "Distance", "Manhattan", "Route_Dis", "Route_Time", "Shape"));
         }
 
-        /// <summary>Two layers joined by REF: each crime gets a line from the home with its key; a key with no home gets none.</summary>
+        /// <summary>Two layers joined by REF: each crime gets a line from the home with its key; a key with no home gets none.
+        /// A crime's null TYPE stays null on its line.</summary>
         [Fact]
         public void TwoLayerJourneysJoinHomesToTheirCrimesByKey()
         {
             Points("homes", new[] { "REF" }, new object[] { 0.0, 0.0, "A" }, new object[] { 500.0, 500.0, "B" });
-            Points("crimes", new[] { "REF", "TYPE" }, new object[] { 30.0, 40.0, "A", "BURGLARY" }, new object[] { 500.0, 0.0, "B", "THEFT" }, new object[] { 9.0, 9.0, "C", "ARSON" }, new object[] { 0.0, 100.0, "A", "ROBBERY" });
+            Points("crimes", new[] { "REF", "TYPE" }, new object[] { 30.0, 40.0, "A", "BURGLARY" }, new object[] { 500.0, 0.0, "B", "THEFT" }, new object[] { 9.0, 9.0, "C", "ARSON" }, new object[] { 0.0, 100.0, "A", DBNull.Value });
             Journeys(form =>
             {
                 Get<RadioButton>(form, "radTwoFC").Checked = true;
                 Pick(form, "cboFromLayer", "homes");
                 Pick(form, "cboToLayer", "crimes");
             });
-            Assert.Equal(new[] { "A BURGLARY 50 70", "A ROBBERY 100 100", "B THEFT 500 500" }, Rows(Map.get_Layer(0), "REF", "TYPE", "Distance", "Manhattan"));
+            Assert.Equal(new[] { "A BURGLARY 50 70", "A  100 100", "B THEFT 500 500" }, Rows(Map.get_Layer(0), "REF", "TYPE", "Distance", "Manhattan"));
         }
 
         /// <summary>Both layers' ten-letter key is kept, the second as PERSON_REF_1 (eleven letters), each with its value.</summary>
@@ -162,11 +163,11 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "156899.57 221893.88" }, Rows(Map.get_Layer(0), "Distance", "Manhattan"));
         }
 
-        /// <summary>Five dated incidents of two gangs (ids 0-4, the gang in the field named), then the sequence form run on them to a line feature class.</summary>
-        private void Sequence(string group, string keep, string lines, bool numberIncidents, string gang = "GANG")
+        /// <summary>Five dated incidents of two gangs (ids 0-4, the gang in the field named) and any more given, then the sequence form run on them to a line feature class.</summary>
+        private void Sequence(string group, string keep, string lines, bool numberIncidents, string gang = "GANG", params object[][] more)
         {
-            Points("incidents", new[] { gang, "DATE" }, new object[] { 0.0, 0.0, "A", new DateTime(2024, 1, 3) }, new object[] { 100.0, 0.0, "B", new DateTime(2023, 12, 31) },
-                new object[] { 0.0, 100.0, "A", new DateTime(2024, 1, 1) }, new object[] { 100.0, 300.0, "B", new DateTime(2024, 1, 5) }, new object[] { 0.0, 300.0, "A", new DateTime(2024, 1, 2) });
+            Points("incidents", new[] { gang, "DATE" }, new[] { new object[] { 0.0, 0.0, "A", new DateTime(2024, 1, 3) }, new object[] { 100.0, 0.0, "B", new DateTime(2023, 12, 31) },
+                new object[] { 0.0, 100.0, "A", new DateTime(2024, 1, 1) }, new object[] { 100.0, 300.0, "B", new DateTime(2024, 1, 5) }, new object[] { 0.0, 300.0, "A", new DateTime(2024, 1, 2) } }.Concat(more).ToArray());
             ESRI.ArcGIS.Framework.IApplication app = m_app;
             using (new DialogCloser())
             using (frmCASequence form = new frmCASequence(ref app, new SequenceDefaults()))
@@ -198,23 +199,25 @@ namespace ZALLETIA.Tests
         }
 
         /// <summary>Ungrouped, by route length on the network, keeping no fields: one run of lines in date order, each
-        /// along the streets from where its incidents snap to them ((100, 300) snaps to the highway at (0, 300)).</summary>
+        /// along the streets from where its incidents snap to them ((100, 300) snaps to the highway at (0, 300)).
+        /// The last incident, on the street no other joins, gets an unrouted line with Route_Dis -1.</summary>
         [Fact]
         public void SequenceByRouteKeepsNoFieldsWhenAskedForNone()
         {
             Network();
-            Sequence("(None)", "radKeepNone", "radRouteLength", false);
+            Sequence("(None)", "radKeepNone", "radRouteLength", false, "GANG", new object[] { 1000.0, 1500.0, "B", new DateTime(2024, 1, 6) });
             ILayer lines = Map.get_Layer(0);
-            Assert.Equal(new[] { "1 200", "2 200", "3 300", "4 300" }, Rows(lines, "CrimeOrder", "Route_Dis"));
+            Assert.Equal(new[] { "1 200", "2 200", "3 300", "4 300", "5 -1" }, Rows(lines, "CrimeOrder", "Route_Dis"));
             Assert.Equal(6, ((IFeatureLayer)lines).FeatureClass.Fields.FieldCount);   // with the Shape_Length the geodatabase keeps
         }
 
-        /// <summary>Keeping all fields of a nine-letter gang field: each line holds it from both ends as F_GANG_NAME and T_GANG_NAME.</summary>
+        /// <summary>Keeping all fields of a nine-letter gang field: each line holds it from both ends as F_GANG_NAME and T_GANG_NAME.
+        /// An incident with no gang, where the one before it was (a repeat location), is null on both its lines; the first is empty.</summary>
         [Fact]
         public void SequenceKeepsFieldsOfLongNames()
         {
-            Sequence("(None)", "radKeepAll", "radStraightLines", false, "GANG_NAME");
-            Assert.Equal(new[] { "1 B A", "2 A A", "3 A A", "4 A B" }, Rows(Map.get_Layer(0), "CrimeOrder", "F_GANG_NAME", "T_GANG_NAME"));
+            Sequence("(None)", "radKeepAll", "radStraightLines", false, "GANG_NAME", new object[] { 0.0, 0.0, DBNull.Value, new DateTime(2024, 1, 4) });
+            Assert.Equal(new[] { "1 B A 141.42", "2 A A 200", "3 A A 300", "4 A  0", "5  B 316.23" }, Rows(Map.get_Layer(0), "CrimeOrder", "F_GANG_NAME", "T_GANG_NAME", "Distance"));
         }
     }
 }
