@@ -652,11 +652,10 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                                     (_resManager.GetResource(c_resources, "Truncate3")).ToString()
                                     );
 
-                                // The substring keeps Length - 1 characters, not Length. For a
-                                // width of 10, a 14-character value is stored as its first 9
-                                // characters, and the row is still reported in the truncation
-                                // list.
-                                value = value.ToString().Substring(0, fields.get_Field(rowvalue + 1).Length - 1);
+                                // The value is cut to the field's width: for a width of 10, a
+                                // 14-character value is stored as its first 10 characters, and
+                                // the row is still reported in the truncation list.
+                                value = value.ToString().Substring(0, fields.get_Field(rowvalue + 1).Length);
                             }
                             try
                             {

@@ -574,8 +574,15 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                                 {
                                     // The first valid cell with a zero divisor ends the whole run.
                                     // The dataset created above keeps only the blocks written so
-                                    // far, statistics are not recalculated and no layer is added.
+                                    // far, statistics are not recalculated and no layer is added;
+                                    // the inputs are put back to their own extent and size.
                                     MessageBox.Show(_resManager.GetResource("CrimeAnalyst2", "DevideByZero"), _resManager.GetResource(c_resources, "Caption"));
+                                    MyRasterProps1.Extent = r1Extent;
+                                    MyRasterProps2.Extent = r2Extent;
+                                    MyRasterProps1.Width = r1Width;
+                                    MyRasterProps1.Height = r1Height;
+                                    MyRasterProps2.Width = r2Width;
+                                    MyRasterProps2.Height = r2Height;
                                     Close();
                                     return;
                                 }

@@ -56,11 +56,12 @@ namespace ZALLETIA.Products.Platform.Forms
 			this.progressImageCanceled = new System.Drawing.Bitmap( this.GetType().Assembly.GetManifestResourceStream("ZALLETIA.Products.UKPS.Platform.Forms.ProgressBarCancel.bmp"));
 			this.items = new ProgressListItemCollection( this );
 			// The total item is not in the item collection; it is drawn only in the footer, so its
-			// progress changes are wired here rather than through the collection.
+			// progress and status changes are wired here rather than through the collection.
 			totalItem = new ProgressListItem( Properties.Resources.ProgressList_TotalProgressText );
 			totalItem.Text = Properties.Resources.ProgressList_TotalProgressText;
 			this.showTotalPercentValue = false;
 			totalItem.OnProgressChanged += new OnProgressChangedHandler(totalItem_OnProgressChanged);
+			totalItem.OnTextChanged += new OnTextChangedHandler(totalItem_OnProgressChanged);
 		}
 
 		protected override void Dispose( bool disposing )

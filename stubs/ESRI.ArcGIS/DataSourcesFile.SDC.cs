@@ -1,7 +1,8 @@
 // Stand-in for an SDC (compressed street) network dataset as ArcMap opens it from its .rs file, for the
-// network layer the routing jobs look for. Its plainest form: the .rs file itself (its content is not
-// read) and, optionally, a .prj beside it giving the network's coordinate system (else WGS 1984); the
-// stand-in router (SMRouterFactoryClass, DataSourcesFile.cs) opens the same file. Always built.
+// network layer the routing jobs look for. Its plainest form: the .rs file itself (this class does not
+// read its content) and, optionally, a .prj beside it giving the network's coordinate system (else WGS
+// 1984); the stand-in router (SMRouterFactoryClass, DataSourcesFile.cs) opens the same file and reads its
+// streets, one a line (README). Always built.
 using System.IO;
 using ESRI.ArcGIS.Geodatabase;
 

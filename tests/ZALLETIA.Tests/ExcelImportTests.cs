@@ -75,7 +75,8 @@ namespace ZALLETIA.Tests
 
         private static object Field(object o, string name) { return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
 
-        /// <summary>Preview of every data row; the shipped template renames Offence and Value (2 decimals); the bad row is reported and left out.</summary>
+        /// <summary>Preview of every data row; the shipped template renames Offence and Value (2 decimals); the bad row is reported and left out.
+        /// Offence set to 5 characters wide keeps the first 5 of a longer text.</summary>
         [Fact]
         public void FormImportsTheSelectionIntoATableOnTheMapAndReportsTheBadRow()
         {
@@ -87,6 +88,7 @@ namespace ZALLETIA.Tests
                 Assert.Equal(3, ((DataTable)Field(form, "m_sampleTable")).Rows.Count);
                 ComboBox templates = (ComboBox)Field(form, "cboTemplate");
                 templates.SelectedItem = "CrimeRecords";
+                ((DataTable)Field(form, "m_dataTable")).Rows[0][3] = 5;
                 form.GetType().GetMethod("btnImport_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
             }
             IStandaloneTableCollection tables = (IStandaloneTableCollection)((IMxDocument)app.Document).FocusMap;
@@ -97,9 +99,9 @@ namespace ZALLETIA.Tests
             List<string> rows = new List<string>();
             ICursor cursor = table.Search(null, false);
             for (IRow r = cursor.NextRow(); r != null; r = cursor.NextRow()) rows.Add(r.get_Value(1) + " " + r.get_Value(2) + " " + r.get_Value(3));
-            Assert.Equal(new[] { "BURGLARY 3 12.5", "ROBBERY 7 0.75" }, rows);
-            Assert.Single(m_report);
-            Assert.Contains(" 3:", m_report[0]);
+            Assert.Equal(new[] { "BURGL 3 12.5", "ROBBE 7 0.75" }, rows);
+            Assert.Equal(3, m_report.Length);   // rows 2 and 4 cut, row 3 bad
+            Assert.Contains(" 3:", m_report[1]);
         }
 
         /// <summary>The started example's Customize menu offers Import from Excel (on no bar); running it opens its form.</summary>

@@ -226,23 +226,27 @@ namespace ZALLETIA.Tests
         /// <summary>
         /// frmCARasterCalculator dividing a 4 x 4 raster of 10 m cells (2 x 2 blocks of one value) by a 3 x 3 raster of
         /// 20 m cells reaching further up and right: the result covers exactly the shared extent at 20 m, each cell the
-        /// quotient of the two cells there, and is added to the map.
+        /// quotient of the two cells there, and is added to the map. A division before it by a raster of zeros over
+        /// part of the first stops with its message and leaves the first at its own extent.
         /// </summary>
         [Fact]
         public void RasterCalculatorDividesTheSharedCellsAfterResampling()
         {
             IRasterLayer a = Grid("a", 1000, 1000, 10, new float[,] { { 8, 8, 6, 6 }, { 8, 8, 6, 6 }, { 4, 4, 2, 2 }, { 4, 4, 2, 2 } });
             IRasterLayer b = Grid("b", 1000, 1000, 20, new float[,] { { 9, 9, 9 }, { 2, 1, 9 }, { 4, 2, 9 } });
-            MxApplicationClass app = App(a, b);
-            using (new DialogCloser())
-            using (frmCARasterCalculator form = new frmCARasterCalculator(app))
-            {
-                Call(form, "frmCARasterCalculator_Load");
-                ((ComboBox)Field(form, "cboRaster1")).SelectedItem = "a";
-                ((ComboBox)Field(form, "cboRaster2")).SelectedItem = "b";
-                ((ComboBox)Field(form, "cboOperator")).SelectedIndex = 2;
-                Call(form, "btnCalculate_Click");
-            }
+            IRasterLayer zeros = Grid("zeros", 1020, 1020, 10, new float[,] { { 0, 0, 0 }, { 0, 0, 0 }, { 0, 0, 0 } });
+            MxApplicationClass app = App(a, b, zeros);
+            foreach (string divisor in new[] { "zeros", "b" })
+                using (new DialogCloser())
+                using (frmCARasterCalculator form = new frmCARasterCalculator(app))
+                {
+                    Call(form, "frmCARasterCalculator_Load");
+                    ((ComboBox)Field(form, "cboRaster1")).SelectedItem = "a";
+                    ((ComboBox)Field(form, "cboRaster2")).SelectedItem = divisor;
+                    ((ComboBox)Field(form, "cboOperator")).SelectedIndex = 2;
+                    Call(form, "btnCalculate_Click");
+                }
+            Assert.Equal(4, Map(app).LayerCount);
             RasterDatasetClass result = ((RasterClass)((IRasterLayer)Map(app).get_Layer(0)).Raster).Dataset;
             Assert.Equal(new double[,] { { 4, 6 }, { 1, 1 } }, result.Values);
             Assert.Equal(20, result.CellSize);
