@@ -352,6 +352,16 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
             int r2Width = MyRasterProps2.Width;
             int r1Height = MyRasterProps1.Height;
             int r2Height = MyRasterProps2.Height;
+            // Puts both inputs back to their own extent and size once they have been clipped.
+            void RestoreInputs()
+            {
+                MyRasterProps1.Extent = r1Extent;
+                MyRasterProps2.Extent = r2Extent;
+                MyRasterProps1.Width = r1Width;
+                MyRasterProps1.Height = r1Height;
+                MyRasterProps2.Width = r2Width;
+                MyRasterProps2.Height = r2Height;
+            }
             
             m_AppSettings.LoadAppSettings();
             //Get Saved folder & name for output raster
@@ -577,12 +587,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                                     // far, statistics are not recalculated and no layer is added;
                                     // the inputs are put back to their own extent and size.
                                     MessageBox.Show(_resManager.GetResource("CrimeAnalyst2", "DevideByZero"), _resManager.GetResource(c_resources, "Caption"));
-                                    MyRasterProps1.Extent = r1Extent;
-                                    MyRasterProps2.Extent = r2Extent;
-                                    MyRasterProps1.Width = r1Width;
-                                    MyRasterProps1.Height = r1Height;
-                                    MyRasterProps2.Width = r2Width;
-                                    MyRasterProps2.Height = r2Height;
+                                    RestoreInputs();
                                     Close();
                                     return;
                                 }
@@ -616,12 +621,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
             System.Runtime.InteropServices.Marshal.ReleaseComObject(outRDataset);// Release the output Dataset so it writes to disk
             
             //Make sure the input rasters are Back to the original spatial & cell size
-            MyRasterProps1.Extent = r1Extent;
-            MyRasterProps2.Extent = r2Extent;
-            MyRasterProps1.Width = r1Width;
-            MyRasterProps1.Height = r1Height;
-            MyRasterProps2.Width = r2Width;
-            MyRasterProps2.Height = r2Height;
+            RestoreInputs();
 
             // Display output in ArcMap
             outRDataset = outRWS.OpenRasterDataset(pName);
