@@ -277,7 +277,8 @@ namespace ZALLETIA.CrimeAnalyst.Configuration
         public bool LoadAppSettings()
         {
             bool bReturn = (LoadAppSettings(null));
-            CheckForUpdatedClassifications();
+            if (_classifications != null)
+                CheckForUpdatedClassifications();
             return bReturn;
 
         }
@@ -316,7 +317,10 @@ namespace ZALLETIA.CrimeAnalyst.Configuration
                         // not overwrite, which holds here because the target was just shown to be
                         // absent.
                         if (File.Exists(commonLocation))
+                        {
+                            Directory.CreateDirectory(Path.GetDirectoryName(location));
                             File.Copy(commonLocation, location);
+                        }
                     }
                     fileToLoad = new FileInfo(location);
                 }
