@@ -44,8 +44,11 @@ namespace ZALLETIA.CrimeAnalyst.Configuration
 				foreach (ClassificationElement child in ele.children)
 				{
 					// Values are appended in depth-first order and duplicates are kept. A child
-					// whose possibleValues is null reaches AddRange with null.
-					searchValues.AddRange(child.possibleValues);
+					// whose possibleValues is null adds no values of its own.
+					if (child.possibleValues != null)
+					{
+						searchValues.AddRange(child.possibleValues);
+					}
 					GetElementValues(child, ref searchValues);
 				}
 			}

@@ -2354,7 +2354,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.CrimeCounts
                 treeListSelect.BeginUnboundLoad();
                 foreach (ClassificationElement element in classification.elements)
                 {
-                    ArrayList poss = element.possibleValues;
+                    ArrayList poss = element.possibleValues ?? new ArrayList();
                     ClassificationElement.GetElementValues(element, ref poss);
                     TreeListNode node = treeListSelect.AppendNode(new object[] { true, element.alias }, -1);
                     node.Tag = poss;

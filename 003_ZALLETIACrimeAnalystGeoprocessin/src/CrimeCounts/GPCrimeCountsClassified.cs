@@ -1009,7 +1009,7 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing.CrimeCounts
 				classificationElement = ClassificationElement.FindElementByAlias( selectedClassification.elements, alias);
 
 				// add the possible values as the search fields
-				System.Collections.ArrayList values = classificationElement.possibleValues;
+				System.Collections.ArrayList values = classificationElement.possibleValues ?? new System.Collections.ArrayList();
 				ClassificationElement.GetElementValues( classificationElement, ref values);
 
 				System.Text.StringBuilder sb = new System.Text.StringBuilder();
