@@ -1111,7 +1111,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.CrimeCounts {
 				treeListSelect.SetNodeIndex(tln2, curIndex);
 				// A non-null Tag is what marks a node as a group. The context menu and
 				// mnuUnGroup_Click both test Tag for null to decide whether Ungroup applies.
-				tln2.Tag = "Grouped";
+				// The Tag also holds the hidden root, so mnuUnGroup_Click can find it after the alias is edited.
+				tln2.Tag = tln1;
             
             } catch (Exception exc) {
                 MessageBox.Show((string)_resManager.GetResource("CrimeAnalyst", "ErrorMessage") + " " + (string)_resManager.GetResource("CrimeAnalyst", "ShortTitle") + ".\n" + exc.ToString(), (string)_resManager.GetResource("CrimeAnalyst", "ShortTitle"));
@@ -1148,14 +1149,12 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.CrimeCounts {
 					TreeListNode tlnParent = tlnDest.ParentNode;
 					int curIndex = treeListSelect.GetNodeIndex(tlnDest);
 
-					// Find Node in Treelist Hidden by matching alias
+					// Find Node in Treelist Hidden by matching the hidden root held in the Tag
 					for (int lp=0; lp <= treeListHidden.Nodes.Count - 1; lp++) {
-						// The alias is compared with ==, which on two object values compares
-						// references. A match is found because mnuGroup_Click passes the same
-						// possibleValues string instance to both the hidden root and the visible
-						// grouped node.
-						tlnSource = treeListHidden.Nodes[lp];
-						if (tlnSource.GetValue(1) == tlnDest.GetValue(1)) {
+						// The hidden root stored in the Tag by mnuGroup_Click is compared by
+						// reference, so editing the alias does not affect the match.
+						if (treeListHidden.Nodes[lp] == tlnDest.Tag) {
+							tlnSource = treeListHidden.Nodes[lp];
 							break;
 						}
 					}
