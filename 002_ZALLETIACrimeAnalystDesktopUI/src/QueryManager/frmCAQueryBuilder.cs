@@ -181,7 +181,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.QueryManager
       // btnSaveQuery
       // 
       resources.ApplyResources(this.btnSaveQuery, "btnSaveQuery");
-      this.btnSaveQuery.DialogResult = System.Windows.Forms.DialogResult.OK;
+      this.btnSaveQuery.DialogResult = System.Windows.Forms.DialogResult.None;
       this.btnSaveQuery.Name = "btnSaveQuery";
       this.toolTip.SetToolTip(this.btnSaveQuery, resources.GetString("btnSaveQuery.ToolTip"));
       this.btnSaveQuery.Click += new System.EventHandler(this.btnSaveQuery_Click);
@@ -412,6 +412,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.QueryManager
 
         // Store the final save path
         m_finalSavePath = m_saveLocation;
+        this.DialogResult = DialogResult.OK;
       }
       catch (Exception ex)
       {
