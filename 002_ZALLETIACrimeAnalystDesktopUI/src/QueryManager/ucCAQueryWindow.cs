@@ -1052,6 +1052,23 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.QueryManager
             m_appSettings.LoadAppSettings();
             // The tree is rebuilt from the newly loaded folders.
             CAExecuteQueryHelper.GetItems(ref tvQueries,m_appSettings.StandardQueryDirectory, m_appSettings.UserQueryDirectory,"");
+
+            // The watchers follow the newly loaded folders.
+            WatchFolder(fileSystemWatcher1, m_appSettings.StandardQueryDirectory);
+            WatchFolder(fileSystemWatcher2, m_appSettings.UserQueryDirectory);
+        }
+
+        // Points a watcher at a query folder, as the constructor does; an empty setting leaves it off.
+        private void WatchFolder(FileSystemWatcher watcher, string folder)
+        {
+            watcher.EnableRaisingEvents = false;
+            if (folder == "")
+                return;
+            watcher.Path = folder.Replace('\\', Path.DirectorySeparatorChar);
+            watcher.IncludeSubdirectories = true;
+            watcher.Created -= new FileSystemEventHandler(watcher_Created);
+            watcher.Created += new FileSystemEventHandler(watcher_Created);
+            watcher.EnableRaisingEvents = true;
         }
 
         //This will get called when a query file or folder is renamed/deleted/created 
