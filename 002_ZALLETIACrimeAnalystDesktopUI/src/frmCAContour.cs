@@ -41,6 +41,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
         private double lastCutOff = -1;
         private string lastRasterLayerContoured = "";
         private long ArcMaphWnd;
+        private esriTransformDirection m_geoTransformDirection = esriTransformDirection.esriTransformForward;
         
         /// <summary>
         /// Structure for a conrec point.
@@ -284,6 +285,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                 {
                     // clear graphics
                     ClearContourGraphics();
+                    lastCutOff = -1;
+                    lastRasterLayerContoured = "";
 
                     //// Either for toolbar button or menubar menu
                     if (m_app.CurrentTool != null)
@@ -1332,7 +1335,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                 if (newRasterLayer)
                 {
                     pixels = null;
-                    pixels = (float[,])ReadPixelDataFromRasterDataset(rasterDataSetName, (double)width, (double)height);
+                    System.Array pixelData = ReadPixelDataFromRasterDataset(rasterDataSetName, (double)width, (double)height);
+                    pixels = (pixelData == null) ? null : ((pixelData as float[,]) ?? ToFloatPixels(pixelData));
                     if (pixels == null)
                     {
                         return;
@@ -1633,7 +1637,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                     geometry3 = (IGeometry3)pPolygonElement.Geometry;
 
                     //Project
-                    geometry3.ProjectEx(outSpatialReference, esriTransformDirection.esriTransformForward, pGeoTransformation, false, 0, 0);
+                    geometry3.ProjectEx(outSpatialReference, m_geoTransformDirection, pGeoTransformation, false, 0, 0);
 
                     pGroupElement.AddElement(pPolygonElement);
                 }
@@ -2184,7 +2188,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 
                     return null;
                 }
-                // The caller casts this array to float[,] and indexes it [column, row].
+                // The caller converts this array to float[,] and indexes it [column, row].
                 pixelData = (System.Array)pixelBlock3.get_PixelData(0);
                 return pixelData;
 
@@ -2205,6 +2209,15 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
             }
 
 
+        }
+
+        private static float[,] ToFloatPixels(System.Array data)
+        {
+            float[,] result = new float[data.GetLength(0), data.GetLength(1)];
+            for (int i = 0; i < data.GetLength(0); i++)
+                for (int j = 0; j < data.GetLength(1); j++)
+                    result[i, j] = Convert.ToSingle(data.GetValue(i, j));
+            return result;
         }
 
         private int ConrecContour(ref float[,] d, int ilb, int iub, int jlb, int jub, ref double[] x, ref double[] y, int nc, ref double[] z, ref List<ConrecSegment> segmentList)
@@ -2728,7 +2741,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
         /// <summary>
         /// Returns the first transformation on the map that links the two geographic factory codes
         /// in either direction, or null if there is none. The direction reported by Next is not
-        /// returned, and CreateGroupElement3 always projects forward.
+        /// returned; the direction matching the two codes is kept for CreateGroupElement3.
         /// </summary>
         private IGeoTransformation GetGGSTransformation(ref IMxDocument mxDocument, ref int fromGCS, ref int toGCS)
         {
@@ -2745,11 +2758,13 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                 geoTransformation.GetSpatialReferences(out fromSpatialReference, out toSpatialReference);
                 if (fromSpatialReference.FactoryCode == fromGCS & toSpatialReference.FactoryCode == toGCS)
                 {
+                    m_geoTransformDirection = esriTransformDirection.esriTransformForward;
                     return geoTransformation;
 
                 }
                 else if (fromSpatialReference.FactoryCode == toGCS & toSpatialReference.FactoryCode == fromGCS)
                 {
+                    m_geoTransformDirection = esriTransformDirection.esriTransformReverse;
                     return geoTransformation;
                 }
                 gtopset.Next(out esriTransFormDirection, out geoTransformation);
