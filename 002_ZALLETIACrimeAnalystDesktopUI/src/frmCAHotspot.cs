@@ -103,6 +103,9 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 
 			InitializeComponent();
 
+      m_cellSize = nudCellSize.Value;
+      m_bandWidth = nudBandWidth.Value;
+
       IMxDocument pMxDoc;
       IMouseCursor pMouseCursor = new MouseCursorClass();
 
@@ -981,8 +984,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
       if (nudCellSize.Value >= nudBandWidth.Value){
         e.Cancel = true;
         MessageBox.Show((string)_resourceManager.GetResource(c_resources, "BandwidthProblem1"), (string)_resourceManager.GetResource("CrimeAnalyst", "ShortTitle"));
-        // m_cellSize holds only the constructor default, so if the map width gave no default this
-        // restores zero-initialised state, which the control clamps against its minimum of 1.
+        // m_cellSize holds the constructor default, taken from the map width or else from the
+        // designer value, so the restored value stays within the control's range.
         nudCellSize.Value = m_cellSize;
       }
 
