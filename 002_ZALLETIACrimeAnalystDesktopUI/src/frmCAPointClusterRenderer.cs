@@ -538,6 +538,10 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
             }
             IColorPalette pColorPalette = new ColorPaletteClass();
             pColorPalette.TrackPopupMenu(ref bRect, (IColor)m_pRGBColor, false, 0);
+            if (pColorPalette.Color == null)
+            {
+                return;
+            }
             m_pRGBColor = (IRgbColor)pColorPalette.Color;
             UpdateSelectColourButtonImage(btnColour, System.Drawing.Color.FromArgb(m_pRGBColor.Red, m_pRGBColor.Green, m_pRGBColor.Blue), true);
             PageChangedResetApply();

@@ -2180,6 +2180,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 
         IColorPalette colorPalette = new ColorPaletteClass();
         colorPalette.TrackPopupMenu(ref RECT, pRgbColour, true, this.Handle.ToInt32());
+        if (colorPalette.Color == null)
+          return;
         pRgbColour = (IRgbColor)colorPalette.Color;
         clrSelectedColor = System.Drawing.Color.FromArgb(pRgbColour.Transparency, pRgbColour.Red, pRgbColour.Green, pRgbColour.Blue);
         
@@ -2215,6 +2217,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 
         IColorPalette colorPalette = new ColorPaletteClass();
         colorPalette.TrackPopupMenu(ref RECT, pRgbColour, true, this.Handle.ToInt32());
+        if (colorPalette.Color == null)
+          return;
         pRgbColour = (IRgbColor)colorPalette.Color;
         clrSelectedColor = System.Drawing.Color.FromArgb(pRgbColour.Transparency, pRgbColour.Red, pRgbColour.Green, pRgbColour.Blue);
         
@@ -2250,6 +2254,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 
         IColorPalette colorPalette = new ColorPaletteClass();
         colorPalette.TrackPopupMenu(ref RECT, pRgbColour, true, this.Handle.ToInt32());
+        if (colorPalette.Color == null)
+          return;
         pRgbColour = (IRgbColor)colorPalette.Color;
         clrSelectedColor = System.Drawing.Color.FromArgb(pRgbColour.Transparency, pRgbColour.Red, pRgbColour.Green, pRgbColour.Blue);
         
