@@ -447,7 +447,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                     }
 
                     //Learn time end date field
-                    if (!_TSDefaults.DateRecordingSingle & _TSDefaults.DateFormatStamp)
+                    if (!_TSDefaults.DateRecordingSingle & !_TSDefaults.DateFormatStamp)
                     {
                         if (string.IsNullOrEmpty(_TSDefaults.ToTimeFld) || CAUtility.FindFieldByAlias(pTFields, _TSDefaults.ToTimeFld) < 0)
                             return false;
