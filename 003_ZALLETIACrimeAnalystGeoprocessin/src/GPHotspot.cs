@@ -435,6 +435,7 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
 						{
 							var tempFClass = (IFeatureClass)_inputDS;
 							_currGeoDataSet = (IGeoDataset)tempFClass;
+							_inputFLayer = new FeatureLayerClass();
 							_inputFLayer.FeatureClass = tempFClass;
 						}
 						else
@@ -461,6 +462,7 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
 							_analysisDS = gpUtils.OpenDataset(analysisAreaGPValue);
 							IFeatureClass tempAnalFClass = (IFeatureClass)_analysisDS;
 							_analysisGeoDataSet = (IGeoDataset)tempAnalFClass;
+							_boundFLayer = new FeatureLayerClass();
 							_boundFLayer.FeatureClass = tempAnalFClass;
 						}
 					}
