@@ -796,7 +796,7 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
 
         /// <summary>
         /// Resolves each row's field name, by alias, to an index in the layer. Unknown names add a
-        /// FieldNotFound message and are left out of fieldList. Every row still adds its column 1
+        /// FieldNotFound message and are left out of fieldList. Only resolved rows add their column 1
         /// boolean to excludeNulls.
         /// </summary>
         private void GetFieldList(IGPValueTable gpFieldsValueTable, object fields, out ArrayList fieldList, out ArrayList excludeNulls, IGPMessages message)
@@ -832,7 +832,8 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
                 // Column 1 must already hold a GPBoolean for this cast to work. Validate fills a
                 // blank in the first row with false.
                 GPBoolean gpBin = (GPBoolean)gpFieldsValueTable.GetValue(i, 1);
-                excludeNulls.Add(((IGPBoolean)gpBin).Value);
+                if (fieldIndex != -1)
+                    excludeNulls.Add(((IGPBoolean)gpBin).Value);
             }
         }
     }
