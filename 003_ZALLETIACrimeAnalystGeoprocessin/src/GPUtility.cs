@@ -172,11 +172,10 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
                 validMember = false;
 
                 IGPValue gpValue = gpValueTable.GetValue(i, 1);
-                IGPValue code1 = codedDomain.get_Value(0);
-                IGPValue code2 = codedDomain.get_Value(1);
-                if (code1.GetAsText() == gpValue.GetAsText() || code2.GetAsText() == gpValue.GetAsText())
+                for (int j = 0; j < codedDomain.CodeCount; j++)
                 {
-                    validMember = true;
+                    if (codedDomain.get_Value(j).GetAsText() == gpValue.GetAsText())
+                        validMember = true;
                 }
                 if (!validMember)
                     invalidMembers.Add(gpValue.GetAsText());
