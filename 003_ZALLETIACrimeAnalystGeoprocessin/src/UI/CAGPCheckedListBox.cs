@@ -197,11 +197,12 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing.UI
                         // Rebuilding drops every check, so the stored table is emptied to match
                         // and cannot keep values that are no longer shown.
                         IGPValueTable valTable = (IGPValueTable)gpUtilities.UnpackGPValue(_editor.GetValue(_paramName));
-                        while (valTable.RecordCount > 0)
+                        while ((valTable != null) && (valTable.RecordCount > 0))
                         {
                             valTable.RemoveRecord(0);
                         }
-                        _editor.SetValue(_paramName, (IGPValue)valTable);
+                        if (valTable != null)
+                            _editor.SetValue(_paramName, (IGPValue)valTable);
                     }
                 }
                 else
@@ -232,7 +233,7 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing.UI
             try
             {
                 // Get the current value table
-                valTable = (IGPValueTable)_editor.GetValue(_paramName);
+                valTable = (IGPValueTable)new GPUtilitiesClass().UnpackGPValue(_editor.GetValue(_paramName));
 
                 // add/delete the thing that has just been clicked
                 if (e.NewValue == CheckState.Checked)

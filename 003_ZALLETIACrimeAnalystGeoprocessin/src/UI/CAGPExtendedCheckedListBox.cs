@@ -111,9 +111,9 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing.UI
             IGPValueTable table = null;
             try
             {
-                // The parameter's value must be an IGPValueTable, or the cast throws; the calling
-                // button handler reports it.
-                table = (IGPValueTable)_editor.GetValue(_paramName);
+                // The parameter's value is unpacked to its IGPValueTable; anything else makes the
+                // cast throw, and the calling button handler reports it.
+                table = (IGPValueTable)new GPUtilitiesClass().UnpackGPValue(_editor.GetValue(_paramName));
 
                 //Remove any values from table first
                 while (table.RecordCount > 0)
