@@ -174,7 +174,8 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing.UI {
                     // Field 3 is also skipped when its text is empty, which happens when that
                     // combo has no selection.
                     if (cboMultpleField3.Text != ((string)_resourceManager.GetResource(c_resources, "DontUse"))
-                        && cboMultpleField3.Text != "")
+                        && cboMultpleField3.Text != ""
+                        && cboMultpleField2.Text != ((string)_resourceManager.GetResource(c_resources, "DontUse")))
                     {
                         gpstring3.Value = cboMultpleField3.Text;
                         gpArray3.Add(gpstring3);
