@@ -123,8 +123,9 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Excel
 				// Get info about current cell
                 char firstExcelAlphaCol = (char)0;
                 char firstExcelNumCol = (char)0;
-                string decimalSep = Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-                string percentSign = Thread.CurrentThread.CurrentCulture.NumberFormat.PercentSymbol;
+                // NumberFormat is returned in US notation, whatever the user's culture.
+                string decimalSep = ".";
+                string percentSign = "%";
 				try
 				{
 					activeCell = excelWindow_Unknown.GetType().InvokeMember("ActiveCell", BindingFlags.GetProperty, null,excelWindow_Unknown,null);
@@ -276,7 +277,7 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Excel
 								int decimalIndex = excelValue.ToString().IndexOf("0");
 								if (decimalIndex != -1)
 								{
-									if (excelValue.ToString().IndexOf(decimalSep)==-1 || excelValue.ToString().Substring(decimalIndex+1,1) != decimalSep)
+									if (excelValue.ToString().IndexOf(decimalSep)==-1 || decimalIndex+1 >= excelValue.ToString().Length || excelValue.ToString().Substring(decimalIndex+1,1) != decimalSep)
 									{
 										thisField.type = c_integer;
 									}
