@@ -133,7 +133,7 @@ namespace ZALLETIA.Tests
         /// <summary>
         /// frmCAHotspot's OK on three weighted incidents inside a mask triangle, bandwidth 250 and cells of 100:
         /// the whole quartic disc (radius 2.5 cells, so its outer ring is at 2 cells) is stamped around each
-        /// incident, the cells sum to the weights times the disc's sum over the kernel normaliser, the
+        /// incident, the cells sum to the weights (the kernel normaliser is the whole disc), the
         /// surface peaks at the heaviest incident, and cells outside the mask are NoData.
         /// </summary>
         [Fact]
@@ -144,16 +144,8 @@ namespace ZALLETIA.Tests
             RasterDatasetClass grid = ((RasterClass)layer.Raster).Dataset;
             Assert.IsAssignableFrom<IRasterStretchColorRampRenderer>(layer.Renderer);
 
-            // The quartic (1 - (d/r)^2)^2 over the disc, and the normaliser: four quadrants without their centre.
-            double disc = 0;
-            for (int i = -2; i <= 2; i++)
-                for (int j = -2; j <= 2; j++)
-                {
-                    double d = Math.Sqrt(i * i + j * j) * 100;
-                    if (d < 250) disc += Math.Pow(1 - d * d / (250.0 * 250.0), 2);
-                }
             double[] cells = grid.Values.Cast<double>().Where(v => v != grid.NoData).ToArray();
-            Assert.Equal((1 + 2 + 3) * disc / (disc - 1), cells.Sum(), 4);
+            Assert.Equal(1 + 2 + 3, cells.Sum(), 4);
             Assert.Equal(new[] { 27, 27 }, new[] { grid.Rows, grid.Columns });
             Assert.Equal(cells.Max(), grid.Values[18, 12]);
             Assert.Equal(grid.NoData, grid.Values[0, 0]);

@@ -89,24 +89,42 @@ namespace ZALLETIA.Tests
             return Tuple.Create((IGeometry)p, value);
         }
 
-        [Fact]
-        public void HotspotSurfacePeaksWhereIncidentsCluster()
+        private RasterDatasetClass Hotspot(string outputName, params Tuple<IGeometry, string>[] points)
         {
-            IFeatureLayer incidents = Layer("incidents", esriGeometryType.esriGeometryPoint, "OFFENCE", Pt(0, 0, "A"), Pt(200, 200, "A"), Pt(210, 200, "A"), Pt(400, 400, "A"));
+            IFeatureLayer incidents = Layer("incidents", esriGeometryType.esriGeometryPoint, "OFFENCE", points);
             MapClass map = new MapClass();
             map.AddLayer(incidents);
             CAResourceManager res = CAResourceManager.Instance;
-            IRaster raster = new CAHotspotCreator(incidents, new FeatureLayerClass()).CreateHotspotNoSpatialAnalyst(map, res.GetResource("CrimeAnalyst", "Hotspot_Temporary"),
+            IRaster raster = new CAHotspotCreator(incidents, new FeatureLayerClass()).CreateHotspotNoSpatialAnalyst(map, outputName ?? res.GetResource("CrimeAnalyst", "Hotspot_Temporary"),
                 res.GetResource("CrimeAnalyst", "Hotspot_VisExtent"), false, false, 10m, 50m, "", false, "", false, false, null, null, "GRID", false, new CAApplicationSettings { DefaultRasterLocation = m_dir });
+            return ((RasterClass)raster).Dataset;
+        }
+
+        [Fact]
+        public void HotspotSurfacePeaksWhereIncidentsCluster()
+        {
+            RasterDatasetClass grid = Hotspot(null, Pt(0, 0, "A"), Pt(200, 200, "A"), Pt(210, 200, "A"), Pt(400, 400, "A"));
 
             // Cells are 10 wide from (0, 410) down; the pair at y = 200 lies in row 21, columns 20 and 21.
-            RasterDatasetClass grid = ((RasterClass)raster).Dataset;
             Assert.Equal(new[] { 41, 41 }, new[] { grid.Rows, grid.Columns });
             double peak = grid.Values.Cast<double>().Max();
             Assert.Equal(peak, Math.Max(grid.Values[21, 20], grid.Values[21, 21]));
             Assert.True(grid.Values[1, 40] < peak * 0.75 && grid.Values[1, 40] > 0);
             Assert.Equal(0, grid.Values[10, 10]);
             Assert.True(File.Exists(Path.Combine(m_dir, grid.Name)));
+        }
+
+        /// <summary>
+        /// West and south of the origin the left and bottom edges are floored too: cells are 10 wide from (-400, 10) down,
+        /// and the pair at (-395, -395) lies in row 40, column 0. A name without a folder is saved in the raster folder.
+        /// </summary>
+        [Fact]
+        public void HotspotGridCoversIncidentsAtNegativeCoordinates()
+        {
+            RasterDatasetClass grid = Hotspot("hot1", Pt(-395, -395, "A"), Pt(-395, -395, "A"), Pt(-200, -200, "A"), Pt(5, 5, "A"));
+            Assert.Equal(new[] { 41, 41 }, new[] { grid.Rows, grid.Columns });
+            Assert.Equal(grid.Values.Cast<double>().Max(), grid.Values[40, 0]);
+            Assert.True(Directory.Exists(Path.Combine(m_dir, "hot1")));
         }
 
         [Fact]

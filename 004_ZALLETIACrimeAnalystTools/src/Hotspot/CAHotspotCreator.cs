@@ -348,29 +348,25 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Hotspot
                 if (envelopeBounds == null)
                 {
                     //find how many cells can fit within the bound
-                    dTemp = areaOfInterest.Envelope.XMin % searchRadiusX;
                     // Snaps the grid to whole multiples of the cell size. The left edge is
                     // floored, and the right edge is floored and then pushed out by one cell. For
                     // example, with a cell size of 100, XMin 1234 gives 1200 and XMax 1876 gives
                     // 1900. dTemp1 ends as the left edge, dTemp2 as the right edge, dTemp3 as the
                     // bottom edge, and dTemp as the top edge.
-                    dTemp1 = areaOfInterest.Envelope.XMin - dTemp;
+                    dTemp1 = System.Math.Floor(areaOfInterest.Envelope.XMin / searchRadiusX) * searchRadiusX;
                     dTemp = areaOfInterest.Envelope.XMax % searchRadiusX;
                     dTemp2 = (areaOfInterest.Envelope.XMax - dTemp + searchRadiusX);
-                    dTemp = areaOfInterest.Envelope.YMin % searchRadiusY;
-                    dTemp3 = (areaOfInterest.Envelope.YMin - dTemp);
+                    dTemp3 = System.Math.Floor(areaOfInterest.Envelope.YMin / searchRadiusY) * searchRadiusY;
                     dTemp = areaOfInterest.Envelope.YMax % searchRadiusX;
                     dTemp = (areaOfInterest.Envelope.YMax - dTemp + searchRadiusY);
                 }
                 else
                 {
                     // calculate the number of rows and columns for the output raster
-                    dTemp = envelopeBounds.XMin % searchRadiusX;
-                    dTemp1 = (envelopeBounds.XMin - dTemp);
+                    dTemp1 = System.Math.Floor(envelopeBounds.XMin / searchRadiusX) * searchRadiusX;
                     dTemp = (envelopeBounds.XMax % searchRadiusX);
                     dTemp2 = (envelopeBounds.XMax - dTemp + searchRadiusX);
-                    dTemp = envelopeBounds.YMin % searchRadiusY;
-                    dTemp3 = (envelopeBounds.YMin - dTemp);
+                    dTemp3 = System.Math.Floor(envelopeBounds.YMin / searchRadiusY) * searchRadiusY;
                     dTemp = (envelopeBounds.YMax % searchRadiusX);
                     dTemp = (envelopeBounds.YMax - dTemp + searchRadiusY);
                 }
@@ -913,9 +909,9 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Hotspot
             }
 
             // The kernel array holds only one quadrant, axes included. This total is four times
-            // the quadrant sum minus four times the j = 0 column, centre cell included. Every
+            // the quadrant sum minus four times the j = 0 column, plus the centre cell once. Every
             // present cell is then divided by this total.
-            hot_pot = (hot_pot * 4) - (temp * 4);
+            hot_pot = (hot_pot * 4) - (temp * 4) + KDEArray[0, 0];
 
             for (index = 0; index < (dimLength + 1); index++)
             {
@@ -2057,7 +2053,7 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Hotspot
                 return false;
             }
 
-            if (!Directory.Exists(runtimeWorkspace1))
+            if (runtimeWorkspace1 != "" && !Directory.Exists(runtimeWorkspace1))
             {
                 exceptionMessage = (string)CAResourceManager.Instance.GetResource(c_resources, "InvalidGridLocation");
                 return false;
