@@ -318,7 +318,10 @@ namespace ZALLETIA.CrimeAnalyst.Tools.RepeatVictimisation
                             {
                                 // An empty part matches either a single space or NULL, in line
                                 // with the blank-or-DBNull rule used when the keys were built.
-                                tmpVal += "(" + field.Name + " = ' ' OR " + field.Name + " IS NULL)" + " AND ";
+                                if (field.Type == esriFieldType.esriFieldTypeString)
+                                    tmpVal += "(" + field.Name + " = ' ' OR " + field.Name + " IS NULL)" + " AND ";
+                                else
+                                    tmpVal += "(" + field.Name + " IS NULL)" + " AND ";
                                 rowBuffer.set_Value(y + 2, string.Format((string)_resourceManager.GetResource(c_resources, "NoValue"), field.Name, ((IFeatureLayer)_inLayer).Name));
                             }
                             else
@@ -358,11 +361,11 @@ namespace ZALLETIA.CrimeAnalyst.Tools.RepeatVictimisation
                                     // Blank values are listed as ' '. NULL cannot be matched by
                                     // IN, so addUnknown causes an "OR field IS NULL" to be
                                     // appended at the end.
-                                    tmpVal += field.Name + " in ( ' '" + " AND ";
+                                    tmpVal += field.Name + (field.Type == esriFieldType.esriFieldTypeString ? " in ( ' '" : " in ( NULL") + " AND ";
                                 }
                                 else
                                 {
-                                    tmpVal += ", ' '" + " AND ";
+                                    tmpVal += (field.Type == esriFieldType.esriFieldTypeString ? ", ' '" : ", NULL") + " AND ";
                                 }
                                 addUnknown = true;
                                 rowBuffer.set_Value(j + 2, string.Format((string)_resourceManager.GetResource(c_resources, "NoValue"), field.Name, ((IFeatureLayer)_inLayer).Name));
@@ -1156,7 +1159,7 @@ namespace ZALLETIA.CrimeAnalyst.Tools.RepeatVictimisation
             IFeatureClass featureClass;
             try
             {
-                if (_workSpacePathFC == "")
+                if (string.IsNullOrEmpty(_workSpacePathFC))
                     _workSpacePathFC = _appSettings.DefaultDirectory;
                 workspace = CAUtility.OpenWorkspace(_workSpacePathFC, _DBTypeFC, out dataset);
                 fields = CreateFieldsForFeatureclass(spatRef, spatialIndexSize);
