@@ -43,6 +43,7 @@ namespace ZALLETIA.Products.Platform.Configuration
 					System.Xml.XmlElement RootNode = xmlDoc.CreateElement(rootName);
 					xmlDoc.InsertBefore(xmlDecl, xmlDoc.DocumentElement);
 					xmlDoc.AppendChild(RootNode);
+					newfile = false;
 				}
 			}
 			catch
@@ -378,8 +379,8 @@ namespace ZALLETIA.Products.Platform.Configuration
 			{
 				System.Xml.XmlNode node = null;
 
-				node = xmlDoc.SelectSingleNode("descendant::" + nodename + "(" + subelemvalue + "=" + subelemvalue + ")");
-				xmlDoc.DocumentElement.RemoveChild(node);
+				node = xmlDoc.SelectSingleNode("descendant::" + nodename + "[" + elementname + "='" + subelemvalue + "']");
+				node.ParentNode.RemoveChild(node);
 				this.xmlDoc.Save(xmlFileName);
 				return true;
 			}
