@@ -23,8 +23,9 @@ namespace ZALLETIA.Products.Platform.Logging
                 }
 
                 // The directory is created on demand. A bare file name gives an empty directory
-                // name, which makes this call throw, and the message is then lost.
-                if (!Directory.Exists(Path.GetDirectoryName(Settings.LogFilePath)))
+                // name, and the file is then written relative to the current directory.
+                string directory = Path.GetDirectoryName(Settings.LogFilePath);
+                if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
                 {
                     Directory.CreateDirectory(Path.GetDirectoryName(Settings.LogFilePath));
                 }
