@@ -25,7 +25,7 @@ namespace ZALLETIA.Products.Platform.OsMasterMap.Osgml
                 throw new InvalidOperationException("Call to GmlSourceGz.Open when GmlSourceGz is already open.");
             }
 
-            this.FileStream = new FileStream(FilePath, FileMode.Open);
+            this.FileStream = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
             this.GZipStream = new GZipStream(this.FileStream, CompressionMode.Decompress);
             XmlTextReader textReader = new XmlTextReader(this.GZipStream);
             // With no resolver, external DTDs and entities are not fetched.
