@@ -231,6 +231,7 @@ namespace ZALLETIA.Products.Platform.Forms
 		{
 			Region = null;
 			ClearContentsRectangle();
+			base.OnSizeChanged(e);
 		}
 
 		/// <summary>
@@ -534,7 +535,10 @@ namespace ZALLETIA.Products.Platform.Forms
 				m_HeaderLogoTransparencyKey = value;
 				// Reassigning from the saved copy reapplies transparency to the original colours,
 				// so pixels made transparent by the previous key come back.
-				HeaderLogo = headerImageCopy;
+				if (headerImageCopy != null)
+				{
+					HeaderLogo = headerImageCopy;
+				}
 			}
 		}
 
