@@ -55,6 +55,8 @@ namespace ZALLETIA.Products.Platform.Forms
 		protected override void OnPaintBackground(PaintEventArgs pevent) 
 		{
 			base.OnPaintBackground (pevent);
+			if (ClientRectangle.Width <= 0 || ClientRectangle.Height <= 0)
+				return;
 			// The angle is in degrees, measured clockwise from the x-axis. Passing true lets the
 			// angle scale with the rectangle's shape.
 			System.Drawing.Drawing2D.LinearGradientBrush lgb = new System.Drawing.Drawing2D.LinearGradientBrush(ClientRectangle,m_GradientColor1,m_GradientColor2,(float)m_GradientAngle,true);

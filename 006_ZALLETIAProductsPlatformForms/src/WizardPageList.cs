@@ -105,11 +105,14 @@ namespace ZALLETIA.Products.Platform.Forms
 		{
 			//copied from GrpanBox.  like it :)
 			Rectangle rc = new Rectangle(5, 5, this.Width-5, this.Height-10);
-			LinearGradientBrush lgBrush = new LinearGradientBrush(rc,
-				SystemColors.ControlLightLight, 
-				SystemColors.ControlLight, //from grpanbox for now
-				LinearGradientMode.Horizontal);
-			e.Graphics.FillRectangle(lgBrush, rc);
+			if (rc.Width > 0 && rc.Height > 0)
+			{
+				LinearGradientBrush lgBrush = new LinearGradientBrush(rc,
+					SystemColors.ControlLightLight, 
+					SystemColors.ControlLight, //from grpanbox for now
+					LinearGradientMode.Horizontal);
+				e.Graphics.FillRectangle(lgBrush, rc);
+			}
 			e.Graphics.DrawLine(new Pen(Color.FromArgb(64,System.Drawing.SystemColors.ControlDark),3),
 				9,
 				this.Height-4,
