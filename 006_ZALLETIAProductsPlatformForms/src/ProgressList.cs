@@ -72,6 +72,13 @@ namespace ZALLETIA.Products.Platform.Forms
 				{
 					components.Dispose();
 				}
+				// Detaches the items from their tasks and the list from its reporter.
+				this.ProgressReporter = null;
+				if( progressImage != null ) progressImage.Dispose();
+				if( progressImageBackground != null ) progressImageBackground.Dispose();
+				if( progressImagePending != null ) progressImagePending.Dispose();
+				if( progressImageError != null ) progressImageError.Dispose();
+				if( progressImageCanceled != null ) progressImageCanceled.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -364,7 +371,10 @@ namespace ZALLETIA.Products.Platform.Forms
 			}
 			else
 			{
-				this.DrawProgressBar( this.panelFooter.CreateGraphics() );
+				using( System.Drawing.Graphics graphics = this.panelFooter.CreateGraphics() )
+				{
+					this.DrawProgressBar( graphics );
+				}
 			}
 		}
 
