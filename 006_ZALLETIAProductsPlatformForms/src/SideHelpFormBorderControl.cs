@@ -57,10 +57,12 @@ namespace ZALLETIA.Products.Platform.Forms
 			{
 				// The title always uses 12 point bold in the control's font family, whatever the
 				// control's Font size.
-				Font titleFont = new Font(Font.FontFamily, 12f, FontStyle.Bold);
-				// The text is clipped to TitleBounds, which is cached and can be out of date after
-				// a resize.
-				graphics.DrawString(Text, titleFont, SystemBrushes.ControlText, TitleBounds);
+				using (Font titleFont = new Font(Font.FontFamily, 12f, FontStyle.Bold))
+				{
+					// The text is clipped to TitleBounds, which is cached and can be out of date after
+					// a resize.
+					graphics.DrawString(Text, titleFont, SystemBrushes.ControlText, TitleBounds);
+				}
 			}
 		}
 

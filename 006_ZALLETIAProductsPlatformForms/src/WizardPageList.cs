@@ -359,6 +359,8 @@ namespace ZALLETIA.Products.Platform.Forms
 			Brush brush = GetItemBrush(wizardPage);
 			int imageIndex = GetItemImageIndex(wizardPage);
 			DrawItem(graphics, wizardPage.Text, index, font, brush, imageIndex);
+			if (font != this.Font)
+				font.Dispose();
 			if (wizardPage.IsCurrent)
 				DrawNextRedirection(graphics, index, wizardPage.GetNextPage(Buddy.WizardPages));
 		}
