@@ -167,7 +167,7 @@ namespace ZALLETIA.Products.Platform.Forms
         {
             Control senderControl = sender as Control;
             // Whatever re-enables a watched control while navigation is off gets undone right
-            // away. Only Finish, Back and the side list are hooked to this handler.
+            // away. Only Finish, Next, Back and the side list are hooked to this handler.
             if (senderControl != null && !this.m_NavigationEnabled && senderControl.Enabled)
             {
                 // Setting Enabled to false raises EnabledChanged again, but that call finds the
@@ -244,6 +244,7 @@ namespace ZALLETIA.Products.Platform.Forms
             resources.ApplyResources(this.Next, "Next");
             this.Next.Name = "Next";
             this.Next.UseVisualStyleBackColor = true;
+            this.Next.EnabledChanged += new EventHandler(this.NavigationControls_EnabledChanged);
 
             // Back
             resources.ApplyResources(this.Back, "Back");
