@@ -341,7 +341,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration
                 
                 // The crime toolbox is added on every new or open document.
                 GPUtility.AddCrimeToolBox(ref m_application);
-                AddRemoveCAMenuThreadStarter();
+                AddRemoveCAMenu();
                 
             }
             catch (Exception ex)
