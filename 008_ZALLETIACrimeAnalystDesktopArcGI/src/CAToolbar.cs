@@ -64,8 +64,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration
 
             if (PTkey != null)
             {
-                // DeleteSubKey throws when the subkey does not exist.
-                PTkey.DeleteSubKey(strToolbarName);
+                // A missing subkey is ignored rather than raising an exception.
+                PTkey.DeleteSubKey(strToolbarName, false);
 
                 PTkey.Close();
             }      
