@@ -408,6 +408,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.ClusterRenderer
                         {
                             if (pTrackCancel.Continue() == false)
                             {
+                                pDefMS.Size = defMSSize;
                                 return;
                             }
                         }
