@@ -482,7 +482,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
                         i = CAUtility.FindFieldByAlias(outFeatureClass.Fields, fm.toField);
                     // Only editable target fields are mapped; indexes are stored as strings in a
                     // FieldMapping and parsed again per row.
-                    if (outFeatureClass.Fields.get_Field(i).Editable)
+                    if (row != null && outFeatureClass.Fields.get_Field(i).Editable)
                     {
                         int fromIndex = row.Fields.FindField(fm.fromField);
                         fieldMaps.Add(new FieldMapping(i.ToString(), true, fromIndex.ToString()));
@@ -592,7 +592,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
                     if (i == -1)
                         i = CAUtility.FindFieldByAlias(outTable.Fields, fm.toField);
                     // Mapping is built from the first row, as in the feature-class export.
-                    if (outTable.Fields.get_Field(i).Editable)
+                    if (row != null && outTable.Fields.get_Field(i).Editable)
                     {
                         int fromIndex = row.Fields.FindField(fm.fromField);
                         fieldMaps.Add(new FieldMapping(i.ToString(), true, fromIndex.ToString()));
