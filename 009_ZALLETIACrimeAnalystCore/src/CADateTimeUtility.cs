@@ -616,7 +616,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
 						break;
 					}
 					//advance a day
-					if (recordDay1 == recordDay2)
+					if (tmpDTDay.Date >= dateTimeRecordValues.toDate.Date)
 					{
 						stop = true;
 					}
@@ -666,7 +666,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
 				recordDay1 = dateTimeRecordValues.fromDate.DayOfWeek;
 				recordDay2 = dateTimeRecordValues.toDate.DayOfWeek;
 				DateTime tmpRecordFromDateTime = dateTimeRecordValues.fromDate;
-				bool stop = false;
+				bool stop = qualified;
 				while (!stop)
 				{
 					if (searchValues.searchDays.Contains(recordDay1))
@@ -683,7 +683,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
 							firstDayValues.toTime = new TimeSpan(23,59,59);
 							qualified = CheckTimeWindow(firstDayValues, searchValues);
 						}
-						else if (recordDay1 == recordDay2)
+						else if (tmpRecordFromDateTime.Date == dateTimeRecordValues.toDate.Date)
 						{
 							//if on the last day, set day's record from date to be beginning of day...basically ignoring fromTime.
 							DateTimeRecordValues lastDayValues = dateTimeRecordValues;
@@ -702,7 +702,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
 						}
 					}
 					//advance a day
-					if (recordDay1 == recordDay2)
+					if (tmpRecordFromDateTime.Date >= dateTimeRecordValues.toDate.Date)
 					{
 						stop = true;
 					}					
@@ -1189,7 +1189,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
 
 			//If there are no leftover minutes, decrement the main time variable...
 			//this is so the initial record above isn't used when looking up segment key...
-			if (numMinutes == 0)
+			if (numMinutes == 0 && numHours > 0 && fromDate.Minute == 0 && toDate.Minute == 0)
 			{
 				// An exact number of hours ends on an hour boundary, and that closing hour holds
 				// no part of the event. Example: 13:00 to 15:00 gives numHours 1, so the weight is
