@@ -31,8 +31,8 @@ namespace ZALLETIA.CrimeAnalyst.Core
         {
             IProgressDialogFactory progFactory = null;
 
-            // With a null parent form no dialog, tracker or progressor is created, so every later
-            // member call on this instance would dereference null fields.
+            // With a null parent form no dialog, tracker or progressor is created, and the members
+            // below then leave the progress display alone.
             if (frm != null)
             {
                 m_trackCancel = new CancelTrackerClass();
@@ -106,6 +106,10 @@ namespace ZALLETIA.CrimeAnalyst.Core
         /// <param name="isFinished">Whether or not the call is the last process</param>
         public void UpdateProgressBarMessage(string message, bool isFinished)
         {
+            if (m_stepProgressor == null)
+            {
+                return;
+            }
             // A null or empty message keeps whatever text the progressor already shows.
             string messageToDisplay = string.Empty;
             if (message == null || message.Length == 0)
@@ -139,6 +143,10 @@ namespace ZALLETIA.CrimeAnalyst.Core
         /// <returns>Whether or not to cancel the process.</returns>
         public bool CheckCancel()
         {
+            if (m_trackCancel == null)
+            {
+                return true;
+            }
             // Continue returns false once the user has cancelled; the dialog is then closed with
             // the cancelled message, and false is returned so the caller stops.
             bool bContinue = m_trackCancel.Continue();
@@ -155,13 +163,17 @@ namespace ZALLETIA.CrimeAnalyst.Core
         {
             get
             {
-                return m_stepProgressor.MaxRange;
+                return m_stepProgressor != null ? m_stepProgressor.MaxRange : m_maxRange;
             }
             set
             {
                 // Position is reset to 0, below the MinRange of 1, so the bar restarts empty for
                 // the new range.
                 m_maxRange = value;
+                if (m_stepProgressor == null)
+                {
+                    return;
+                }
                 m_stepProgressor.MaxRange = value;
                 m_stepProgressor.Position = 0;
             }
