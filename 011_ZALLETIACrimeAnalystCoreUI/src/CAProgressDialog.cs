@@ -27,6 +27,11 @@ namespace ZALLETIA.CrimeAnalyst.Core.UI
 		/// </summary>
 		private bool _isCompleting;
 
+		/// <summary>
+		/// Set when the dialog closes itself after a finished update.
+		/// </summary>
+		private bool _closingFromCode;
+
 		// Required designer variable.
 		private System.ComponentModel.IContainer components = null;
 		private System.Windows.Forms.ProgressBar progressBar;
@@ -102,6 +107,7 @@ namespace ZALLETIA.CrimeAnalyst.Core.UI
             {
                 // Closing goes through CAProgressDialog_FormClosing, so while Cancel is visible
                 // this also sets the cancel flag.
+                _closingFromCode = true;
                 this.Close();
             }
             else
@@ -157,7 +163,7 @@ namespace ZALLETIA.CrimeAnalyst.Core.UI
 		{
 			// With Cancel hidden the user cannot close the window. Otherwise closing counts as a
 			// cancel request.
-			if( ! btnCancel.Visible )
+			if( ! btnCancel.Visible && ! _closingFromCode )
 				e.Cancel = true;
 			else
 				_cancelClicked = true;
