@@ -74,6 +74,11 @@ namespace ZALLETIA.Tests
                 Assert.False(Field<Button>(f, "btnSave").Enabled);
                 TreeNode userNode = Field<TreeView>(queries, "tvQueries").Nodes[1];
                 Assert.Equal(new[] { "Burglary" }, userNode.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                _ = queries.Handle;
+                File.WriteAllText(Path.Combine(user, "Theft.exp"), "\"TYPE\" = 'THEFT'");
+                TreeView tree = Field<TreeView>(queries, "tvQueries");
+                for (int i = 0; i < 100 && tree.Nodes[1].Nodes.Count < 2; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
+                Assert.Equal(new[] { "Burglary", "Theft" }, tree.Nodes[1].Nodes.Cast<TreeNode>().Select(n => n.Text).OrderBy(t => t));
             }
             CAApplicationSettings loaded = new CAApplicationSettings();
             loaded.LoadAppSettings();
@@ -94,6 +99,22 @@ namespace ZALLETIA.Tests
             help.OnClick();
             Assert.Equal(calls + 1, stub_last_htmlhelp(out file, out command, out data));
             Assert.EndsWith(@"Help\CrimeAnalyst.chm", Marshal.PtrToStringAnsi(file));
+        }
+
+        /// <summary>A cancel tracker that lets the given number of checks through.</summary>
+        private sealed class CancelAfter : ITrackCancel
+        {
+            private int m_left;
+            public CancelAfter(int calls) { m_left = calls; }
+            public bool CancelOnClick { get; set; }
+            public bool CancelOnKeyPress { get; set; }
+            public int CheckTime { get; set; }
+            public IProgressor Progressor { get; set; }
+            public bool Continue() { return m_left-- > 0; }
+            public void Cancel() { m_left = 0; }
+            public void Reset() { }
+            public void StartTimer(int hWnd, int Milliseconds) { }
+            public void StopTimer() { }
         }
 
         /// <summary>Each drawn symbol as "x y size colour".</summary>
@@ -135,6 +156,9 @@ namespace ZALLETIA.Tests
                 page.Apply();
                 layer.Renderer = renderer;
                 Assert.Equal(new[] { "1040 980 10 255", "2000 2000 10 65280", "1000 1000 20 65280", "3000 1000 50 65280" }, Draw(renderer, layer));
+                // A draw cancelled after the cluster of four (14 feature checks, then two clusters) leaves the symbol at its own size.
+                renderer.Draw(layer.Search(null, false), esriDrawPhase.esriDPGeography, new ScreenDisplayClass(), new CancelAfter(14 + 2));
+                Assert.Equal(10, ((IMarkerSymbol)renderer.MarkerSymbol).Size);
 
                 IVariantStream stream = new VariantStreamIOClass();
                 renderer.Save(stream);

@@ -163,6 +163,8 @@ namespace ZALLETIA.Tests
             ITable table = (ITable)fc;
             Form form = null;
             Assert.Equal(new ArrayList { "<Null>", "Burglary", "Theft" }, CADataUtility.GetUniqueValues(0, false, ref table, fc.FindField("TYPE"), ref form));
+            // With a cancel button but no parent form there is no progress dialog to update.
+            Assert.Equal(new ArrayList { "<Null>", "Burglary", "Theft" }, CADataUtility.GetUniqueValues(0, true, ref table, fc.FindField("TYPE"), ref form));
 
             ISelectionSet sel = table.Select(new QueryFilterClass { WhereClause = "\"TYPE\" = 'Burglary'" }, esriSelectionType.esriSelectionTypeIDSet, esriSelectionOption.esriSelectionOptionNormal, null);
             CADataUtility.ExportFCSelectionSet(sel, outDir, CAUtility.CADataTypes.CAShapefile, "burglary", "");
@@ -171,6 +173,10 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "Burglary", "Burglary" }, read.Select(f => (string)f.Attributes["TYPE"]));
             Assert.Equal(new[] { 0.0, 20.0 }, read.Select(f => Convert.ToDouble(f.Attributes["VALUE"])));
             Assert.Equal(200, read[1].Geometry.Coordinate.X);
+
+            ISelectionSet none = table.Select(new QueryFilterClass { WhereClause = "\"TYPE\" = 'Arson'" }, esriSelectionType.esriSelectionTypeIDSet, esriSelectionOption.esriSelectionOptionNormal, null);
+            CADataUtility.ExportFCSelectionSet(none, outDir, CAUtility.CADataTypes.CAShapefile, "arson", "");
+            Assert.Empty(NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(Path.Combine(outDir, "arson.shp")));
         }
 
         [Fact]
@@ -192,6 +198,31 @@ namespace ZALLETIA.Tests
             Classification mine = loaded.Classifications.Cast<Classification>().Single();
             Assert.Equal("Mine", mine.name);
             Assert.Equal(new ArrayList { "28", "29" }, ClassificationElement.FindElementByAlias(mine.elements, "Burglary").possibleValues);
+        }
+
+        [Fact]
+        public void ElementValuesPassOverAGroupWithNoValuesOfItsOwn()
+        {
+            ClassificationElement burglary = new ClassificationElement { alias = "Burglary", possibleValues = new ArrayList { "28", "29" } };
+            ClassificationElement property = new ClassificationElement { alias = "Property", children = new[] { burglary } };
+            ClassificationElement all = new ClassificationElement { alias = "All", possibleValues = new ArrayList(), children = new[] { property } };
+            ArrayList values = new ArrayList();
+            ClassificationElement.GetElementValues(all, ref values);
+            Assert.Equal(new ArrayList { "28", "29" }, values);
+        }
+
+        [Fact]
+        public void UnreadableCountsFileIsReportedNotThrown()
+        {
+            TestSetup.UseTempProfile(m_dir, m_env);
+            string file = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\ZALLETIA\\" + CAResourceManager.Instance.GetResource("CrimeAnalyst", "Name")
+                + "\\" + ((string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "CrimeCounts_Caption")).Replace(" ", "") + ".config";
+            File.WriteAllText(file, "<CACrimeCountsClasses><Classifications>");
+            CACrimeCountsClasses classes = new CACrimeCountsClasses();
+            using (new DialogCloser())
+            {
+                Assert.False(classes.LoadAppSettings());
+            }
         }
 
         [Fact]
@@ -242,6 +273,23 @@ namespace ZALLETIA.Tests
                 bag.AddGeometry(Box(i), ref missing, ref missing);
             }
             Assert.Equal(CAUtility.FindDefaultSpatialIndexSize(ref fc), CAUtility.FindDefaultSpatialIndexSize(ref bag));
+        }
+
+        private static DateTimeRecordValues Span(DateTime from, DateTime to)
+        {
+            return new DateTimeRecordValues { fromDateNotNull = true, toDateNotNull = true, fromTimeNotNull = true, toTimeNotNull = true, fromDate = from, toDate = to, fromDateTime = from, toDateTime = to, fromTime = from.TimeOfDay, toTime = to.TimeOfDay };
+        }
+
+        /// <summary>A record from one Monday to the next covers every day between, whatever its start and end times.</summary>
+        [Fact]
+        public void WeekdayChecksLookAtEveryDayOfAWeekLongRecord()
+        {
+            DateTimeRecordValues week = Span(new DateTime(2024, 3, 4, 22, 0, 0), new DateTime(2024, 3, 11, 2, 0, 0));
+            List<DayOfWeek> wednesday = new List<DayOfWeek> { DayOfWeek.Wednesday };
+            Assert.True(CADateTimeUtility.CheckDateTime(week, new DateSearchParameters { checkByWeek = true }, new DateSearchValues { searchDays = wednesday }));
+            Assert.True(CADateTimeUtility.CheckTimeWindowOnDays(week, new DateSearchParameters(), new DateSearchValues { searchDays = wednesday, searchFromTime = new TimeSpan(12, 0, 0), searchToTime = new TimeSpan(13, 0, 0) }));
+            // Two weeks from Monday 10:00 cover all of the Monday between, so Mondays 08:00-09:00 match.
+            Assert.True(CADateTimeUtility.CheckTimeWindowOnDays(Span(new DateTime(2024, 3, 4, 10, 0, 0), new DateTime(2024, 3, 18, 10, 0, 0)), new DateSearchParameters(), new DateSearchValues { searchDays = new List<DayOfWeek> { DayOfWeek.Monday }, searchFromTime = new TimeSpan(8, 0, 0), searchToTime = new TimeSpan(9, 0, 0) }));
         }
     }
 }

@@ -139,6 +139,33 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "ARSON", "FRAUD" }, result.Item2);
         }
 
+        private static void SelectOnly(TreeList tree, params TreeListNode[] nodes)
+        {
+            tree.ClearSelection();
+            foreach (DataGridViewRow row in tree.Rows)
+                row.Selected = nodes.Contains(row.Tag);
+        }
+
+        /// <summary>Two groups made on the configuration's class page; the first renamed and ungrouped gives back its own classes.</summary>
+        [Fact]
+        public void RenamedGroupUngroupsIntoItsOwnClasses()
+        {
+            frmCACrimeCountsConfiguration config = new frmCACrimeCountsConfiguration(m_app);
+            Call(config, "btnOK_Click");
+            TreeList values = Get<TreeList>(config, "treeListSelect");
+            TreeListNode[] n = new[] { "BURGLARY", "THEFT", "ARSON", "FRAUD" }.Select(v => values.AppendNode(new object[] { true, v, v }, -1)).ToArray();
+            SelectOnly(values, n[0], n[1]);
+            Call(config, "mnuGroup_Click");
+            SelectOnly(values, n[2], n[3]);
+            Call(config, "mnuGroup_Click");
+            TreeListNode first = values.Nodes[0];
+            first.SetValue(1, "Property");
+            SelectOnly(values, first);
+            Call(config, "mnuUnGroup_Click");
+            Assert.Equal(new[] { "BURGLARY", "THEFT", "ARSON & FRAUD" }, values.Nodes.Select(x => (string)x.GetValue(1)));
+            config.Dispose();
+        }
+
         /// <summary>Normalised by Shape_Area into the file geodatabase: the top break is South's 3 crimes ÷ 10000, not North's 5.</summary>
         [Fact]
         public void NormalisingByShapeAreaBreaksOnCountsPerArea()

@@ -257,5 +257,65 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "HIGH ST", "LOW RD" }, Rows("thefts", "STREET"));
             Assert.True(File.Exists(Out("thefts.shp")));
         }
+
+        /// <summary>Validated first on the map's layer, then on a dataset path, the tool leaves the map's layers on their own data.</summary>
+        [Fact]
+        public void HotspotOnAPathAfterAMapLayerLeavesTheMapLayerAlone()
+        {
+            string other = Shapefile("others", esriGeometryType.esriGeometryPoint, Row(Pt(5, 5), "THEFT", "HIGH ST", new DateTime(2024, 3, 4), "10:00"));
+            string otherAreas = Shapefile("otherareas", esriGeometryType.esriGeometryPolygon, Row(Square(0, 0), "West"));
+            ESRI.ArcGIS.Carto.IMap map = ((IMxDocument)Host.Setup(m_incidents, m_areas).Document).FocusMap;
+            IGPFunctionFactory factory = new CAGPFunctionFactory();
+            IGPFunction tool = factory.GetFunction("Hotspot");
+            IArray parameters = GPHost.Fill(tool, "incidents", "50", "10", Out("hot"), "areas");
+            using (new DialogCloser())
+            {
+                tool.Validate(parameters, true, GPHost.Environments(factory));
+                ((IGPParameterEdit)parameters.get_Element(0)).Value = new DEFeatureClassClass { CatalogPath = other };
+                ((IGPParameterEdit)parameters.get_Element(4)).Value = new DEFeatureClassClass { CatalogPath = otherAreas };
+                tool.Validate(parameters, true, GPHost.Environments(factory));
+            }
+            Assert.Equal(new[] { "incidents", "areas" }, Enumerable.Range(0, map.LayerCount).Select(i => ((IDataset)((ESRI.ArcGIS.Carto.IFeatureLayer)map.get_Layer(i)).FeatureClass).Name).OrderBy(n => n != "incidents"));
+        }
+
+        /// <summary>A "do not use" row ahead of a field does not shift the fields' exclude-nulls flags: blank streets stay out.</summary>
+        [Fact]
+        public void RepeatVictimisationByAttributeKeepsEachFieldsExcludeNullsFlag()
+        {
+            string blanks = Shapefile("blanks", esriGeometryType.esriGeometryPoint,
+                Row(Pt(1, 1), "THEFT", "", new DateTime(2024, 3, 4), "10:00"), Row(Pt(2, 2), "THEFT", "", new DateTime(2024, 3, 5), "11:00"),
+                Row(Pt(3, 3), "THEFT", "HIGH ST", new DateTime(2024, 3, 6), "12:00"), Row(Pt(4, 4), "THEFT", "HIGH ST", new DateTime(2024, 3, 7), "13:00"));
+            string dontUse = CAResourceManager.Instance.GetResource("Geoprocessing", "DontUse").ToString();
+            Run("RepeatVictimisationAttributes", blanks, "'" + dontUse + "' false;STREET true", "All records", "#", Out("blankrep.dbf"));
+            Assert.Equal(new[] { "2 HIGH ST" }, Rows("blankrep", "Tot_Count", "STREET"));
+        }
+
+        /// <summary>Field 2 set back to "do not use" greys out field 3, and the stored choice drops it too.</summary>
+        [Fact]
+        public void FieldsSelectionDropsTheGreyedThirdField()
+        {
+            Host.Setup(m_incidents);
+            IGPFunctionFactory factory = new CAGPFunctionFactory();
+            IGPFunction tool = factory.GetFunction("RepeatVictimisationAttributes");
+            IArray parameters = GPHost.Fill(tool, "incidents");
+            using (new DialogCloser())
+            using (Form form = new Form())
+            {
+                tool.Validate(parameters, true, GPHost.Environments(factory));
+                IGPParameter p = Enumerable.Range(0, parameters.Count).Select(i => (IGPParameter)parameters.get_Element(i)).Single(q => q.ControlCLSID != null && (string)q.ControlCLSID.Value == "CrimeAnalyst.CAGPFieldsSelection");
+                ZALLETIA.CrimeAnalyst.Geoprocessing.UI.CAGPFieldsSelection control = new ZALLETIA.CrimeAnalyst.Geoprocessing.UI.CAGPFieldsSelection();
+                form.Controls.Add(control);
+                form.Show();
+                ((IMdElementCtrl)control).Initialize(new MdElementEditorClass(parameters), p.Name, "");
+                Func<string, ComboBox> combo = n => (ComboBox)typeof(ZALLETIA.CrimeAnalyst.Geoprocessing.UI.CAGPFieldsSelection).GetField(n, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(control);
+                string dontUse = CAResourceManager.Instance.GetResource("Geoprocessing", "DontUse").ToString();
+                combo("cboMultpleField1").Text = "OFFENCE";
+                combo("cboMultpleField2").Text = "STREET";
+                combo("cboMultpleField3").Text = "FROM_DATE";
+                combo("cboMultpleField2").Text = dontUse;
+                Assert.False(combo("cboMultpleField3").Enabled);
+                Assert.Equal("OFFENCE false", p.Value.GetAsText());
+            }
+        }
     }
 }

@@ -73,6 +73,8 @@ namespace ZALLETIA.Tests
                 Assert.Equal(ProgressListItemStatus.Complete, list.Items[1].Status);
                 Assert.Equal(75, list.TotalItem.PercentComplete);
             }
+            // Closed while the task runs, the list no longer follows it.
+            copy.Percent = 60;
         }
 
         [Fact]
@@ -165,6 +167,27 @@ namespace ZALLETIA.Tests
             finally
             {
                 File.Delete(config);
+            }
+        }
+
+        private class TestWizard : WizardBase
+        {
+            public Button NextButton { get { return Next; } }
+            public Button BackButton { get { return Back; } }
+            public void StopNavigation() { DisableNavigation(); }
+        }
+
+        [Fact]
+        public void WizardKeepsNextAndBackOffWhileNavigationIsDisabled()
+        {
+            using (TestWizard wizard = new TestWizard())
+            {
+                wizard.Show();
+                wizard.StopNavigation();
+                wizard.BackButton.Enabled = true;
+                wizard.NextButton.Enabled = true;
+                Assert.False(wizard.BackButton.Enabled);
+                Assert.False(wizard.NextButton.Enabled);
             }
         }
     }

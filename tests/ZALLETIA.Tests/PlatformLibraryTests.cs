@@ -222,5 +222,19 @@ namespace ZALLETIA.Tests
             Assert.Equal(1, factory.SkippedCount);
             Assert.Equal(3, factory.TotalMemberCount);
         }
+
+        [Fact]
+        public void ConfigManagerAddsGroupsUnderANewRootAndDeletesByChildValue()
+        {
+            string file = Path.Combine(m_Folder, "groups");
+            cConfigManager writer = new cConfigManager(file, "Settings");
+            Assert.True(writer.AddXmlElementGroup("Station", "S1", "ID,Name", "001,North"));
+            Assert.True(writer.AddXmlElementGroup("Station", "S2", "ID,Name", "002,South"));
+            Assert.True(writer.DeleteNode("ID", "Station", "001"));
+
+            cConfigManager reader = new cConfigManager(file + ".xml");
+            Assert.False(reader.ElementExists("Station", "Name", "S1"));
+            Assert.Equal("South", reader.GetXMLString("Station", "Name", "S2"));
+        }
     }
 }

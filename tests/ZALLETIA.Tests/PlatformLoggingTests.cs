@@ -37,5 +37,25 @@ namespace ZALLETIA.Tests
             Assert.True(arguments.ContainsKey("flag"));
             Assert.Null(arguments.GetValue("flag"));
         }
+
+        [Fact]
+        public void LogWithABareFileNameIsWrittenInTheCurrentFolder()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ZalletiaTests" + Guid.NewGuid().ToString("N"))).FullName;
+            string previous = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = folder;
+            dorvaraLogManager logger = dorvaraLogManager.GetSharedLogger("Test" + Guid.NewGuid().ToString("N"), "bare.log", LogLevel.Debug);
+            try
+            {
+                logger.LogProgress("bare message");
+                Assert.Contains("bare message", File.ReadAllText(Path.Combine(folder, "bare.log")));
+            }
+            finally
+            {
+                logger.Shutdown();
+                Environment.CurrentDirectory = previous;
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }

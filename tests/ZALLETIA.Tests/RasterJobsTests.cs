@@ -62,19 +62,19 @@ namespace ZALLETIA.Tests
         private static IMap Map(MxApplicationClass app) { return ((IMxDocument)app.Document).FocusMap; }
 
         /// <summary>A float raster layer with the given values ([row, column], row 0 at the top) and lower-left corner.</summary>
-        private IRasterLayer Grid(string name, double x, double y, double cell, float[,] values)
+        private IRasterLayer Grid(string name, double x, double y, double cell, float[,] values, rstPixelType type = rstPixelType.PT_FLOAT)
         {
             IRasterWorkspace2 ws = (IRasterWorkspace2)new RasterWorkspaceFactoryClass().OpenFromFile(m_dir, 0);
             int rows = values.GetLength(0), cols = values.GetLength(1);
-            IRasterDataset ds = ws.CreateRasterDataset(name, "GRID", new PointClass { X = x, Y = y }, cols, rows, cell, cell, 1, rstPixelType.PT_FLOAT, m_bng, true);
+            IRasterDataset ds = ws.CreateRasterDataset(name, "GRID", new PointClass { X = x, Y = y }, cols, rows, cell, cell, 1, type, m_bng, true);
             IRaster raster = ds.CreateDefaultRaster();
             IPnt size = new PntClass();
             size.SetCoords(cols, rows);
             IPixelBlock3 block = (IPixelBlock3)raster.CreatePixelBlock(size);
-            float[,] pixels = (float[,])block.get_PixelData(0);
+            Array pixels = (Array)block.get_PixelData(0);
             for (int r = 0; r < rows; r++)
                 for (int c = 0; c < cols; c++)
-                    pixels[c, r] = values[r, c];
+                    pixels.SetValue(Convert.ChangeType(values[r, c], pixels.GetType().GetElementType()), c, r);
             block.set_PixelData(0, pixels);
             ((IRasterEdit)raster).Write(new PntClass(), (IPixelBlock)block);
             IRasterLayer layer = new RasterLayerClass();
@@ -215,6 +215,40 @@ namespace ZALLETIA.Tests
             }
         }
 
+        private static IEnumerable<Control> All(Control c) { return c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x))); }
+
+        /// <summary>
+        /// frmCAContour on a double copy of the plateau draws the top 10% contour around it; Save hides the form, and
+        /// shown again on the same layer and cut-off it draws the contour again with Save enabled.
+        /// </summary>
+        [Fact]
+        public void ContourFormDrawsOnADoubleRasterAndAgainAfterSave()
+        {
+            float[,] v = new float[10, 10];
+            for (int r = 3; r <= 5; r++)
+                for (int c = 4; c <= 6; c++)
+                    v[r, c] = 100;
+            MxApplicationClass app = App(Grid("hotd", 1000, 1000, 10, v, rstPixelType.PT_DOUBLE));
+            using (DialogCloser closer = new DialogCloser())
+            using (frmCAContour form = new frmCAContour(app))
+            {
+                form.Show();
+                ((NumericUpDown)Field(form, "nudValue")).Value = 10;
+                IGraphicsContainer graphics = ((IMxDocument)app.Document).ActiveView.GraphicsContainer;
+                graphics.Reset();
+                IPointCollection ring = new PolygonClass();
+                ring.AddPointCollection((IPointCollection)((IGroupElement)graphics.Next()).get_Element(0).Geometry);
+                Assert.True(((IRelationalOperator)ring).Contains(new PointClass { X = 1055, Y = 1055 }));
+                closer.Answers["Save"] = d => All(d).OfType<Button>().First(b => b.Text.Replace("&", "") == "Save").PerformClick();
+                Call(form, "btnOK_Click");
+                Assert.False(form.Visible);
+                form.Show();
+                graphics.Reset();
+                Assert.IsAssignableFrom<IGroupElement>(graphics.Next());
+                Assert.True(((Button)Field(form, "btnOK")).Enabled);
+            }
+        }
+
         /// <summary>
         /// frmCARasterCalculator dividing a 4 x 4 raster of 10 m cells (2 x 2 blocks of one value) by a 3 x 3 raster of
         /// 20 m cells reaching further up and right: the result covers exactly the shared extent at 20 m, each cell the
@@ -244,6 +278,22 @@ namespace ZALLETIA.Tests
             Assert.Equal(20, result.CellSize);
             Assert.Equal(new double[] { 1000, 1000 }, new[] { result.XMin, result.YMin });
             Assert.Equal(4, ((IRasterProps)a.Raster).Width);
+        }
+
+        /// <summary>A bandwidth not above the cell size is refused and put back to the form's default.</summary>
+        [Fact]
+        public void HotspotFormPutsARefusedBandwidthBackToItsDefault()
+        {
+            using (new DialogCloser())
+            using (frmCAHotspot form = new frmCAHotspot(App(), new HotspotDefaults()))
+            {
+                NumericUpDown band = (NumericUpDown)Field(form, "nudBandWidth");
+                band.Value = 5;
+                System.ComponentModel.CancelEventArgs e = new System.ComponentModel.CancelEventArgs();
+                form.GetType().GetMethod("nudBandWidth_Validating", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { band, e });
+                Assert.True(e.Cancel);
+                Assert.Equal(100m, band.Value);
+            }
         }
     }
 }

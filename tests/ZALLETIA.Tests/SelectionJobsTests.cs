@@ -166,5 +166,15 @@ namespace ZALLETIA.Tests
             Assert.Equal(saved, slider.TSDefaults);
             host.Dispose();
         }
+
+        /// <summary>Start and end dates held as date-time stamps need no separate time field.</summary>
+        [Fact]
+        public void SliderSettingsWithStartAndEndStampsNeedNoTimeField()
+        {
+            ucCATemporalSlider slider = (ucCATemporalSlider)m_app.GetDockableWindow(new UIDClass { Value = "{D486FDA5-1661-4438-921D-E5B7AB550186}" }).UserData;
+            string first = new DateTime(2024, 3, 1).ToShortDateString();
+            slider.TSDefaults = new TemporalSliderDefaults { Layer = "incidents", DateFormatStamp = true, DateRecordingSingle = false, StartDateFld = "FROM_DATE", EndDateFld = "FROM_DATE", StartDateRange = first, EndDateRange = new DateTime(2024, 3, 31).ToShortDateString(), AnalysisStartDateRange = first, AnalysisEndDateRange = first };
+            Assert.True((bool)typeof(ucCATemporalSlider).GetMethod("ValidateSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(slider, null));
+        }
     }
 }

@@ -182,8 +182,13 @@ namespace ZALLETIA.Tests
             using (new DialogCloser())
             using (ExcelWorkbookWrapper wrapper = ExcelWorkbookFactory.OpenExcelWorkbook(ref settings))
             {
-                ArrayList fields = wrapper.GetFields();
-                Assert.Equal(new[] { "X:Integer", "Offence:Text", "Value:Double2" }, ((IEnumerable)fields).Cast<ExcelField>().Select(f => f.name + ":" + f.type + (f.decimalPlaces > 0 ? f.decimalPlaces.ToString() : "")).ToArray());
+                Func<string[]> types = () => ((IEnumerable)wrapper.GetFields()).Cast<ExcelField>().Select(f => f.name + ":" + f.type + (f.decimalPlaces > 0 ? f.decimalPlaces.ToString() : "")).ToArray();
+                Assert.Equal(new[] { "X:Integer", "Offence:Text", "Value:Double2" }, types());
+                // Number formats come in US notation whatever the culture, so a comma-decimal culture reads the same types.
+                System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                try { Assert.Equal(new[] { "X:Integer", "Offence:Text", "Value:Double2" }, types()); }
+                finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
                 Assert.Equal(3, wrapper.RowCount);
                 wrapper.Reset();
                 List<string> rows = new List<string>();
