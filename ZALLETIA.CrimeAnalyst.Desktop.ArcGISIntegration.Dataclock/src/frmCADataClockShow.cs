@@ -105,7 +105,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration.Dataclock
                mapFrame.MapBounds = env;
                env = axPageLayoutControl.Extent;
                env.Expand(0.9, 0.9, true);
-               mapFrameElement.Geometry = (IGeometry)env;
+               mapFrameElement.Geometry = env;
                mapFrame.Border = null;
                env = mapFrame.MapBounds;
                env.PutCoords(env.XMin, env.YMin - 0.2, env.XMax, env.YMax - 0.2);

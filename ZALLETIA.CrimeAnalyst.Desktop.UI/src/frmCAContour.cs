@@ -1074,7 +1074,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 
                 if (cutoff == 0)
                 {
-                    System.Windows.Forms.MessageBox.Show((string)_resourceManager.GetResource("Contour", "ZeroError"), (string)_resourceManager.GetResource("CrimeAnalyst", "ShortTitle"));
+                    System.Windows.Forms.MessageBox.Show((string)_resourceManager.GetResource(c_resources, "ZeroError"), (string)_resourceManager.GetResource("CrimeAnalyst", "ShortTitle"));
                     return;
                 }
 
@@ -1098,7 +1098,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 
                 if ((pIFeature == null))
                 {
-                    System.Windows.Forms.MessageBox.Show((string)_resourceManager.GetResource("Contour", "NoContours"), (string)_resourceManager.GetResource("CrimeAnalyst", "ShortTitle"));
+                    System.Windows.Forms.MessageBox.Show((string)_resourceManager.GetResource(c_resources, "NoContours"), (string)_resourceManager.GetResource("CrimeAnalyst", "ShortTitle"));
                     return;
                 }
 
@@ -1298,7 +1298,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                 // A cut-off of exactly 0 is refused with a message and nothing is drawn.
                 if (cutoff == 0)
                 {
-                    System.Windows.Forms.MessageBox.Show((string)_resourceManager.GetResource("Contour", "ZeroError"), (string)_resourceManager.GetResource("CrimeAnalyst", "ShortTitle"));
+                    System.Windows.Forms.MessageBox.Show((string)_resourceManager.GetResource(c_resources, "ZeroError"), (string)_resourceManager.GetResource("CrimeAnalyst", "ShortTitle"));
                     return;
                 }
 
@@ -1380,8 +1380,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                 if (pixels == null)
                 {
                     string strMsg;
-                    strMsg = (string)_resourceManager.GetResource("Contour", "NoMemory");
-                    MessageBox.Show(string.Format(strMsg, cboLayer.Text), (string)_resourceManager.GetResource("Contour", "FormName"));
+                    strMsg = (string)_resourceManager.GetResource(c_resources, "NoMemory");
+                    MessageBox.Show(string.Format(strMsg, cboLayer.Text), (string)_resourceManager.GetResource(c_resources, "FormName"));
                     return;
                 }
 
@@ -1393,7 +1393,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 
                 if (numContours == 0)
                 {
-                    System.Windows.Forms.MessageBox.Show((string)_resourceManager.GetResource("Contour", "NoContours"), (string)_resourceManager.GetResource("CrimeAnalyst", "ShortTitle"));
+                    System.Windows.Forms.MessageBox.Show((string)_resourceManager.GetResource(c_resources, "NoContours"), (string)_resourceManager.GetResource("CrimeAnalyst", "ShortTitle"));
                     return;
                 }
 
@@ -2170,8 +2170,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                 catch (Exception)
                 {
                     string strMsg;
-                    strMsg = (string)_resourceManager.GetResource("Contour", "NoMemory");
-                    MessageBox.Show(string.Format(strMsg, Filename), (string)_resourceManager.GetResource("Contour", "FormName"));
+                    strMsg = (string)_resourceManager.GetResource(c_resources, "NoMemory");
+                    MessageBox.Show(string.Format(strMsg, Filename), (string)_resourceManager.GetResource(c_resources, "FormName"));
 
                     return null;
                 }
@@ -2183,8 +2183,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                 catch (Exception)
                 {
                     string strMsg;
-                    strMsg = (string)_resourceManager.GetResource("Contour", "NoMemory");
-                    MessageBox.Show(string.Format(strMsg, Filename), (string)_resourceManager.GetResource("Contour", "FormName"));
+                    strMsg = (string)_resourceManager.GetResource(c_resources, "NoMemory");
+                    MessageBox.Show(string.Format(strMsg, Filename), (string)_resourceManager.GetResource(c_resources, "FormName"));
 
                     return null;
                 }

@@ -74,8 +74,7 @@ namespace ESRI.ArcGIS.CatalogUI
 
         private static IWin32Window Owner(int hWnd)
         {
-            Control c = hWnd == 0 ? null : Control.FromHandle(new IntPtr(hWnd));
-            return c;
+            return hWnd == 0 ? null : Control.FromHandle(new IntPtr(hWnd));
         }
 
         public bool DoModalOpen(int parentWindow, out IEnumGxObject Selection)

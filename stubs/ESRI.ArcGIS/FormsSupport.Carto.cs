@@ -126,7 +126,6 @@ namespace ESRI.ArcGIS.Display
         {
             Random random = new Random(Seed);
             List<IColor> list = new List<IColor>();
-            IColor black = RgbColorClass.FromRgb(0, 0, 0);
             for (int i = 0; i < size; i++)
             {
                 double h = StartHue + random.NextDouble() * (EndHue - StartHue);
@@ -244,9 +243,9 @@ namespace ESRI.ArcGIS.Carto
                 {
                     esriGeometryType t = FeatureClass == null ? esriGeometryType.esriGeometryPoint : FeatureClass.ShapeType;
                     IRgbColor cyan = RgbColorClass.FromRgb(0, 255, 255);
-                    if (t == esriGeometryType.esriGeometryPolygon || t == esriGeometryType.esriGeometryEnvelope) m_selectionSymbol = (ISymbol)new SimpleFillSymbolClass { Color = cyan };
-                    else if (t == esriGeometryType.esriGeometryPolyline || t == esriGeometryType.esriGeometryLine) m_selectionSymbol = (ISymbol)new SimpleLineSymbolClass { Color = cyan };
-                    else m_selectionSymbol = (ISymbol)new SimpleMarkerSymbolClass { Color = cyan };
+                    if (t == esriGeometryType.esriGeometryPolygon || t == esriGeometryType.esriGeometryEnvelope) m_selectionSymbol = new SimpleFillSymbolClass { Color = cyan };
+                    else if (t == esriGeometryType.esriGeometryPolyline || t == esriGeometryType.esriGeometryLine) m_selectionSymbol = new SimpleLineSymbolClass { Color = cyan };
+                    else m_selectionSymbol = new SimpleMarkerSymbolClass { Color = cyan };
                 }
                 return m_selectionSymbol;
             }

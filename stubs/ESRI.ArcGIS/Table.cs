@@ -332,7 +332,6 @@ namespace ESRI.ArcGIS.Geodatabase
 
         public void UpdateSearchedRows(IQueryFilter QueryFilter, IRowBuffer buffer)
         {
-            RowClass values = buffer as RowClass;
             foreach (DataRow r in Query(QueryFilter))
             {
                 for (int i = 0; i < buffer.Fields.FieldCount; i++)

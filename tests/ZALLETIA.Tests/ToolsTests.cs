@@ -182,7 +182,7 @@ namespace ZALLETIA.Tests
             using (new DialogCloser())
             using (ExcelWorkbookWrapper wrapper = ExcelWorkbookFactory.OpenExcelWorkbook(ref settings))
             {
-                Func<string[]> types = () => ((IEnumerable)wrapper.GetFields()).Cast<ExcelField>().Select(f => f.name + ":" + f.type + (f.decimalPlaces > 0 ? f.decimalPlaces.ToString() : "")).ToArray();
+                Func<string[]> types = () => wrapper.GetFields().Cast<ExcelField>().Select(f => f.name + ":" + f.type + (f.decimalPlaces > 0 ? f.decimalPlaces.ToString() : "")).ToArray();
                 Assert.Equal(new[] { "X:Integer", "Offence:Text", "Value:Double2" }, types());
                 // Number formats come in US notation whatever the culture, so a comma-decimal culture reads the same types.
                 System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;

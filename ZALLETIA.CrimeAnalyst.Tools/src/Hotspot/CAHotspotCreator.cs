@@ -406,7 +406,7 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Hotspot
                 // kept.
                 if (weightFieldName.ToUpper() == ((string)_resourceManager.GetResource(c_resources, "None")).ToUpper() || weightFieldName == "" || weightFieldName == null)
                 {
-                    weightField = "NONE";
+                    weightField = c_noWeightField;
                 }
                 else
                 {
@@ -485,7 +485,7 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Hotspot
                             x = pPoint.X;
                             y = pPoint.Y;
 
-                            if (weightField == "NONE")
+                            if (weightField == c_noWeightField)
                             {
                                 pointWeight = 1;
                             }
@@ -576,7 +576,7 @@ namespace ZALLETIA.CrimeAnalyst.Tools.Hotspot
                                     pPolyLine.Project(OutputSpatialReference);
                                 }
 
-                                if (weightField == "NONE")
+                                if (weightField == c_noWeightField)
                                 {
                                     pointWeight = 1;
                                 }
