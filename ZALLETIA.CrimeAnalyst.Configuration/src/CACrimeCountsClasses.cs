@@ -339,10 +339,10 @@ namespace ZALLETIA.CrimeAnalyst.Configuration
 				if(fileToLoad.Exists)
 				{
 					inStream = fileToLoad.OpenRead();
-					CACrimeCountsClasses oCadonn = (CACrimeCountsClasses)xmlSerializer.Deserialize(inStream);
+					CACrimeCountsClasses loadedClasses = (CACrimeCountsClasses)xmlSerializer.Deserialize(inStream);
 					// Only the list is taken from the loaded file. _local and _userpath stay as
 					// this instance set them.
-					this._classifications = oCadonn.Classifications;
+					this._classifications = loadedClasses.Classifications;
 				}
 				else
 				{

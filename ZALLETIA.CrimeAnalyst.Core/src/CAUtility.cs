@@ -2034,7 +2034,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
             IFeatureDatasetName featureDataSetName = null;
             string itemName;
             string uName;
-            bool retste = false;
+            bool deleted = false;
 
             try
             {
@@ -2074,14 +2074,14 @@ namespace ZALLETIA.CrimeAnalyst.Core
                                 }
                                 
                                 dataset.Delete();
-                                retste = true;
+                                deleted = true;
                             }
                         }
                         
                     }
                     dsName = enumDatasetNames.Next();
                 }
-                return retste;
+                return deleted;
             }
             catch (COMException deleteFCException)
             {

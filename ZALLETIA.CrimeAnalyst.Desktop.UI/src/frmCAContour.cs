@@ -1056,19 +1056,19 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                 rasterMax = pRasterStatistics.Maximum;
                 rasterMin = pRasterStatistics.Minimum;
 
-                double yardick;
-                yardick = 100 - System.Convert.ToDouble(nudValue.Value);
-                if (yardick == 0)
+                double cutoffPercent;
+                cutoffPercent = 100 - System.Convert.ToDouble(nudValue.Value);
+                if (cutoffPercent == 0)
                 {
                     cutoff = rasterMin;
                 }
-                else if (yardick == 100)
+                else if (cutoffPercent == 100)
                 {
                     cutoff = rasterMax;
                 }
                 else
                 {
-                    cutoff = rasterMin + ((rasterMax - rasterMin) * (yardick / 100));
+                    cutoff = rasterMin + ((rasterMax - rasterMin) * (cutoffPercent / 100));
                 }
 
 
