@@ -178,6 +178,16 @@ namespace ZALLETIA.Tests
             Assert.Empty(Directory.GetFiles(Path.Combine(m_dir, "my rasters")));
         }
 
+        /// <summary>A 10 x 10 field of 0 with a 3 x 3 plateau of 100 in rows 3-5, columns 4-6.</summary>
+        private static float[,] Plateau()
+        {
+            float[,] v = new float[10, 10];
+            for (int r = 3; r <= 5; r++)
+                for (int c = 4; c <= 6; c++)
+                    v[r, c] = 100;
+            return v;
+        }
+
         /// <summary>
         /// frmCAContour on a float raster with a 3 x 3 plateau of 100 and a cell of 40 in a field of 0: the top 10%
         /// contour (cut-off 90) is drawn as a group graphic whose rings enclose the centres of exactly the plateau
@@ -186,10 +196,7 @@ namespace ZALLETIA.Tests
         [Fact]
         public void ContourFormEnclosesTheCellsAboveTheCutOff()
         {
-            float[,] v = new float[10, 10];
-            for (int r = 3; r <= 5; r++)
-                for (int c = 4; c <= 6; c++)
-                    v[r, c] = 100;
+            float[,] v = Plateau();
             v[7, 2] = 40;
             MxApplicationClass app = App(Grid("hot", 1000, 1000, 10, v));
             using (new DialogCloser())
@@ -224,10 +231,7 @@ namespace ZALLETIA.Tests
         [Fact]
         public void ContourFormDrawsOnADoubleRasterAndAgainAfterSave()
         {
-            float[,] v = new float[10, 10];
-            for (int r = 3; r <= 5; r++)
-                for (int c = 4; c <= 6; c++)
-                    v[r, c] = 100;
+            float[,] v = Plateau();
             MxApplicationClass app = App(Grid("hotd", 1000, 1000, 10, v, rstPixelType.PT_DOUBLE));
             using (DialogCloser closer = new DialogCloser())
             using (frmCAContour form = new frmCAContour(app))
