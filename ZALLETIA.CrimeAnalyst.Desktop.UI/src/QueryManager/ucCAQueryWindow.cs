@@ -99,21 +99,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.QueryManager
                 // A watcher is attached only for a configured directory; an empty setting leaves
                 // that side unwatched. Both watchers raise events on the UI thread through
                 // SynchronizingObject, so their handlers may rebuild the tree directly.
-                if  (m_appSettings.StandardQueryDirectory != "")
-                {
-                    fileSystemWatcher1.Path = m_appSettings.StandardQueryDirectory.Replace('\\', Path.DirectorySeparatorChar);
-                    fileSystemWatcher1.IncludeSubdirectories = true;
-                    fileSystemWatcher1.Created += new FileSystemEventHandler(watcher_Created);
-                    fileSystemWatcher1.EnableRaisingEvents = true;                    
-                }
-
-                if (m_appSettings.UserQueryDirectory != "")
-                {
-                    fileSystemWatcher2.Path = m_appSettings.UserQueryDirectory.Replace('\\', Path.DirectorySeparatorChar);
-                    fileSystemWatcher2.IncludeSubdirectories = true;
-                    fileSystemWatcher2.Created += new FileSystemEventHandler(watcher_Created);
-                    fileSystemWatcher2.EnableRaisingEvents = true;
-                }
+                WatchFolder(fileSystemWatcher1, m_appSettings.StandardQueryDirectory);
+                WatchFolder(fileSystemWatcher2, m_appSettings.UserQueryDirectory);
                
             }                 
             catch(Exception Ex)
@@ -1058,7 +1045,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI.QueryManager
             WatchFolder(fileSystemWatcher2, m_appSettings.UserQueryDirectory);
         }
 
-        // Points a watcher at a query folder, as the constructor does; an empty setting leaves it off.
+        // Points a watcher at a query folder, at start and when the folders change; an empty setting
+        // leaves it off.
         private void WatchFolder(FileSystemWatcher watcher, string folder)
         {
             watcher.EnableRaisingEvents = false;
