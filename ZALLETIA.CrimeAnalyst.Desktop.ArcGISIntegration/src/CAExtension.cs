@@ -14,7 +14,6 @@ using System.IO;
 using ZALLETIA.CrimeAnalyst.Geoprocessing;
 using System.Drawing;
 using ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration;
-using System.Threading;
 namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration
 {
     /// <summary>
@@ -380,19 +379,7 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.ArcGISIntegration
         #endregion
 
         #region Create/Delete CA Menus and Toobar
-       
-        private void AddRemoveCAMenuThreadStarter()
-        {
-            // Runs AddRemoveCAMenu on its own low priority thread so document events return
-            // without waiting for the menu bar lookup loop.
-            ThreadStart addRemove = new ThreadStart(AddRemoveCAMenu);
-            Thread addRemoveCAMenu;
-            addRemoveCAMenu = new Thread(addRemove);
-            addRemoveCAMenu.Priority = ThreadPriority.Lowest;
-            addRemoveCAMenu.Name = "AddRemoveCAMenu Thread";
-            addRemoveCAMenu.Start();
 
-        }
 
         /// <summary>
         ///  Adds/Removes the CA Menu from the menu bar
