@@ -194,10 +194,11 @@ namespace ESRI.ArcGIS.DataSourcesFile
         {
             ProjectionString = projection;
             m_sr = SpatialReferenceEnvironmentClass.FromWkt(projection);
+            NetTopologySuite.IO.WKTReader wkt = new NetTopologySuite.IO.WKTReader();
             foreach (string street in streets)
             {
                 string[] f = street.Split(new[] { ' ', '\t' }, 3, StringSplitOptions.RemoveEmptyEntries);
-                Nts.Coordinate[] c = new NetTopologySuite.IO.WKTReader().Read(f[2]).Coordinates;
+                Nts.Coordinate[] c = wkt.Read(f[2]).Coordinates;
                 esriSMRoadType type = (esriSMRoadType)Enum.Parse(typeof(esriSMRoadType), "esriSMRoad" + f[0], true);
                 double speed = double.Parse(f[1], CultureInfo.InvariantCulture) / 3.6;
                 for (int i = 0; i + 1 < c.Length; i++)

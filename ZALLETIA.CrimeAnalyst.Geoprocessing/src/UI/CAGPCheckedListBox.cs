@@ -197,12 +197,14 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing.UI
                         // Rebuilding drops every check, so the stored table is emptied to match
                         // and cannot keep values that are no longer shown.
                         IGPValueTable valTable = (IGPValueTable)gpUtilities.UnpackGPValue(_editor.GetValue(_paramName));
-                        while ((valTable != null) && (valTable.RecordCount > 0))
-                        {
-                            valTable.RemoveRecord(0);
-                        }
                         if (valTable != null)
+                        {
+                            while (valTable.RecordCount > 0)
+                            {
+                                valTable.RemoveRecord(0);
+                            }
                             _editor.SetValue(_paramName, (IGPValue)valTable);
+                        }
                     }
                 }
                 else

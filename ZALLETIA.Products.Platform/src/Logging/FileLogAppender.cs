@@ -27,7 +27,7 @@ namespace ZALLETIA.Products.Platform.Logging
                 string directory = Path.GetDirectoryName(Settings.LogFilePath);
                 if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(Settings.LogFilePath));
+                    Directory.CreateDirectory(directory);
                 }
 
                 StreamWriter sw = new StreamWriter(Settings.LogFilePath, true);
