@@ -29,7 +29,7 @@ namespace ZALLETIA.Tests
             m_layer = Layer("victims", new object[,] { { "1 HIGH ST", 100.0, 100.0 }, { "2 LOW RD", 200.2, 199.9 }, { "1 HIGH ST", 100.0, 100.0 }, { "3 MILL LN", 500.0, 500.0 }, { "1 HIGH ST", 100.0, 100.0 }, { "2 LOW RD", 199.8, 200.3 } });
         }
 
-        /// <summary>A point shapefile layer with ADDRESS (one row per incident: address, x, y) and TOWN left empty.</summary>
+        /// <summary>A point shapefile layer with ADDRESS (one row per incident: address, x, y), TOWN left empty, and the same SEEN date and RATE 1.5 throughout.</summary>
         private IFeatureLayer Layer(string name, object[,] rows)
         {
             IGeometryDefEdit def = new GeometryDefClass();
@@ -40,12 +40,16 @@ namespace ZALLETIA.Tests
             fields.AddField(new FieldClass { Name = "Shape", Type = esriFieldType.esriFieldTypeGeometry, GeometryDef = (IGeometryDef)def });
             fields.AddField(new FieldClass { Name = "ADDRESS", Type = esriFieldType.esriFieldTypeString, Length = 30 });
             fields.AddField(new FieldClass { Name = "TOWN", Type = esriFieldType.esriFieldTypeString, Length = 30 });
+            fields.AddField(new FieldClass { Name = "SEEN", Type = esriFieldType.esriFieldTypeDate });
+            fields.AddField(new FieldClass { Name = "RATE", Type = esriFieldType.esriFieldTypeDouble, Precision = 6, Scale = 2 });
             IFeatureClass fc = ((IFeatureWorkspace)new ShapefileWorkspaceFactoryClass().OpenFromFile(m_dir, 0)).CreateFeatureClass(name, fields, null, null, esriFeatureType.esriFTSimple, "Shape", "");
             for (int i = 0; i < rows.GetLength(0); i++)
             {
                 IFeature f = fc.CreateFeature();
                 f.Shape = new PointClass { X = (double)rows[i, 1], Y = (double)rows[i, 2] };
                 f.set_Value(fc.FindField("ADDRESS"), rows[i, 0]);
+                f.set_Value(fc.FindField("SEEN"), new DateTime(2020, 3, 4));
+                f.set_Value(fc.FindField("RATE"), 1.5);
                 f.Store();
             }
             return new FeatureLayerClass { FeatureClass = fc };
@@ -88,6 +92,15 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { 0, 1, 2, 4, 5 }, selected);
             Assert.Equal(new[] { "3 1 HIGH ST" }, Report(new[] { "ADDRESS" }, RV.ReportType.SelectTopNRecords, 1, "top", out selected));
             Assert.Equal(new[] { 0, 2, 4 }, selected);
+            // A date and a fraction, under a comma-decimal culture, go into the where clause as literals.
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(new[] { "3 1 HIGH ST", "2 2 LOW RD" }, Report(new[] { "ADDRESS", "SEEN", "RATE" }, RV.ReportType.FullReport, -1, "dated", out selected));
+                Assert.Equal(new[] { 0, 1, 2, 4, 5 }, selected);
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         /// <summary>Top 1 of three addresses each repeated twice reports all three: groups tied at the cut are kept.</summary>

@@ -329,13 +329,13 @@ namespace ZALLETIA.CrimeAnalyst.Tools.RepeatVictimisation
                                 if (field.Type == esriFieldType.esriFieldTypeString)
                                 {
                                     // Doubles single quotes so a string value stays inside its SQL
-                                    // literal. Values of other types are written unquoted, exactly
-                                    // as ToString produced them in the key.
+                                    // literal. Values of other types are written unquoted, dates
+                                    // and fractions in the form SqlValue gives them.
                                     tmpVal += field.Name + " = '" + r[y].Replace("'", "''") + "'" + " AND ";
                                 }
                                 else
                                 {
-                                    tmpVal += field.Name + " = " + r[y] + " AND ";
+                                    tmpVal += field.Name + " = " + SqlValue(field, r[y]) + " AND ";
                                 }
                                 rowBuffer.set_Value(y + 2, r[y]);
                             }
@@ -387,11 +387,11 @@ namespace ZALLETIA.CrimeAnalyst.Tools.RepeatVictimisation
                                 {
                                     if (tmpVal == "")
                                     {
-                                        tmpVal += field.Name + " in (" + r[j] + " AND ";
+                                        tmpVal += field.Name + " in (" + SqlValue(field, r[j]) + " AND ";
                                     }
                                     else
                                     {
-                                        tmpVal += ", " + r[j] + " AND ";
+                                        tmpVal += ", " + SqlValue(field, r[j]) + " AND ";
                                     }
                                 }
                                 rowBuffer.set_Value(j + 2, r[j]);
@@ -1018,6 +1018,20 @@ namespace ZALLETIA.CrimeAnalyst.Tools.RepeatVictimisation
                 legendInfo = null;
                 uiProperties = null;
             }
+        }
+
+        /// <summary>
+        /// The where-clause form of a key part of a date or floating-point field. The key holds the
+        /// value's display text, which a date or a comma decimal would break, so the text is read
+        /// back and written as a date literal or with a decimal point.
+        /// </summary>
+        private static string SqlValue(IField field, string text)
+        {
+            if (field.Type == esriFieldType.esriFieldTypeDate)
+                return "date '" + Convert.ToDateTime(text).ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture) + "'";
+            if (field.Type == esriFieldType.esriFieldTypeDouble || field.Type == esriFieldType.esriFieldTypeSingle)
+                return Convert.ToDouble(text).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            return text;
         }
 
         /// <summary>
