@@ -1393,8 +1393,13 @@ namespace ZALLETIA.CrimeAnalyst.Core
                 else if (dataCount > 1)
                 {
                     // With several table windows open, the active one is found by its window
-                    // caption through the Win32 enumeration below.
+                    // caption through the Win32 enumeration below; none found is refused.
                     window = GetActiveTable(app, dwSet);
+                    if (window == null)
+                    {
+                        MessageBox.Show((string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "NoLayerSelected"), (string)CAResourceManager.Instance.GetResource("CrimeAnalyst", "ShortTitle"));
+                        return null;
+                    }
                 }
 
                 twnd = (ITableWindow2)window;

@@ -140,6 +140,13 @@ namespace ZALLETIA.Tests
             Get<ComboBox>(w, "cboSelMethod").SelectedIndex = 1;
             w.GetType().GetMethod("tvQueries_DoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(w, new object[] { null, EventArgs.Empty });
             Assert.Equal(new[] { 0, 1, 3 }, Selected());
+            // Two attribute windows open and no caption names the active one: refused, not a crash.
+            TableWindowClass first = new TableWindowClass { Layer = m_layer, Application = m_app }, second = new TableWindowClass { Layer = m_layer, Application = m_app };
+            first.Show(true);
+            second.Show(true);
+            Assert.Null(new CAUtility().GetUserTable(m_app));
+            first.Show(false);
+            second.Show(false);
         }
 
         /// <summary>The slider on 1 to 31 March with its thumbs moved to days 10 and 4 selects 5 to 11 March (FIDs 2, 3, 5); its
