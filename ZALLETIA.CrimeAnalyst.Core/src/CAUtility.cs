@@ -2678,9 +2678,9 @@ namespace ZALLETIA.CrimeAnalyst.Core
                             }
                             else
                             {
-                                // The caller's clause is wrapped in parentheses so that an OR
-                                // inside it cannot bind across the added AND.
-                                queryFilter.WhereClause = "(" + queryFilter.WhereClause + ") AND " + tDef.DefinitionExpression;
+                                // Both clauses are wrapped in parentheses so that an OR inside
+                                // either cannot bind across the added AND.
+                                queryFilter.WhereClause = "(" + queryFilter.WhereClause + ") AND (" + tDef.DefinitionExpression + ")";
                             }
                         }
                         else

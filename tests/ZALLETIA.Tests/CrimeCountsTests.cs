@@ -193,5 +193,17 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "NAME=North Theft=1 No_Class=1 Unmatched=3 Total=5", "NAME=South Theft=1 No_Class=0 Unmatched=0 Total=1", "NAME=East Theft=0 No_Class=0 Unmatched=1 Total=1" }, result.Item1);
             Assert.Equal(new[] { "ARSON", "BURGLARY" }, result.Item2);
         }
+
+        /// <summary>A definition query with an OR (burglary or arson) limits each class count, not only the total.</summary>
+        [Fact]
+        public void DefinitionQueryWithAnOrLimitsEachClassCount()
+        {
+            ((ITableDefinition)m_map.get_Layer(0)).DefinitionExpression = "OFFENCE = 'BURGLARY' OR OFFENCE = 'ARSON'";
+            CACrimeCountsClasses schemes = new CACrimeCountsClasses();
+            schemes.LoadAppSettings();
+            schemes.AppendNewClassification(new Classification { name = "Theft", version = CACrimeCountsClasses.c_customString, elements = new[] { new ClassificationElement { alias = "Theft", possibleValues = new ArrayList { "THEFT", "ROBBERY" } } } });
+            Assert.Equal(new[] { "NAME=North Theft=0 No_Class=0 Unmatched=3 Total=3", "NAME=South Theft=0 No_Class=0 Unmatched=0 Total=0", "NAME=East Theft=0 No_Class=0 Unmatched=1 Total=1" },
+                Finish(CountsForm("radClassified", "Theft")).Item1);
+        }
     }
 }
