@@ -684,11 +684,13 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
                         icur.InsertRow(rowBuffer);
 
                     // When the wrapper reports a negative row count, each blank row moves rc one
-                    // step further down. The -3 test below then stops the loop once blank rows
-                    // have pushed rc from -1 to -3. Two blank rows in a row end an import of
-                    // unknown length, for example.
+                    // step further down and a row with data puts it back at -1. The -3 test below
+                    // then stops the loop once blank rows have pushed rc from -1 to -3, so two
+                    // blank rows in a row end an import of unknown length.
                     if (blanks & rc < 0)
                         rc--;
+                    else if (rc < 0)
+                        rc = -1;
 
                     i_Excel++;
 

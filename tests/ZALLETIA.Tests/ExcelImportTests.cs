@@ -55,8 +55,9 @@ namespace ZALLETIA.Tests
             try { Directory.Delete(m_dir, true); } catch (IOException) { }
         }
 
-        /// <summary>Text, integer ("0") and two-decimal ("0.00") columns; row 3's count is not a number.</summary>
-        private void OpenWorkbook()
+        /// <summary>Text, integer ("0") and two-decimal ("0.00") columns; the second data row's count is not a number.
+        /// A spacing of 2 leaves a blank row after each data row.</summary>
+        private void OpenWorkbook(string selection = "A1:C4", int spacing = 1)
         {
             string path = Path.Combine(m_dir, "crimes.xlsx");
             using (XLWorkbook book = new XLWorkbook())
@@ -65,12 +66,12 @@ namespace ZALLETIA.Tests
                 object[,] cells = { { "Offence", "Count", "Value" }, { "BURGLARY", 3, 12.5 }, { "THEFT", "n/a", 3.25 }, { "ROBBERY", 7, 0.75 } };
                 for (int r = 0; r < 4; r++)
                     for (int c = 0; c < 3; c++)
-                        sheet.Cell(r + 1, c + 1).Value = XLCellValue.FromObject(cells[r, c]);
-                sheet.Range("B2:B4").Style.NumberFormat.Format = "0";
-                sheet.Range("C2:C4").Style.NumberFormat.Format = "0.00";
+                        sheet.Cell(r == 0 ? 1 : 2 + (r - 1) * spacing, c + 1).Value = XLCellValue.FromObject(cells[r, c]);
+                sheet.Range(2, 2, 2 + 2 * spacing, 2).Style.NumberFormat.Format = "0";
+                sheet.Range(2, 3, 2 + 2 * spacing, 3).Style.NumberFormat.Format = "0.00";
                 book.SaveAs(path);
             }
-            Excel.ExcelApplication.Open(path, "Crimes", "A1:C4");
+            Excel.ExcelApplication.Open(path, "Crimes", selection);
         }
 
         private static object Field(object o, string name) { return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
@@ -102,6 +103,22 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "BURGL 3 12.5", "ROBBE 7 0.75" }, rows);
             Assert.Equal(3, m_report.Length);   // rows 2 and 4 cut, row 3 bad
             Assert.Contains(" 3:", m_report[1]);
+        }
+
+        /// <summary>Whole columns selected, so the length is unknown: a single blank row between data rows is passed
+        /// over, and two in a row end the import.</summary>
+        [Fact]
+        public void WholeColumnsImportPastSingleBlankRows()
+        {
+            OpenWorkbook("A:C", 2);
+            MxApplicationClass app = new MxApplicationClass();
+            using (frmCAExcelImport form = new frmCAExcelImport(app))
+                form.GetType().GetMethod("btnImport_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            ITable table = ((IStandaloneTableCollection)((IMxDocument)app.Document).FocusMap).get_StandaloneTable(0).Table;
+            List<string> rows = new List<string>();
+            ICursor cursor = table.Search(null, false);
+            for (IRow r = cursor.NextRow(); r != null; r = cursor.NextRow()) rows.Add(r.get_Value(1) + " " + r.get_Value(2));
+            Assert.Equal(new[] { "BURGLARY 3", "ROBBERY 7" }, rows);
         }
 
         /// <summary>The started example's Customize menu offers Import from Excel (on no bar); running it opens its form.</summary>
