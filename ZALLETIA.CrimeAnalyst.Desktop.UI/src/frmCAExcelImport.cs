@@ -856,14 +856,15 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 
                     // A click on the Skip check-box column toggles the flag at once through
                     // BeginEdit and EndEdit, rather than needing a second click. The matching
-                    // sample column is then hidden with a width of 0, or shown at 75.
+                    // sample column of a skipped column is then hidden with a width of 0, as a
+                    // template's skip does, and that of a kept column shown at 75.
                     if (dg.GetType() == typeof(DataGridBoolColumn))
                     {
                         dataGrid.Select(m_hitTestGrid.Row);
                         ts.BeginEdit(dg, m_hitTestGrid.Row);
                         ts.EndEdit(dg, m_hitTestGrid.Row, true);
 
-                        if ((bool)m_dataTable.Rows[m_hitTestGrid.Row][0] == false)
+                        if ((bool)m_dataTable.Rows[m_hitTestGrid.Row][0] == true)
                         {
                             // Row i of the settings grid describes column i of the sample grid, so
                             // the row index selects the sample column.
