@@ -2192,6 +2192,8 @@ namespace ZALLETIA.CrimeAnalyst.Desktop.UI
 				fields = CreateStandardFields(spatialIndexSize, straightLine, routing, ((IGeoDataset)featureClassFrom).SpatialReference);
 				fieldsEdit = (IFieldsEdit)fields;
 
+				m_FieldMappings = new ArrayList();
+
 				// Obtains field mappings and makes new fields for grouped field
 				if (cboGroupFld.Text != (string)_resManager.GetResource(c_resources, "GroupNone")) // Not none
 				{

@@ -185,6 +185,36 @@ namespace ZALLETIA.Tests
             }
         }
 
+        /// <summary>A Finish that fails on a missing output folder, then Finish again with no fields kept into the
+        /// right folder: the failed attempt's field mappings are not carried over.</summary>
+        [Fact]
+        public void SequenceFinishedAgainAfterAFailureKeepsOnlyItsOwnFields()
+        {
+            Points("incidents", new[] { "GANG", "DATE" }, new object[] { 0.0, 0.0, "A", new DateTime(2024, 1, 3) }, new object[] { 0.0, 100.0, "A", new DateTime(2024, 1, 1) });
+            ESRI.ArcGIS.Framework.IApplication app = m_app;
+            using (new DialogCloser())
+            using (frmCASequence form = new frmCASequence(ref app, new SequenceDefaults()))
+            {
+                Pick(form, "cboLayer", "incidents");
+                Get<RadioButton>(form, "radDateStamp").Checked = true;
+                Pick(form, "cboDateFld", "DATE");
+                Pick(form, "cboGroupFld", "GANG");
+                Call(form, "btnOK_Click");
+                Get<CheckBox>(form, "chkOutFC").Checked = true;
+                Get<CheckBox>(form, "chkAddToLayer").Checked = false;
+                Get<RadioButton>(form, "radKeepAll").Checked = true;
+                FieldInfo folder = form.GetType().GetField("m_workSpacePath", BindingFlags.NonPublic | BindingFlags.Instance);
+                string good = (string)folder.GetValue(form);
+                folder.SetValue(form, Path.Combine(m_dir, "missing.gdb"));
+                Call(form, "btnOK_Click");
+                Assert.Equal(1, Map.LayerCount);
+                folder.SetValue(form, good);
+                Get<RadioButton>(form, "radKeepNone").Checked = true;
+                Call(form, "btnOK_Click");
+            }
+            Assert.Equal(new[] { "A 1 100" }, Rows(Map.get_Layer(0), "Grouped", "CrimeOrder", "Distance"));
+        }
+
         /// <summary>Grouped by gang, straight lines: the group layer holds the lines (numbered in date order
         /// within each gang, with the fields of both ends) and the incidents labelled with the same numbers.</summary>
         [Fact]
