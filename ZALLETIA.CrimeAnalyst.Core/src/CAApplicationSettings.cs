@@ -758,10 +758,6 @@ namespace ZALLETIA.CrimeAnalyst.Core
 			}
 		}
 
-		/// <summary>
-		/// This setter leaves appSettingsChanged untouched. The new value reaches the file only if
-		/// some other change triggers a save.
-		/// </summary>
 		public int RVClasses
 		{
 			get{ return m_rvClasses;}
@@ -770,6 +766,7 @@ namespace ZALLETIA.CrimeAnalyst.Core
 				if(value != m_rvClasses) 
 				{
 					m_rvClasses = value;
+					appSettingsChanged = true;
 				}
 			}
 		}

@@ -93,6 +93,11 @@ namespace ZALLETIA.Tests
             Assert.Equal(saved.PRJFilePath, loaded.PRJFilePath);
             Assert.Equal(saved.XYDomain.XMax, loaded.XYDomain.XMax);
             Assert.Equal(2.0, ((ICartographicLineSymbol)loaded.JTCSymbol).Width);
+            // A change of the repeat victimisation class count alone is saved too.
+            loaded.RVClasses = 7;
+            loaded.SaveAppSettings();
+            Assert.True(saved.LoadAppSettings());
+            Assert.Equal(7, saved.RVClasses);
         }
 
         [Fact]
