@@ -931,7 +931,7 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
         if (outputPicValue != null)
         {
           // Create Picture
-          dcCreator.CreateDCPicture(dataClockStyle, m_gpClassCount.Value, m_colourRamp, outputPicValue.Export, m_gpTitle.Value, m_clockTable, settings.DCInverted, settings.DCColourRamp, _zeroColour, maxX, maxY);
+          dcCreator.CreateDCPicture(dataClockStyle, m_gpClassCount.Value, m_colourRamp, outputPicValue.Export, m_gpTitle.Value, m_clockTable, settings.DCInverted, settings.DCColourRamp, settings.DCZeroColour, maxX, maxY);
           message.AddMessage((string)_resourceManager.GetResource("CrimeAnalyst2", "PicCreated"));
         }        
       }

@@ -199,6 +199,14 @@ namespace ZALLETIA.Tests
             Assert.True(schema.FindField("Hours") >= 0 && schema.FindField("Time_ID") >= 0);
             Assert.All(Rows("clock", "Hours"), h => Assert.Equal("1", h));
             Assert.True(new FileInfo(Out("clock.png")).Length > 0);
+            // The picture alone: its empty cells take the configured zero colour.
+            CAApplicationSettings settings = new CAApplicationSettings();
+            settings.LoadAppSettings();
+            settings.DCZeroColour = System.Drawing.Color.Magenta.ToArgb();
+            settings.SaveAppSettings();
+            Run("DataClock", m_incidents, "false", "true", "FROM_DATE", "#", "FROM_TIME", "#", "true", "Crimes", "5", "#", Out("zero.png"));
+            using (System.Drawing.Bitmap picture = new System.Drawing.Bitmap(Path.Combine(m_dir, "zero.png")))
+                Assert.Contains(Enumerable.Range(0, picture.Width * picture.Height), i => picture.GetPixel(i % picture.Width, i / picture.Width).ToArgb() == settings.DCZeroColour);
         }
 
         [Fact]
