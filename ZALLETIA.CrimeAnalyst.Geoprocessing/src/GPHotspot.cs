@@ -818,6 +818,9 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
 					return;
 				}
 
+				//boundary effects
+				bool boundaryEffects = ((IGPBoolean)gpUtils.UnpackGPValue(GPUtility.GetParameterByName(paramvalues, _boundaryEffectsParamName))).Value;
+
 				//weight field
 				weightFieldParam = GPUtility.GetParameterByName(paramvalues, _weightFieldParamName);
 				weightFieldValue = gpUtils.UnpackGPValue(weightFieldParam);
@@ -862,7 +865,7 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
 						((IActiveView)null, outputRasterParamValue.GetAsText(),
 						analysisAreaGPValue.GetAsText(), Convert.ToBoolean(false), Convert.ToBoolean(false),
 						Convert.ToDecimal(pCellGPValue.GetAsText()), Convert.ToDecimal(pBandGPValue.GetAsText()), roundValue, 
-						Convert.ToBoolean(false), weightFieldText, Convert.ToBoolean(false), Convert.ToBoolean(false), 
+						boundaryEffects, weightFieldText, Convert.ToBoolean(false), Convert.ToBoolean(false), 
 						(IApplication) null, (Form) null, formatType, Convert.ToBoolean(showChart), applicationSettings);
 
 					// These rendering preferences are captured only after a raster has been
