@@ -358,7 +358,7 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
 
         /// <summary>
         /// A remote database workspace maps to geodatabase, a local database workspace maps to the
-        /// shapefile type, and every other workspace type maps to unknown. A feature dataset counts
+        /// personal or file geodatabase type, and every other workspace type maps to unknown. A feature dataset counts
         /// as "in GDB" only when its workspace is remote.
         /// </summary>
         public static CAUtility.CADataTypes DetermineContainerType(IName name)
