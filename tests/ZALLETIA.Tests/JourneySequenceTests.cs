@@ -163,8 +163,9 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "156899.57 221893.88" }, Rows(Map.get_Layer(0), "Distance", "Manhattan"));
         }
 
-        /// <summary>Five dated incidents of two gangs (ids 0-4, the gang in the field named) and any more given, then the sequence form run on them to a line feature class.</summary>
-        private void Sequence(string group, string keep, string lines, bool numberIncidents, string gang = "GANG", params object[][] more)
+        /// <summary>Five dated incidents of two gangs (ids 0-4, the gang in the field named) and any more given, then the sequence form run on them to a line feature class
+        /// (beforeFinish, if given, acts on the form's output page before Finish).</summary>
+        private void Sequence(string group, string keep, string lines, bool numberIncidents, string gang = "GANG", Action<frmCASequence> beforeFinish = null, params object[][] more)
         {
             Points("incidents", new[] { gang, "DATE" }, new[] { new object[] { 0.0, 0.0, "A", new DateTime(2024, 1, 3) }, new object[] { 100.0, 0.0, "B", new DateTime(2023, 12, 31) },
                 new object[] { 0.0, 100.0, "A", new DateTime(2024, 1, 1) }, new object[] { 100.0, 300.0, "B", new DateTime(2024, 1, 5) }, new object[] { 0.0, 300.0, "A", new DateTime(2024, 1, 2) } }.Concat(more).ToArray());
@@ -181,38 +182,9 @@ namespace ZALLETIA.Tests
                 Get<CheckBox>(form, "chkAddToLayer").Checked = numberIncidents;
                 Get<RadioButton>(form, keep).Checked = true;
                 Get<RadioButton>(form, lines).Checked = true;
+                beforeFinish?.Invoke(form);
                 Call(form, "btnOK_Click");
             }
-        }
-
-        /// <summary>A Finish that fails on a missing output folder, then Finish again with no fields kept into the
-        /// right folder: the failed attempt's field mappings are not carried over.</summary>
-        [Fact]
-        public void SequenceFinishedAgainAfterAFailureKeepsOnlyItsOwnFields()
-        {
-            Points("incidents", new[] { "GANG", "DATE" }, new object[] { 0.0, 0.0, "A", new DateTime(2024, 1, 3) }, new object[] { 0.0, 100.0, "A", new DateTime(2024, 1, 1) });
-            ESRI.ArcGIS.Framework.IApplication app = m_app;
-            using (new DialogCloser())
-            using (frmCASequence form = new frmCASequence(ref app, new SequenceDefaults()))
-            {
-                Pick(form, "cboLayer", "incidents");
-                Get<RadioButton>(form, "radDateStamp").Checked = true;
-                Pick(form, "cboDateFld", "DATE");
-                Pick(form, "cboGroupFld", "GANG");
-                Call(form, "btnOK_Click");
-                Get<CheckBox>(form, "chkOutFC").Checked = true;
-                Get<CheckBox>(form, "chkAddToLayer").Checked = false;
-                Get<RadioButton>(form, "radKeepAll").Checked = true;
-                FieldInfo folder = form.GetType().GetField("m_workSpacePath", BindingFlags.NonPublic | BindingFlags.Instance);
-                string good = (string)folder.GetValue(form);
-                folder.SetValue(form, Path.Combine(m_dir, "missing.gdb"));
-                Call(form, "btnOK_Click");
-                Assert.Equal(1, Map.LayerCount);
-                folder.SetValue(form, good);
-                Get<RadioButton>(form, "radKeepNone").Checked = true;
-                Call(form, "btnOK_Click");
-            }
-            Assert.Equal(new[] { "A 1 100" }, Rows(Map.get_Layer(0), "Grouped", "CrimeOrder", "Distance"));
         }
 
         /// <summary>Grouped by gang, straight lines: the group layer holds the lines (numbered in date order
@@ -228,6 +200,24 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "3", "1", "1", "2", "2" }, Rows(numbered, "CrimeOrder"));
         }
 
+        /// <summary>A Finish that fails on a missing output folder, then Finish again keeping no fields: the failed
+        /// attempt's field mappings are not carried over.</summary>
+        [Fact]
+        public void SequenceFinishedAgainAfterAFailureKeepsOnlyItsOwnFields()
+        {
+            Sequence("GANG", "radKeepAll", "radStraightLines", false, "GANG", form =>
+            {
+                FieldInfo folder = form.GetType().GetField("m_workSpacePath", BindingFlags.NonPublic | BindingFlags.Instance);
+                string good = (string)folder.GetValue(form);
+                folder.SetValue(form, Path.Combine(m_dir, "missing.gdb"));
+                Call(form, "btnOK_Click");
+                Assert.Equal(1, Map.LayerCount);
+                folder.SetValue(form, good);
+                Get<RadioButton>(form, "radKeepNone").Checked = true;
+            });
+            Assert.Equal(new[] { "A 1 200", "A 2 300", "B 1 300" }, Rows(Map.get_Layer(0), "Grouped", "CrimeOrder", "Distance"));
+        }
+
         /// <summary>Ungrouped, by route length on the network, keeping no fields: one run of lines in date order, each
         /// along the streets from where its incidents snap to them ((100, 300) snaps to the highway at (0, 300)).
         /// The last incident, on the street no other joins, gets an unrouted line with Route_Dis -1.</summary>
@@ -235,7 +225,7 @@ namespace ZALLETIA.Tests
         public void SequenceByRouteKeepsNoFieldsWhenAskedForNone()
         {
             Network();
-            Sequence("(None)", "radKeepNone", "radRouteLength", false, "GANG", new object[] { 1000.0, 1500.0, "B", new DateTime(2024, 1, 6) });
+            Sequence("(None)", "radKeepNone", "radRouteLength", false, "GANG", null, new object[] { 1000.0, 1500.0, "B", new DateTime(2024, 1, 6) });
             ILayer lines = Map.get_Layer(0);
             Assert.Equal(new[] { "1 200", "2 200", "3 300", "4 300", "5 -1" }, Rows(lines, "CrimeOrder", "Route_Dis"));
             Assert.Equal(6, ((IFeatureLayer)lines).FeatureClass.Fields.FieldCount);   // with the Shape_Length the geodatabase keeps
@@ -246,7 +236,7 @@ namespace ZALLETIA.Tests
         [Fact]
         public void SequenceKeepsFieldsOfLongNames()
         {
-            Sequence("(None)", "radKeepAll", "radStraightLines", false, "GANG_NAME", new object[] { 0.0, 0.0, DBNull.Value, new DateTime(2024, 1, 4) });
+            Sequence("(None)", "radKeepAll", "radStraightLines", false, "GANG_NAME", null, new object[] { 0.0, 0.0, DBNull.Value, new DateTime(2024, 1, 4) });
             Assert.Equal(new[] { "1 B A 141.42", "2 A A 200", "3 A A 300", "4 A  0", "5  B 316.23" }, Rows(Map.get_Layer(0), "CrimeOrder", "F_GANG_NAME", "T_GANG_NAME", "Distance"));
         }
     }
