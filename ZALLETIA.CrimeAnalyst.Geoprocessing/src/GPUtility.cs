@@ -358,8 +358,8 @@ namespace ZALLETIA.CrimeAnalyst.Geoprocessing
 
         /// <summary>
         /// A remote database workspace maps to geodatabase, a local database workspace maps to the
-        /// personal or file geodatabase type, and every other workspace type maps to unknown. A feature dataset counts
-        /// as "in GDB" only when its workspace is remote.
+        /// personal or file geodatabase type, and every other workspace type maps to unknown. A
+        /// feature dataset counts as "in GDB" only when its workspace is remote.
         /// </summary>
         public static CAUtility.CADataTypes DetermineContainerType(IName name)
         {
