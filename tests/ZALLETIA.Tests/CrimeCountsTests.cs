@@ -182,13 +182,19 @@ namespace ZALLETIA.Tests
             Assert.Equal(new[] { "<Null>", "ARSON", "BURGLARY", "FRAUD", "ROBBERY", "THEFT" }, Get<TreeList>(form, "treeListSelect").Nodes.Cast<TreeListNode>().Select(n => n.GetValue(1).ToString()));
         }
 
+        /// <summary>Saves a custom scheme "Theft" with one class of THEFT and ROBBERY.</summary>
+        private static void AddTheftScheme()
+        {
+            CACrimeCountsClasses schemes = new CACrimeCountsClasses();
+            schemes.LoadAppSettings();
+            schemes.AppendNewClassification(new Classification { name = "Theft", version = CACrimeCountsClasses.c_customString, elements = new[] { new ClassificationElement { alias = "Theft", possibleValues = new ArrayList { "THEFT", "ROBBERY" } } } });
+        }
+
         [Fact]
         public void SelectedPointsOnlyAreCountedAndListed()
         {
             ((IFeatureSelection)m_map.get_Layer(0)).SelectFeatures(new QueryFilterClass { WhereClause = "OFFENCE <> 'FRAUD' AND OFFENCE <> 'ROBBERY'" }, esriSelectionResultEnum.esriSelectionResultNew, false);
-            CACrimeCountsClasses schemes = new CACrimeCountsClasses();
-            schemes.LoadAppSettings();
-            schemes.AppendNewClassification(new Classification { name = "Theft", version = CACrimeCountsClasses.c_customString, elements = new[] { new ClassificationElement { alias = "Theft", possibleValues = new ArrayList { "THEFT", "ROBBERY" } } } });
+            AddTheftScheme();
             Tuple<string[], string[]> result = Finish(CountsForm("radClassified", "Theft"));
             Assert.Equal(new[] { "NAME=North Theft=1 No_Class=1 Unmatched=3 Total=5", "NAME=South Theft=1 No_Class=0 Unmatched=0 Total=1", "NAME=East Theft=0 No_Class=0 Unmatched=1 Total=1" }, result.Item1);
             Assert.Equal(new[] { "ARSON", "BURGLARY" }, result.Item2);
@@ -199,9 +205,7 @@ namespace ZALLETIA.Tests
         public void DefinitionQueryWithAnOrLimitsEachClassCount()
         {
             ((ITableDefinition)m_map.get_Layer(0)).DefinitionExpression = "OFFENCE = 'BURGLARY' OR OFFENCE = 'ARSON'";
-            CACrimeCountsClasses schemes = new CACrimeCountsClasses();
-            schemes.LoadAppSettings();
-            schemes.AppendNewClassification(new Classification { name = "Theft", version = CACrimeCountsClasses.c_customString, elements = new[] { new ClassificationElement { alias = "Theft", possibleValues = new ArrayList { "THEFT", "ROBBERY" } } } });
+            AddTheftScheme();
             Assert.Equal(new[] { "NAME=North Theft=0 No_Class=0 Unmatched=3 Total=3", "NAME=South Theft=0 No_Class=0 Unmatched=0 Total=0", "NAME=East Theft=0 No_Class=0 Unmatched=1 Total=1" },
                 Finish(CountsForm("radClassified", "Theft")).Item1);
         }
